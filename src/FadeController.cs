@@ -1,0 +1,32 @@
+using UnityEngine;
+
+[ExecuteInEditMode]
+public class FadeController : MonoBehaviour {
+
+	Material _material;
+
+	public float Fade;
+	
+	// Use this for initialization
+	void Start () {
+		if(_material==null) {
+			MeshRenderer meshRenderer=GetComponent<MeshRenderer>();
+			_material=new Material(meshRenderer.material);
+			meshRenderer.material=_material;
+		}
+		
+		UpdateFade();
+	}
+
+	public void SetFade(float fade) {
+		Fade=fade;
+		UpdateFade();
+	}
+
+	void UpdateFade () {
+		if(_material!=null) {
+			// Fade 0 gives white and 1 gives black; 0.25 gives grey 0.75. Alpha stays 1.
+			_material.SetColor("_Color",new Color(1.0f-Fade,1.0f-Fade,1.0f-Fade,1.0f));
+		}
+	}
+}

@@ -1,0 +1,2873 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+/// <summary>
+/// Builds the static mission catalogue, one method per era. Every entry uses the same positional
+/// Mission constructor: id, era, type, character, dialogue key, reward key, difficulty, score, four
+/// part slots, four colour categories, eight integers, an optional ship model, and a location.
+/// Because the arguments are positional, inserting or dropping one shifts every later value into
+/// the wrong slot without a compile error wherever the types happen to match.
+/// </summary>
+public class MissionsFactory {
+
+	/// <summary>
+	/// Returns a new list with new Mission objects on every call, so callers never share instances
+	/// between calls. CharactersManager.Instance and PartsManager.Instance are read while the list
+	/// is built, so both must be ready before this runs. Entries stay in the order they are added.
+	/// </summary>
+	public static List<Mission> missionsForEra1() {
+		// Entries are appended in id order; anything that relies on list position rather than the
+		// mission id depends on this order.
+		List<Mission> missions = new List<Mission>();
+
+		// Replica entry. The four part slots and four colour slots are empty (null and NONE), and
+		// all eight integers are zero. The ship to copy comes entirely from the model
+		// specification, including its palette and rotation.
+		missions.Add(new Mission(
+			1,
+			Mission.Eras.Era1,
+			Mission.MissionTypes.Replica,
+			CharactersManager.Instance.characterForID(LegoCharacterID.ObieWanKenobi),
+			"MISSION/DIALOGUE1",
+			"MISSION/REWARD1",
+			Mission.Difficulty.Hard,
+			3000,
+			null,
+			null,
+			null,
+			null,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			ModelSpecification.FromJson("{\"Core\":{\"Connectors\":{\"Connector_Engine\":{\"Connectors\":{},\"Model\":\"OB1_Engine\",\"Palette\":[]},\"Connector_Engine 1\":{\"Connectors\":{},\"Model\":\"OB1_Engine\",\"Palette\":[]},\"Connector_Gun\":{\"Connectors\":{},\"Model\":\"Tie_Gun\",\"Palette\":[]},\"Connector_Gun 1\":{\"Connectors\":{},\"Model\":\"Tie_Gun\",\"Palette\":[]},\"Connector_L_Wing\":{\"Connectors\":{\"Connector_Flap\":{\"Connectors\":{},\"Model\":\"OB1_Flap\",\"Palette\":[]},\"Connector_Flap 1\":{\"Connectors\":{},\"Model\":\"OB1_Flap\",\"Palette\":[]},\"Connector_Gun\":{\"Connectors\":{},\"Model\":\"OB1_Gun\",\"Palette\":[]}},\"Model\":\"OB1_L_Wing\",\"Palette\":[]},\"Connector_R_Wing\":{\"Connectors\":{\"Connector_Flap\":{\"Connectors\":{},\"Model\":\"OB1_Flap\",\"Palette\":[]},\"Connector_Flap 1\":{\"Connectors\":{},\"Model\":\"OB1_Flap\",\"Palette\":[]},\"Connector_Gun\":{\"Connectors\":{},\"Model\":\"OB1_Gun\",\"Palette\":[]}},\"Model\":\"OB1_R_Wing\",\"Palette\":[]}},\"Model\":\"OB1_Core\",\"Palette\":[{\"MaterialName\":\"Mat 1\",\"OriginalColor\":{\"r\":124,\"g\":124,\"b\":124,\"a\":255},\"SavedColor\":{\"r\":124,\"g\":124,\"b\":124,\"a\":255}},{\"MaterialName\":\"Mat 2\",\"OriginalColor\":{\"r\":84,\"g\":84,\"b\":84,\"a\":255},\"SavedColor\":{\"r\":143,\"g\":43,\"b\":43,\"a\":255}},{\"MaterialName\":\"Mat 3\",\"OriginalColor\":{\"r\":30,\"g\":30,\"b\":30,\"a\":255},\"SavedColor\":{\"r\":16,\"g\":16,\"b\":16,\"a\":255}},{\"MaterialName\":\"Mat 4\",\"OriginalColor\":{\"r\":0,\"g\":76,\"b\":138,\"a\":255},\"SavedColor\":{\"r\":83,\"g\":83,\"b\":83,\"a\":255}}]},\"rotation\":{\"x\":-0.150194078683853,\"y\":0.823268175125122,\"z\":-0.102990359067917,\"w\":0.537647187709808}}"),
+                            Location.Wheel
+		));
+
+		// The eight integers behave as four pairs. In every entry, a pair's second value is 10
+		// when its first value is nonzero, and both are 0 when the pair is unused. Here only the
+		// first pair is set, to 6 and 10.
+		missions.Add(new Mission(
+			2,
+			Mission.Eras.Era1,
+			Mission.MissionTypes.CharactersWithShip_CustomizeShip,
+			CharactersManager.Instance.characterForID(LegoCharacterID.ObieWanKenobi),
+			"MISSION/DIALOGUE2",
+			"MISSION/REWARD2",
+			Mission.Difficulty.Medium,
+			2000,
+			PartsManager.Instance.partForName("OB1_Gun_02"),
+			PartsManager.Instance.partForName("OB1_Gun_05"),
+			null,
+			null,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			6,
+			10,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			ModelSpecification.FromJson("{\"Core\":{\"Connectors\":{\"Connector_Engine\":{\"Connectors\":{},\"Model\":\"OB1_Engine\"},\"Connector_L_Wing\":{\"Connectors\":{\"Connector_Flap\":{\"Connectors\":{},\"Model\":\"OB1_Flap\"},\"Connector_Flap 1\":{\"Connectors\":{},\"Model\":\"OB1_Flap\"}},\"Model\":\"OB1_L_Wing\"},\"Connector_Engine 1\":{\"Connectors\":{},\"Model\":\"OB1_Engine\"},\"Connector_R_Wing\":{\"Connectors\":{\"Connector_Flap\":{\"Connectors\":{},\"Model\":\"OB1_Flap\"},\"Connector_Flap 1\":{\"Connectors\":{},\"Model\":\"OB1_Flap\"}},\"Model\":\"OB1_R_Wing\"}},\"Model\":\"OB1_Core\"},\"rotation\":{\"x\":-0.0906570181250572,\"y\":0.80498880147934,\"z\":-0.429307758808136,\"w\":0.399336099624634}}"),
+                            Location.Wheel
+		));
+
+		// Three part slots are filled and three pairs are set (2/10, 4/10, 4/10). The starting
+		// model is a partial ship with one wing and one engine, so the player has something to
+		// repair.
+		missions.Add(new Mission(
+			3,
+			Mission.Eras.Era1,
+			Mission.MissionTypes.CharactersWithShip_FixShip,
+			CharactersManager.Instance.characterForID(LegoCharacterID.ObieWanKenobi),
+			"MISSION/DIALOGUE3",
+			"MISSION/REWARD3",
+			Mission.Difficulty.Medium,
+			2000,
+			 PartsManager.Instance.partForName("OB1_Engine_02"),
+			 PartsManager.Instance.partForName("OB1_L_Wing_02"),
+			 PartsManager.Instance.partForName("OB1_R_Wing_02"),
+			 null,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			2,
+			10,
+			4,
+			10,
+			4,
+			10,
+			0,
+			0,
+			ModelSpecification.FromJson("{\"Core\":{\"Connectors\":{\"Connector_L_Wing\":{\"Connectors\":{},\"Model\":\"OB1_L_Wing\"},\"Connector_Engine 1\":{\"Connectors\":{},\"Model\":\"OB1_Engine\"}},\"Model\":\"OB1_Core\"},\"rotation\":{\"x\":0.093794159591198,\"y\":0.743742287158966,\"z\":-0.213078141212463,\"w\":0.626616239547729}}"),
+                            Location.Wheel
+		));
+
+		// The part slots may be sparse. Slots one and three hold the left and right wing, and slot
+		// two is null, so the position of a slot matters as well as what it holds. Yellow is the
+		// only colour requirement.
+		missions.Add(new Mission(
+			4,
+			Mission.Eras.Era1,
+			Mission.MissionTypes.CharactersWithShip_CustomizeShip, 
+			CharactersManager.Instance.characterForID(LegoCharacterID.MaceWindu),
+			"MISSION/DIALOGUE4",
+			"MISSION/REWARD4",
+			Mission.Difficulty.Medium,
+			2000,
+			PartsManager.Instance.partForName("OB1_L_Wing_04"),
+			null,
+			PartsManager.Instance.partForName("OB1_R_Wing_04"),
+			null,
+			BrickColorCategory.Yellow,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			ModelSpecification.FromJson("{\"Core\":{\"Connectors\":{\"Connector_Gun\":{\"Connectors\":{},\"Model\":\"OB1_Gun\"},\"Connector_Gun 1\":{\"Connectors\":{},\"Model\":\"OB1_Gun\"},\"Connector_Engine\":{\"Connectors\":{},\"Model\":\"OB1_Engine\"},\"Connector_L_Wing\":{\"Connectors\":{\"Connector_Flap\":{\"Connectors\":{},\"Model\":\"OB1_Flap\"},\"Connector_Flap 1\":{\"Connectors\":{},\"Model\":\"OB1_Flap\"},\"Connector_Gun\":{\"Connectors\":{},\"Model\":\"OB1_Gun\"}},\"Model\":\"OB1_L_Wing\"},\"Connector_Engine 1\":{\"Connectors\":{},\"Model\":\"OB1_Engine\"},\"Connector_R_Wing\":{\"Connectors\":{\"Connector_Flap\":{\"Connectors\":{},\"Model\":\"OB1_Flap\"},\"Connector_Flap 1\":{\"Connectors\":{},\"Model\":\"OB1_Flap\"},\"Connector_Gun\":{\"Connectors\":{},\"Model\":\"OB1_Gun\"}},\"Model\":\"OB1_R_Wing\"}},\"Model\":\"OB1_Core\"},\"rotation\":{\"x\":-0.0700752660632133,\"y\":0.855630278587341,\"z\":-0.269815862178802,\"w\":0.436102986335754}}"),
+			Location.Wheel	
+		));
+
+		// FreeBuild entry with no parts, no colours, all pairs zero and a null model. Any code
+		// that reads this mission must accept a null model specification.
+		missions.Add(new Mission(
+			5,
+			Mission.Eras.Era1,
+			Mission.MissionTypes.CharactersWithoutShip_FreeBuild,
+			CharactersManager.Instance.characterForID(LegoCharacterID.MasterYoda),
+			"MISSION/DIALOGUE5",
+			"MISSION/REWARD5",
+			Mission.Difficulty.Easy, 
+			1000,
+			null,
+			null,
+			null,
+			null,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			null,
+			Location.Wheel	
+		));
+
+		// Same empty shape as the other FreeBuild entries; only the character and the text keys
+		// differ.
+		missions.Add(new Mission(
+			6,
+			Mission.Eras.Era1,
+			Mission.MissionTypes.CharactersWithoutShip_FreeBuild, 
+			CharactersManager.Instance.characterForID(LegoCharacterID.EmperorPalpatine),
+			"MISSION/DIALOGUE6",
+			"MISSION/REWARD6",
+			Mission.Difficulty.Easy, 
+			1000,
+			null,
+			null,
+			null,
+			null,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,			
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			null,
+			Location.Wheel
+		));
+
+		// ConstraintBased entries pass a null model, so the player starts without a ship. The
+		// constraints come from the part slots and the pairs, here two guns and the first pair at
+		// 8/10.
+		missions.Add(new Mission(
+			7,
+			Mission.Eras.Era1,
+			Mission.MissionTypes.CharactersWithoutShip_ConstraintBased, 
+			CharactersManager.Instance.characterForID(LegoCharacterID.JarJarBinks),
+			"MISSION/DIALOGUE7",
+			"MISSION/REWARD7",
+			Mission.Difficulty.Medium, 
+			2000,
+			PartsManager.Instance.partForName("Pirate_Gun_05"),
+			PartsManager.Instance.partForName("TIE_Gun_05"),
+			null,
+			null,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			8,
+			10,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			null,
+			Location.Wheel
+		));
+
+
+		// Only the third and fourth integers and the fifth and sixth integers are set (4/10 each).
+		// The model is a bare core with no connectors, so every attachment has to be added.
+		missions.Add(new Mission(
+			8,
+			Mission.Eras.Era1,
+			Mission.MissionTypes.CharactersWithShip_FixShip,
+			CharactersManager.Instance.characterForID(LegoCharacterID.JangoFett),
+			"MISSION/DIALOGUE8",
+			"MISSION/REWARD8",
+			Mission.Difficulty.Medium,
+			2000,
+			PartsManager.Instance.partForName("Tie_L_Wing_02"),
+			PartsManager.Instance.partForName("Tie_Engine_05"),
+			PartsManager.Instance.partForName("Tie_R_Wing_02"),
+			null,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			4,
+			10,
+			4,
+			10,
+			0,
+			0,
+			ModelSpecification.FromJson("{\"Core\":{\"Connectors\":{},\"Model\":\"Tie_Core_Connectors\"},\"rotation\":{\"x\":0.0768863931298256,\"y\":-0.800271093845367,\"z\":0.0745946243405342,\"w\":-0.589991748332977}}"),
+			Location.Wheel
+		));
+			
+
+		// This entry uses only the last pair (7/10), alongside a pair of wing parts in slots one
+		// and three.
+		missions.Add(new Mission(
+			9,
+			Mission.Eras.Era1,
+			Mission.MissionTypes.CharactersWithoutShip_ConstraintBased, 
+			CharactersManager.Instance.characterForID(LegoCharacterID.Chewbacca),
+			"MISSION/DIALOGUE9",
+			"MISSION/REWARD9",
+			Mission.Difficulty.Medium,
+			2000,
+			PartsManager.Instance.partForName("Pirate_L_Wing_05"),
+			null,
+			 PartsManager.Instance.partForName("Pirate_R_Wing_05"),
+			null,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			7,
+			10,
+			null,
+			Location.Wheel
+		));
+
+		// FreeBuild, all slots empty.
+		missions.Add(new Mission(
+			10,
+			Mission.Eras.Era1,
+			Mission.MissionTypes.CharactersWithoutShip_FreeBuild, 
+			CharactersManager.Instance.characterForID(LegoCharacterID.CloneTrooper),
+			"MISSION/DIALOGUE10",
+			"MISSION/REWARD10",
+			Mission.Difficulty.Easy, 
+			1000,
+			null,
+			null,
+			null,
+			null,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			null,
+			Location.Wheel	
+		));
+
+		// Customize entry with no required parts. The goal is expressed only through the two
+		// colour categories, Blue and Yellow.
+		missions.Add(new Mission(
+			11,
+			Mission.Eras.Era1,
+			Mission.MissionTypes.CharactersWithShip_CustomizeShip,
+			CharactersManager.Instance.characterForID(LegoCharacterID.AnakinSkywalker),
+			"MISSION/DIALOGUE11",
+			"MISSION/REWARD11",
+			Mission.Difficulty.Medium,
+			2000,
+			null,
+			null,
+			null, 
+			null,
+			BrickColorCategory.Blue,
+			BrickColorCategory.Yellow,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			ModelSpecification.FromJson("{\"Core\":{\"Connectors\":{\"Connector_Engine\":{\"Connectors\":{},\"Model\":\"OB1_Engine\"},\"Connector_Engine 1\":{\"Connectors\":{},\"Model\":\"OB1_Engine\"},\"Connector_Gun\":{\"Connectors\":{},\"Model\":\"OB1_Gun\"},\"Connector_Gun 1\":{\"Connectors\":{},\"Model\":\"OB1_Gun\"},\"Connector_L_Wing\":{\"Connectors\":{\"Connector_Flap\":{\"Connectors\":{},\"Model\":\"OB1_Flap\"},\"Connector_Flap 1\":{\"Connectors\":{},\"Model\":\"OB1_Flap\"},\"Connector_Gun\":{\"Connectors\":{},\"Model\":\"Pirate_Gun\"}},\"Model\":\"OB1_L_Wing\"},\"Connector_R_Wing\":{\"Connectors\":{\"Connector_Flap\":{\"Connectors\":{},\"Model\":\"OB1_Flap\"},\"Connector_Flap 1\":{\"Connectors\":{},\"Model\":\"OB1_Flap\"},\"Connector_Gun\":{\"Connectors\":{},\"Model\":\"Pirate_Gun\"}},\"Model\":\"OB1_R_Wing\"}},\"Model\":\"OB1_Core\"},\"rotation\":{\"x\":0.132445156574249,\"y\":0.654596984386444,\"z\":-0.0305837616324425,\"w\":0.743657052516937}}"),
+                    Location.Wheel
+		));
+
+		// Era 1 ends at id 11, and Era 2 continues from 12.
+		return missions;
+	}
+
+	/// <summary>
+	/// Same construction and dependency rules as missionsForEra1: a new list on every call, and
+	/// both managers must be initialised first.
+	/// </summary>
+	public static List<Mission> missionsForEra2() {
+		List<Mission> missions = new List<Mission>();
+
+		// Replica using medium difficulty with a score of 3000; score and difficulty are set
+		// independently here rather than derived from each other.
+		missions.Add(new Mission(
+			12,
+			Mission.Eras.Era2,
+			Mission.MissionTypes.Replica, 
+			CharactersManager.Instance.characterForID(LegoCharacterID.C3PO),
+			"MISSION/DIALOGUE12",
+			"MISSION/REWARD12",
+			Mission.Difficulty.Medium,
+			3000,
+			null,
+			null,
+			null, 
+			null,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			ModelSpecification.FromJson("{\"Core\":{\"Connectors\":{\"Connector_Engine\":{\"Connectors\":{},\"Model\":\"EscapePod_Engine\"},\"Connector_Engine 1\":{\"Connectors\":{},\"Model\":\"EscapePod_Engine\"},\"Connector_Engine 2\":{\"Connectors\":{},\"Model\":\"EscapePod_Engine\"},\"Connector_Engine 3\":{\"Connectors\":{},\"Model\":\"EscapePod_Engine\"}},\"Model\":\"EscapePod_Core\"},\"rotation\":{\"x\":-0.374036848545074,\"y\":-0.552367329597473,\"z\":0.720873057842255,\"w\":-0.187959745526314}}"),
+			Location.Wheel
+		));
+
+		// Medium difficulty with a score of 1000, another case where score does not follow
+		// difficulty.
+		missions.Add(new Mission(
+			13,
+			Mission.Eras.Era2,
+			Mission.MissionTypes.CharactersWithShip_CustomizeShip, 
+			CharactersManager.Instance.characterForID(LegoCharacterID.C3PO),
+			"MISSION/DIALOGUE13",
+			"MISSION/REWARD13",
+			Mission.Difficulty.Medium,
+			1000,
+			PartsManager.Instance.partForName("EscapePod_L_Wing_05"),
+			PartsManager.Instance.partForName("EscapePod_Engine_05"),
+			 PartsManager.Instance.partForName("EscapePod_R_Wing_05"),
+			null,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			4,
+			10,
+			0,
+			0,
+			0,
+			0,
+			ModelSpecification.FromJson("{\"Core\":{\"Connectors\":{},\"Model\":\"EscapePod_Core_Connectors\"},\"rotation\":{\"x\":0.0694744661450386,\"y\":-0.879712641239166,\"z\":0.0412096083164215,\"w\":-0.468594461679459}}"),
+			Location.Wheel
+		));
+			
+		// Only the fifth and sixth integers are set (4/10), matching the single engine part in
+		// slot one.
+		missions.Add(new Mission(
+			14,
+			Mission.Eras.Era2,
+			Mission.MissionTypes.CharactersWithShip_FixShip, 
+			CharactersManager.Instance.characterForID(LegoCharacterID.C3PO),
+			"MISSION/DIALOGUE14",
+			"MISSION/REWARD14",
+			Mission.Difficulty.Medium,
+			2000,
+			PartsManager.Instance.partForName("EscapePod_Engine_04"),
+			null, 
+			null,
+			null,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,			
+			0,
+			0,
+			0,
+			0,
+			4,
+			10,
+			0,
+			0,
+			ModelSpecification.FromJson("{\"Core\":{\"Connectors\":{},\"Model\":\"EscapePod_Core\"},\"rotation\":{\"x\":0.0768863931298256,\"y\":-0.800271153450012,\"z\":0.0745946168899536,\"w\":-0.589991748332977}}"),
+			Location.Wheel
+		));
+
+
+		// The model specification string is identical to mission 12's, so this mission starts from
+		// the same escape pod that mission 12 asks the player to copy.
+		missions.Add(new Mission(
+			15,
+			Mission.Eras.Era2,
+			Mission.MissionTypes.CharactersWithShip_CustomizeShip,
+			CharactersManager.Instance.characterForID(LegoCharacterID.C3PO),
+			"MISSION/DIALOGUE15",
+			"MISSION/REWARD15",
+			Mission.Difficulty.Medium,
+			2000,
+			null,
+			 null,
+			 null,
+			null,
+			BrickColorCategory.White,
+			BrickColorCategory.Blue,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			ModelSpecification.FromJson("{\"Core\":{\"Connectors\":{\"Connector_Engine\":{\"Connectors\":{},\"Model\":\"EscapePod_Engine\"},\"Connector_Engine 1\":{\"Connectors\":{},\"Model\":\"EscapePod_Engine\"},\"Connector_Engine 2\":{\"Connectors\":{},\"Model\":\"EscapePod_Engine\"},\"Connector_Engine 3\":{\"Connectors\":{},\"Model\":\"EscapePod_Engine\"}},\"Model\":\"EscapePod_Core\"},\"rotation\":{\"x\":-0.374036848545074,\"y\":-0.552367329597473,\"z\":0.720873057842255,\"w\":-0.187959745526314}}"),
+			Location.Wheel
+		));
+			
+		// Two pairs are set, the first and the third, both 6/10.
+		missions.Add(new Mission(
+			16,
+			Mission.Eras.Era2,
+			Mission.MissionTypes.CharactersWithoutShip_ConstraintBased, 
+			CharactersManager.Instance.characterForID(LegoCharacterID.BobaFett),
+			"MISSION/DIALOGUE16",
+			"MISSION/REWARD16",
+			Mission.Difficulty.Medium,
+			2000,
+			 PartsManager.Instance.partForName("OB1_Engine_03"),
+			 PartsManager.Instance.partForName("Pirate_Gun_06"),
+			null, 
+			null,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,		
+			6,
+			10,
+			0,
+			0,
+			6,
+			10,
+			0,
+			0,
+			null,
+			Location.Wheel
+		));
+
+		// Colour is the only constraint here (Green); the part slots and pairs are empty.
+		missions.Add(new Mission(
+			17,
+			Mission.Eras.Era2,
+			Mission.MissionTypes.CharactersWithoutShip_ConstraintBased, 
+			CharactersManager.Instance.characterForID(LegoCharacterID.BobaFett),
+			"MISSION/DIALOGUE17",
+			"MISSION/REWARD17",
+			Mission.Difficulty.Medium,
+			2000,
+			null,
+			null,
+			null, 
+			null,
+			BrickColorCategory.Green,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			null,
+			Location.Wheel
+		));
+
+		// FreeBuild, all slots empty.
+		missions.Add(new Mission(
+			18,
+			Mission.Eras.Era2,
+			Mission.MissionTypes.CharactersWithoutShip_FreeBuild, 
+			CharactersManager.Instance.characterForID(LegoCharacterID.MasterYoda),
+			"MISSION/DIALOGUE18",
+			"MISSION/REWARD18",
+			Mission.Difficulty.Easy,
+			1000,
+			null,
+			null,
+			null,
+			null,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			null,
+			Location.Wheel
+		));
+
+		// Wing parts sit in slots one and three with slot two null, and the second and third pairs
+		// are each 4/10.
+		missions.Add(new Mission(
+			19,
+			Mission.Eras.Era2,
+			Mission.MissionTypes.CharactersWithoutShip_ConstraintBased, 
+			CharactersManager.Instance.characterForID(LegoCharacterID.MasterYoda),
+			"MISSION/DIALOGUE19",
+			"MISSION/REWARD19",
+			Mission.Difficulty.Medium,
+			2000,
+			 PartsManager.Instance.partForName("OB1_L_Wing_03"),
+			null,
+			PartsManager.Instance.partForName("OB1_R_Wing_03"),
+			null, 
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,	
+			0,
+			0,
+			4,
+			10,
+			4,
+			10,
+			0,
+			0,
+			null,
+			Location.Wheel
+		));
+
+	
+
+		// Easy difficulty with a score of 2000. The model uses secondary wing connectors
+		// (Connector_L_Wing_2 and Connector_R_Wing_2) in addition to the primary ones.
+		missions.Add(new Mission(
+			20,
+			Mission.Eras.Era2,
+			Mission.MissionTypes.CharactersWithShip_CustomizeShip,
+			CharactersManager.Instance.characterForID(LegoCharacterID.Chewbacca),
+			"MISSION/DIALOGUE20",
+			"MISSION/REWARD20",
+			Mission.Difficulty.Easy,
+			2000,
+			 PartsManager.Instance.partForName("XW_Gun_02"),
+			 PartsManager.Instance.partForName("OB1_Gun_03"),
+			null,
+			null, 
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			3,
+			10,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			ModelSpecification.FromJson("{\"Core\":{\"Connectors\":{\"Connector_Engine\":{\"Connectors\":{},\"Model\":\"EscapePod_Engine\"},\"Connector_L_Wing\":{\"Connectors\":{},\"Model\":\"XW_L_Wing\"},\"Connector_L_Wing_2\":{\"Connectors\":{},\"Model\":\"Pirate_L_Wing\"},\"Connector_R_Wing\":{\"Connectors\":{},\"Model\":\"XW_R_Wing\"},\"Connector_R_Wing_2\":{\"Connectors\":{},\"Model\":\"Pirate_R_Wing\"}},\"Model\":\"XW_Core_Connectors\"},\"rotation\":{\"x\":0.111526161432266,\"y\":-0.804124355316162,\"z\":0.104213289916515,\"w\":-0.574530720710754}}"),
+			Location.Wheel
+		));
+
+		// Brown is the only constraint.
+		missions.Add(new Mission(
+			21,
+			Mission.Eras.Era2,
+			Mission.MissionTypes.CharactersWithoutShip_ConstraintBased, 
+			CharactersManager.Instance.characterForID(LegoCharacterID.Jawa),
+			"MISSION/DIALOGUE21",
+			"MISSION/REWARD21",
+			Mission.Difficulty.Medium,
+			2000,
+			 null,
+			null,
+			null, 
+			null,
+			BrickColorCategory.Brown,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			null,
+			Location.Wheel
+		));
+
+
+		// This entry uses a separate character id for the Era 2 variant of a character already
+		// used in Era 1.
+		missions.Add(new Mission(
+			22,
+			Mission.Eras.Era2,
+			Mission.MissionTypes.CharactersWithShip_CustomizeShip, 
+			CharactersManager.Instance.characterForID(LegoCharacterID.EmperorPalpatine_Era2),
+			"MISSION/DIALOGUE22",
+			"MISSION/REWARD22",
+			Mission.Difficulty.Medium,
+			2000,
+			PartsManager.Instance.partForName("TIE_Gun_03"),
+			null,
+			null, 
+			null,
+			BrickColorCategory.Yellow,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			ModelSpecification.FromJson("{\"Core\":{\"Connectors\":{\"Connector_Gun\":{\"Connectors\":{},\"Model\":\"Tie_Gun\"},\"Connector_Gun 1\":{\"Connectors\":{},\"Model\":\"Tie_Gun\"},\"Connector_L_Wing\":{\"Connectors\":{},\"Model\":\"Tie_L_Wing\"},\"Connector_R_Wing\":{\"Connectors\":{},\"Model\":\"Tie_R_Wing\"}},\"Model\":\"Tie_Core\"},\"rotation\":{\"x\":-0.261686950922012,\"y\":-0.68218457698822,\"z\":-0.436284363269806,\"w\":-0.525166809558868}}"),
+			Location.Wheel
+		));
+
+		// Three parts, the colour Black, and only the last pair (8/10).
+		missions.Add(new Mission(
+			23,
+			Mission.Eras.Era2,
+			Mission.MissionTypes.CharactersWithoutShip_ConstraintBased, 
+			CharactersManager.Instance.characterForID(LegoCharacterID.DarthVader),
+			"MISSION/DIALOGUE23",
+			"MISSION/REWARD23",
+			Mission.Difficulty.Medium,
+			2000,
+			 PartsManager.Instance.partForName("Pirate_Gun_04"),
+			 PartsManager.Instance.partForName("Pirate_L_Wing_02"),
+			 PartsManager.Instance.partForName("Pirate_R_Wing_02"),
+			null, 
+			BrickColorCategory.Black,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			8,
+			10,
+			null,
+			Location.Wheel
+		));
+
+		// Black, plus the second pair at 6/10.
+		missions.Add(new Mission(
+			24,
+			Mission.Eras.Era2,
+			Mission.MissionTypes.CharactersWithoutShip_ConstraintBased,
+			CharactersManager.Instance.characterForID(LegoCharacterID.DarthVader),
+			"MISSION/DIALOGUE24",
+			"MISSION/REWARD24",
+			Mission.Difficulty.Medium,
+			2000,
+			 PartsManager.Instance.partForName("Tie_L_Wing_03"),
+			null,
+			PartsManager.Instance.partForName("Tie_R_Wing_03"),
+			null, 
+			BrickColorCategory.Black,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			6,
+			10,
+			0,
+			0,
+			0,
+			0,
+			null,
+			Location.Wheel
+		));
+
+		// Hard difficulty with a score of 2000. The last pair's first value is negative (-4 with
+		// 10), so that field accepts negative targets; do not clamp it to zero.
+		missions.Add(new Mission(
+			25,
+			Mission.Eras.Era2,
+			Mission.MissionTypes.CharactersWithoutShip_ConstraintBased, 
+			CharactersManager.Instance.characterForID(LegoCharacterID.LukeSkywalker),
+			"MISSION/DIALOGUE25",
+			"MISSION/REWARD25",
+			Mission.Difficulty.Hard,
+			2000,
+			 PartsManager.Instance.partForName("OB1_L_Wing_06"),
+			 PartsManager.Instance.partForName("OB1_Gun_06"),
+			 PartsManager.Instance.partForName("OB1_R_Wing_06"),
+			null, 
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			6,
+			10,
+			6,
+			10,
+			0,
+			0,
+			-4,
+			10,
+			null,
+			Location.Wheel
+		));
+
+		// Two colours plus the second pair at 4/10, with a single engine part.
+		missions.Add(new Mission(
+			26,
+			Mission.Eras.Era2,
+			Mission.MissionTypes.CharactersWithoutShip_ConstraintBased, 
+			CharactersManager.Instance.characterForID(LegoCharacterID.LukeSkywalker),
+			"MISSION/DIALOGUE26",
+			"MISSION/REWARD26",
+			Mission.Difficulty.Medium,
+			2000,
+			 PartsManager.Instance.partForName("XW_Engine_05"),
+			null,
+			null, 
+			null,
+			BrickColorCategory.Blue,
+			BrickColorCategory.White,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			4,
+			10,
+			0,
+			0,
+			0,
+			0,
+			null,
+			Location.Wheel
+		));
+
+		// A Fix entry with a bare core model; the wings in slots one and three must be supplied.
+		missions.Add(new Mission(
+			27,
+			Mission.Eras.Era2,
+			Mission.MissionTypes.CharactersWithShip_FixShip,
+			CharactersManager.Instance.characterForID(LegoCharacterID.HanSoloYoung),
+			"MISSION/DIALOGUE27",
+			"MISSION/REWARD27",
+			Mission.Difficulty.Medium,
+			2000,
+			PartsManager.Instance.partForName("Tie_L_Wing_04"),
+			null,
+			 PartsManager.Instance.partForName("Tie_R_Wing_04"),
+			null,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			4,
+			10,
+			0,
+			0,
+			0,
+			0,
+			ModelSpecification.FromJson("{\"Core\":{\"Connectors\":{},\"Model\":\"Tie_Core\"},\"rotation\":{\"x\":0.0768863931298256,\"y\":-0.800271153450012,\"z\":0.0745946168899536,\"w\":-0.589991748332977}}"),
+			Location.Wheel
+		));
+			
+		// The first and third pairs are set to 6/10 and 4/10, together with a gun part and an
+		// engine part.
+		missions.Add(new Mission(
+			28,
+			Mission.Eras.Era2,
+			Mission.MissionTypes.CharactersWithoutShip_ConstraintBased,
+			CharactersManager.Instance.characterForID(LegoCharacterID.HanSoloYoung),
+			"MISSION/DIALOGUE28",
+			"MISSION/REWARD28",
+			Mission.Difficulty.Medium,
+			2000,
+			 PartsManager.Instance.partForName("XW_Gun_06"),
+			 PartsManager.Instance.partForName("XW_Engine_04"),
+			null, 
+			null,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			6,
+			10,
+			0,
+			0,
+			4,
+			10,
+			0,
+			0,
+			null,
+			Location.Wheel
+		));
+
+
+
+
+
+		// Era 2 ends at id 28.
+		return missions;
+	}
+
+	/// <summary>
+	/// Era 3 spans several locations. Unlike Eras 1 and 2, the Location argument varies between
+	/// entries here.
+	/// </summary>
+	public static List<Mission> missionsForEra3() {
+		List<Mission> missions = new List<Mission>();
+
+		// Replica whose model carries a four-entry palette; the saved colours match the original
+		// colours.
+		missions.Add(new Mission(
+			29,
+			Mission.Eras.Era3,
+			Mission.MissionTypes.Replica,
+			CharactersManager.Instance.characterForID(LegoCharacterID.PoeDameron),
+			"MISSION/DIALOGUE29",
+			"MISSION/REWARD29",
+			Mission.Difficulty.Hard,
+			3000,
+			null,
+			null,
+			null, 
+			null,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			ModelSpecification.FromJson("{\"Core\":{\"Connectors\":{\"Connector_L_Wing\":{\"Connectors\":{\"Connector_Engine\":{\"Connectors\":{},\"Model\":\"XW_Engine\",\"Palette\":[]},\"Connector_Engine 1\":{\"Connectors\":{},\"Model\":\"XW_Engine\",\"Palette\":[]},\"Connector_Gun\":{\"Connectors\":{},\"Model\":\"XW_Gun\",\"Palette\":[]},\"Connector_Gun 1\":{\"Connectors\":{},\"Model\":\"XW_Gun\",\"Palette\":[]}},\"Model\":\"XW_L_Wing\",\"Palette\":[]},\"Connector_R_Wing\":{\"Connectors\":{\"Connector_Engine\":{\"Connectors\":{},\"Model\":\"XW_Engine\",\"Palette\":[]},\"Connector_Engine 1\":{\"Connectors\":{},\"Model\":\"XW_Engine\",\"Palette\":[]},\"Connector_Gun\":{\"Connectors\":{},\"Model\":\"XW_Gun\",\"Palette\":[]},\"Connector_Gun 1\":{\"Connectors\":{},\"Model\":\"XW_Gun\",\"Palette\":[]}},\"Model\":\"XW_R_Wing\",\"Palette\":[]}},\"Model\":\"XW_Core\",\"Palette\":[{\"MaterialName\":\"Mat 3\",\"OriginalColor\":{\"r\":27,\"g\":27,\"b\":27,\"a\":255},\"SavedColor\":{\"r\":27,\"g\":27,\"b\":27,\"a\":255}},{\"MaterialName\":\"Mat 13\",\"OriginalColor\":{\"r\":189,\"g\":101,\"b\":21,\"a\":255},\"SavedColor\":{\"r\":189,\"g\":101,\"b\":21,\"a\":255}},{\"MaterialName\":\"Mat 1\",\"OriginalColor\":{\"r\":122,\"g\":122,\"b\":122,\"a\":255},\"SavedColor\":{\"r\":122,\"g\":122,\"b\":122,\"a\":255}},{\"MaterialName\":\"Mat 2\",\"OriginalColor\":{\"r\":78,\"g\":78,\"b\":78,\"a\":255},\"SavedColor\":{\"r\":78,\"g\":78,\"b\":78,\"a\":255}}]},\"rotation\":{\"x\":-0.0188863798975945,\"y\":0.889264166355133,\"z\":-0.109644986689091,\"w\":0.443655967712402}}"),
+			Location.Wheel
+		));
+
+		// Customize entry starting from a bare core, with the second pair at 4/10.
+		missions.Add(new Mission(
+			30,
+			Mission.Eras.Era3,
+			Mission.MissionTypes.CharactersWithShip_CustomizeShip,
+			CharactersManager.Instance.characterForID(LegoCharacterID.PoeDameron),
+			"MISSION/DIALOGUE30",
+			"MISSION/REWARD30",
+			Mission.Difficulty.Medium,
+			2000,
+			 PartsManager.Instance.partForName("XW_L_Wing_03"),
+			null,
+			PartsManager.Instance.partForName("XW_R_Wing_03"),
+			null,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			4,
+			10,
+			0,
+			0,
+			0,
+			0,
+			ModelSpecification.FromJson("{\"Core\":{\"Connectors\":{},\"Model\":\"XW_Core\"},\"rotation\":{\"x\":-0.206585898995399,\"y\":0.843009233474731,\"z\":-0.141001224517822,\"w\":0.476210325956345}}"),
+			Location.Wheel
+		));
+			
+		// The model string is identical to mission 30's, so this Fix mission starts from the same
+		// bare core. Three pairs are set (4, 6 and 6, each with 10).
+		missions.Add(new Mission(
+			31,
+			Mission.Eras.Era3,
+			Mission.MissionTypes.CharactersWithShip_FixShip,
+			CharactersManager.Instance.characterForID(LegoCharacterID.PoeDameron),
+			"MISSION/DIALOGUE31",
+			"MISSION/REWARD31",
+			Mission.Difficulty.Medium,
+			2000,
+			 PartsManager.Instance.partForName("XW_L_Wing_02"),
+			 PartsManager.Instance.partForName("XW_Engine_02"),
+			 PartsManager.Instance.partForName("XW_R_Wing_02"),
+			null,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			4,
+			10,
+			6,
+			10,
+			6,
+			10,
+			0,
+			0,
+			ModelSpecification.FromJson("{\"Core\":{\"Connectors\":{},\"Model\":\"XW_Core\"},\"rotation\":{\"x\":-0.206585898995399,\"y\":0.843009233474731,\"z\":-0.141001224517822,\"w\":0.476210325956345}}"),
+			Location.Wheel
+		));
+
+
+		// Hard Replica with a score of 2000, unlike the 3000 used by most other Hard Replica
+		// entries.
+		missions.Add(new Mission(
+			32,
+			Mission.Eras.Era3,
+			Mission.MissionTypes.Replica,
+			CharactersManager.Instance.characterForID(LegoCharacterID.LeiaOld),
+			"MISSION/DIALOGUE32",
+			"MISSION/REWARD32",
+			Mission.Difficulty.Hard,
+			2000,
+			null,
+			null,
+			null,
+			null, 
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			ModelSpecification.FromJson("{\"Core\":{\"Connectors\":{\"Connector_L_Wing\":{\"Connectors\":{},\"Model\":\"Pirate_L_Wing\"},\"Connector_R_Wing\":{\"Connectors\":{\"Connector_Gun\":{\"Connectors\":{},\"Model\":\"Pirate_Gun\"}},\"Model\":\"Pirate_R_Wing\"}},\"Model\":\"Pirate_Core\"},\"rotation\":{\"x\":0.0704010128974915,\"y\":-0.816626667976379,\"z\":-0.0285279918462038,\"w\":-0.572145700454712}}"),
+			Location.Wheel
+		));
+			
+		// Both part slots hold engines, and the third pair is 6/10.
+		missions.Add(new Mission(
+			33,
+			Mission.Eras.Era3,
+			Mission.MissionTypes.CharactersWithShip_CustomizeShip,
+			CharactersManager.Instance.characterForID(LegoCharacterID.AdmiralAckbar),
+			"MISSION/DIALOGUE33",
+			"MISSION/REWARD33",
+			Mission.Difficulty.Medium,
+			2000,
+			 PartsManager.Instance.partForName("Pirate_Engine_05"),
+			 PartsManager.Instance.partForName("Pirate_Engine_04"),
+			null,
+			null,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			0,
+			0,
+			6,
+			10,
+			0,
+			0,
+			ModelSpecification.FromJson("{\"Core\":{\"Connectors\":{\"Connector_L_Wing\":{\"Connectors\":{},\"Model\":\"Pirate_L_Wing\"},\"Connector_R_Wing\":{\"Connectors\":{\"Connector_Gun\":{\"Connectors\":{},\"Model\":\"Pirate_Gun\"}},\"Model\":\"Pirate_R_Wing\"}},\"Model\":\"Pirate_Core_Connectors\"},\"rotation\":{\"x\":0.0016543633537367,\"y\":-0.809004008769989,\"z\":0.160392165184021,\"w\":-0.565494656562805}}"),
+			Location.Wheel
+		));
+
+		// Easy Fix entry with one engine and the second pair at 2/10.
+		missions.Add(new Mission(
+			34,
+			Mission.Eras.Era3,
+			Mission.MissionTypes.CharactersWithShip_FixShip,
+			CharactersManager.Instance.characterForID(LegoCharacterID.LeiaOld),
+			"MISSION/DIALOGUE34",
+			"MISSION/REWARD34",
+			Mission.Difficulty.Easy,
+			1000,
+			 PartsManager.Instance.partForName("Pirate_Engine_02"),
+			null,
+			null, 
+			null,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			2,
+			10,
+			0,
+			0,
+			0,
+			0,
+			ModelSpecification.FromJson("{\"Core\":{\"Connectors\":{},\"Model\":\"Pirate_Core_Connectors\"},\"rotation\":{\"x\":0.0337804816663265,\"y\":-0.862913966178894,\"z\":-0.0374437011778355,\"w\":-0.502828419208527}}"),
+			Location.Wheel
+		));
+
+		// Three colour categories are set (White, Orange, Yellow), together with the first and
+		// third pairs at 4/10.
+		missions.Add(new Mission(
+			35,
+			Mission.Eras.Era3,
+			Mission.MissionTypes.CharactersWithoutShip_ConstraintBased,
+			CharactersManager.Instance.characterForID(LegoCharacterID.AdmiralAckbar),
+			"MISSION/DIALOGUE35",
+			"MISSION/REWARD35",
+			Mission.Difficulty.Medium,
+			2000,
+			 PartsManager.Instance.partForName("OB1_Engine_06"),
+			 PartsManager.Instance.partForName("XW_Gun_03"),
+			null, 
+			null,
+			BrickColorCategory.White,
+			BrickColorCategory.Orange,
+			BrickColorCategory.Yellow,
+			BrickColorCategory.NONE,
+			4,
+			10,
+			0,
+			0,
+			4,
+			10,
+			0,	
+			0,
+			null,
+			Location.Wheel
+		));
+
+		// Replica with a core plus four attachments and no palette.
+		missions.Add(new Mission(
+			36,
+			Mission.Eras.Era3,
+			Mission.MissionTypes.Replica,
+			CharactersManager.Instance.characterForID(LegoCharacterID.TieOfficer),
+			"MISSION/DIALOGUE36",
+			"MISSION/REWARD36",
+			Mission.Difficulty.Hard,
+			3000,
+			null,
+			null,
+			null, 
+			null,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			ModelSpecification.FromJson("{\"Core\":{\"Connectors\":{\"Connector_Gun\":{\"Connectors\":{},\"Model\":\"Tie_Gun\"},\"Connector_L_Wing\":{\"Connectors\":{},\"Model\":\"Tie_L_Wing\"},\"Connector_Gun 1\":{\"Connectors\":{},\"Model\":\"Tie_Gun\"},\"Connector_R_Wing\":{\"Connectors\":{},\"Model\":\"Tie_R_Wing\"}},\"Model\":\"Tie_Core\"},\"rotation\":{\"x\":-0.0439806133508682,\"y\":-0.801470696926117,\"z\":0.101215109229088,\"w\":-0.587763488292694}}"),
+			Location.Wheel
+		));
+			
+		// The first pair is 4/10 and the third pair is 5/10, so these values are not restricted to
+		// even numbers.
+		missions.Add(new Mission(
+			37,
+			Mission.Eras.Era3,
+			Mission.MissionTypes.CharactersWithShip_CustomizeShip,
+			CharactersManager.Instance.characterForID(LegoCharacterID.TiePilot),
+			"MISSION/DIALOGUE37",
+			"MISSION/REWARD37",
+			Mission.Difficulty.Medium,
+			2000,
+			 PartsManager.Instance.partForName("Tie_Engine_06"),
+			 PartsManager.Instance.partForName("TIE_Gun_02"),
+			null,
+			null,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			4,
+			10,
+			0,
+			0,
+			5,
+			10,
+			0,	
+			0,
+			ModelSpecification.FromJson("{\"Core\":{\"Connectors\":{\"Connector_L_Wing\":{\"Connectors\":{},\"Model\":\"Tie_L_Wing\"},\"Connector_R_Wing\":{\"Connectors\":{},\"Model\":\"Tie_R_Wing\"}},\"Model\":\"Tie_Core_Connectors\"},\"rotation\":{\"x\":-0.115570291876793,\"y\":-0.674663722515106,\"z\":0.103000052273273,\"w\":-0.721708714962006}}"),
+			Location.Wheel
+		));
+			
+		// The second pair is 5/10 and the third pair is 2/10.
+		missions.Add(new Mission(
+			38,
+			Mission.Eras.Era3,
+			Mission.MissionTypes.CharactersWithShip_FixShip,
+			CharactersManager.Instance.characterForID(LegoCharacterID.TiePilot),
+			"MISSION/DIALOGUE38",
+			"MISSION/REWARD38",
+			Mission.Difficulty.Medium,
+			2000,
+			 PartsManager.Instance.partForName("Tie_L_Wing_05"),
+			null,
+			PartsManager.Instance.partForName("Tie_R_Wing_05"),
+			null,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			5,
+			10,
+			2,
+			10,
+			0,
+			0,
+			ModelSpecification.FromJson("{\"Core\":{\"Connectors\":{},\"Model\":\"Tie_Core_Connectors\"},\"rotation\":{\"x\":0.0768863931298256,\"y\":-0.800271093845367,\"z\":0.0745946168899536,\"w\":-0.589991748332977}}"),
+			Location.Wheel
+		));
+
+
+		// The third pair is 8/10 and the fourth is -8/10, which shows that negative and positive
+		// targets can appear in the same entry.
+		missions.Add(new Mission(
+			39,
+			Mission.Eras.Era3,
+			Mission.MissionTypes.CharactersWithShip_CustomizeShip,
+			CharactersManager.Instance.characterForID(LegoCharacterID.Chewbacca),
+			"MISSION/DIALOGUE39",
+			"MISSION/REWARD39",
+			Mission.Difficulty.Medium,
+			2000,
+			 PartsManager.Instance.partForName("Pirate_Engine_06"),
+			 PartsManager.Instance.partForName("Pirate_L_Wing_04"),
+			 PartsManager.Instance.partForName("Pirate_R_Wing_04"),
+			null,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			0,
+			0,
+			8,
+			10,
+			-8,
+			10,
+			ModelSpecification.FromJson("{\"Core\":{\"Connectors\":{\"Connector_Engine 1\":{\"Connectors\":{},\"Model\":\"XW_Engine\",\"Palette\":[]},\"Connector_Gun\":{\"Connectors\":{},\"Model\":\"OB1_Gun\",\"Palette\":[]},\"Connector_L_Wing\":{\"Connectors\":{},\"Model\":\"Pirate_L_Wing\",\"Palette\":[]},\"Connector_R_Wing\":{\"Connectors\":{},\"Model\":\"Tie_R_Wing\",\"Palette\":[]}},\"Model\":\"Pirate_Core_Connectors\",\"Palette\":[{\"MaterialName\":\"Mat 1\",\"OriginalColor\":{\"r\":124,\"g\":124,\"b\":124,\"a\":255},\"SavedColor\":{\"r\":124,\"g\":124,\"b\":124,\"a\":255}},{\"MaterialName\":\"Mat 2\",\"OriginalColor\":{\"r\":84,\"g\":84,\"b\":84,\"a\":255},\"SavedColor\":{\"r\":84,\"g\":84,\"b\":84,\"a\":255}},{\"MaterialName\":\"Mat 3\",\"OriginalColor\":{\"r\":40,\"g\":40,\"b\":40,\"a\":255},\"SavedColor\":{\"r\":40,\"g\":40,\"b\":40,\"a\":255}},{\"MaterialName\":\"Mat 5\",\"OriginalColor\":{\"r\":107,\"g\":95,\"b\":77,\"a\":255},\"SavedColor\":{\"r\":107,\"g\":95,\"b\":77,\"a\":255}}]},\"rotation\":{\"x\":-0.0257735475897789,\"y\":0.853628396987915,\"z\":-0.14273989200592,\"w\":0.500279784202576}}"),
+			Location.Wheel
+		));
+			
+		// The palette entries use a "BrickColor" field in place of "SavedColor", so
+		// ModelSpecification.FromJson must accept both forms.
+		missions.Add(new Mission(
+			40,
+			Mission.Eras.Era3,
+			Mission.MissionTypes.CharactersWithShip_CustomizeShip,
+			CharactersManager.Instance.characterForID(LegoCharacterID.Chewbacca),
+			"MISSION/DIALOGUE40",
+			"MISSION/REWARD40",
+			Mission.Difficulty.Medium,
+			2000,
+			null,
+			null,
+			null,
+			null,
+			BrickColorCategory.Brown,
+			BrickColorCategory.Green,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			ModelSpecification.FromJson("{\"Core\":{\"Connectors\":{\"Connector_Engine\":{\"Connectors\":{},\"Model\":\"XW_Engine\",\"Palette\":[]},\"Connector_Engine 1\":{\"Connectors\":{},\"Model\":\"XW_Engine\",\"Palette\":[]},\"Connector_Gun\":{\"Connectors\":{},\"Model\":\"OB1_Gun\",\"Palette\":[]},\"Connector_Gun 1\":{\"Connectors\":{},\"Model\":\"OB1_Gun\",\"Palette\":[]},\"Connector_L_Wing\":{\"Connectors\":{},\"Model\":\"Pirate_L_Wing\",\"Palette\":[]},\"Connector_R_Wing\":{\"Connectors\":{\"Connector_Gun\":{\"Connectors\":{},\"Model\":\"Tie_Gun\",\"Palette\":[]}},\"Model\":\"Pirate_R_Wing\",\"Palette\":[]}},\"Model\":\"Tie_Core_Connectors\",\"Palette\":[{\"MaterialName\":\"Mat 1\",\"OriginalColor\":{\"r\":124,\"g\":124,\"b\":124,\"a\":255},\"BrickColor\":\"Color014Hex0X879291\"},{\"MaterialName\":\"Mat 2\",\"OriginalColor\":{\"r\":84,\"g\":84,\"b\":84,\"a\":255},\"BrickColor\":\"Color992Hex0X535353\"},{\"MaterialName\":\"Mat 3\",\"OriginalColor\":{\"r\":30,\"g\":30,\"b\":30,\"a\":255},\"BrickColor\":\"Color016Hex0X050605\"},{\"MaterialName\":\"Mat 6\",\"OriginalColor\":{\"r\":160,\"g\":0,\"b\":0,\"a\":255},\"BrickColor\":\"Color020Hex0Xa1030C\"}]},\"rotation\":{\"x\":-0.0853724330663681,\"y\":0.59122908115387,\"z\":-0.0518515557050705,\"w\":0.800294518470764}}"),
+			Location.Wheel
+		));
+
+		// FreeBuild, all slots empty.
+		missions.Add(new Mission(
+			41,
+			Mission.Eras.Era3,
+			Mission.MissionTypes.CharactersWithoutShip_FreeBuild,
+			CharactersManager.Instance.characterForID(LegoCharacterID.Rey),
+			"MISSION/DIALOGUE41",
+			"MISSION/REWARD41",
+			Mission.Difficulty.Easy,
+			1000,
+			null,
+			null,
+			null, 
+			null,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			null,
+			Location.Wheel
+		));
+			
+		// Three parts, with the second and third pairs each at 4/10.
+		missions.Add(new Mission(
+			42,
+			Mission.Eras.Era3,
+			Mission.MissionTypes.CharactersWithoutShip_ConstraintBased,
+			CharactersManager.Instance.characterForID(LegoCharacterID.Rey),
+			"MISSION/DIALOGUE42",
+			"MISSION/REWARD42",
+			Mission.Difficulty.Medium,
+			2000,
+			 PartsManager.Instance.partForName("XW_Engine_03"),
+			 PartsManager.Instance.partForName("XW_L_Wing_06"),
+			 PartsManager.Instance.partForName("XW_R_Wing_06"),
+			null, 
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,		
+			0,
+			0,
+			4,
+			10,
+			4,
+			10,
+			0,
+			0,
+			null,
+			Location.Wheel
+		));
+
+		// FreeBuild entry that still lists three parts while all pairs and colours are empty; a
+		// FreeBuild type does not guarantee empty part slots.
+		missions.Add(new Mission(
+			43,
+			Mission.Eras.Era3,
+			Mission.MissionTypes.CharactersWithoutShip_FreeBuild,
+			CharactersManager.Instance.characterForID(LegoCharacterID.CaptainPhasma),
+			"MISSION/DIALOGUE43",
+			"MISSION/REWARD43",
+			Mission.Difficulty.Easy,
+			1000,
+			 PartsManager.Instance.partForName("Tie_L_Wing_06"),
+			 PartsManager.Instance.partForName("XW_Gun_04"),
+			PartsManager.Instance.partForName("Tie_R_Wing_06"),
+			null, 
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			null,
+			Location.Wheel
+		));
+
+		// Colour-only constraint: Yellow and Red.
+		missions.Add(new Mission(
+			44,
+			Mission.Eras.Era3,
+			Mission.MissionTypes.CharactersWithoutShip_ConstraintBased,
+			CharactersManager.Instance.characterForID(LegoCharacterID.CaptainPhasma),
+			"MISSION/DIALOGUE44",
+			"MISSION/REWARD44",
+			Mission.Difficulty.Medium,
+                2000,
+			null,
+			null,
+			null,
+			null, 
+			BrickColorCategory.Yellow,
+			BrickColorCategory.Red,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			null,
+			Location.Wheel
+		));
+
+		// Two colours plus three parts, with all pairs zero.
+		missions.Add(new Mission(
+			45,
+			Mission.Eras.Era3,
+			Mission.MissionTypes.CharactersWithShip_CustomizeShip,
+			CharactersManager.Instance.characterForID(LegoCharacterID.XWingPilot),
+			"MISSION/DIALOGUE45",
+			"MISSION/REWARD45",
+			Mission.Difficulty.Medium,
+			2000,
+			 PartsManager.Instance.partForName("XW_Gun_05"),
+			 PartsManager.Instance.partForName("XW_L_Wing_04"),
+			 PartsManager.Instance.partForName("XW_R_Wing_04"),
+			null,
+			BrickColorCategory.White,
+			BrickColorCategory.Red,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			ModelSpecification.FromJson("{\"Core\":{\"Connectors\":{\"Connector_L_Wing\":{\"Connectors\":{\"Connector_Engine\":{\"Connectors\":{},\"Model\":\"XW_Engine\"},\"Connector_Engine 1\":{\"Connectors\":{},\"Model\":\"XW_Engine\"},\"Connector_Gun\":{\"Connectors\":{},\"Model\":\"XW_Gun\"},\"Connector_Gun 1\":{\"Connectors\":{},\"Model\":\"XW_Gun\"}},\"Model\":\"XW_L_Wing\"},\"Connector_R_Wing\":{\"Connectors\":{\"Connector_Engine\":{\"Connectors\":{},\"Model\":\"XW_Engine\"},\"Connector_Engine 1\":{\"Connectors\":{},\"Model\":\"XW_Engine\"},\"Connector_Gun\":{\"Connectors\":{},\"Model\":\"XW_Gun\"},\"Connector_Gun 1\":{\"Connectors\":{},\"Model\":\"XW_Gun\"}},\"Model\":\"XW_R_Wing\"}},\"Model\":\"XW_Core\"},\"rotation\":{\"x\":0.264159560203552,\"y\":-0.848440051078796,\"z\":-0.0248891469091177,\"w\":-0.457984507083893}}"),
+			Location.Wheel
+		));
+
+
+		// FreeBuild, all slots empty.
+		missions.Add(new Mission(
+			46,
+			Mission.Eras.Era3,
+			Mission.MissionTypes.CharactersWithoutShip_FreeBuild,
+			CharactersManager.Instance.characterForID(LegoCharacterID.Finn),
+			"MISSION/DIALOGUE46",
+			"MISSION/REWARD46",
+			Mission.Difficulty.Easy,
+			1000,
+			 null,
+			null,
+			null,
+			null, 
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			null,
+			Location.Wheel
+		));
+			
+		// The second pair is 2/10 and the last pair is negative (-8/10). The model uses the
+		// connector name "Connector_Gun001" rather than "Connector_Gun 1".
+		missions.Add(new Mission(
+			47,
+			Mission.Eras.Era3,
+			Mission.MissionTypes.CharactersWithShip_CustomizeShip,
+			CharactersManager.Instance.characterForID(LegoCharacterID.Finn),
+			"MISSION/DIALOGUE47",
+			"MISSION/REWARD47",
+			Mission.Difficulty.Medium,
+			2000,
+			 PartsManager.Instance.partForName("Pirate_L_Wing_03"),
+			 PartsManager.Instance.partForName("Pirate_Gun_02"),
+			PartsManager.Instance.partForName("Pirate_R_Wing_03"),
+			null,
+			BrickColorCategory.Blue,
+			BrickColorCategory.Yellow,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			2,
+			10,
+			0,
+			0,
+			-8,
+			10,
+			ModelSpecification.FromJson("{\"Core\":{\"Connectors\":{\"Connector_Engine\":{\"Connectors\":{},\"Model\":\"XW_Engine\"},\"Connector_Engine 1\":{\"Connectors\":{},\"Model\":\"XW_Engine\"},\"Connector_Gun\":{\"Connectors\":{},\"Model\":\"XW_Gun\"},\"Connector_Gun001\":{\"Connectors\":{},\"Model\":\"XW_Gun\"},\"Connector_L_Wing\":{\"Connectors\":{},\"Model\":\"Pirate_L_Wing\"},\"Connector_R_Wing\":{\"Connectors\":{\"Connector_Engine\":{\"Connectors\":{},\"Model\":\"EscapePod_Engine\"},\"Connector_Engine 1\":{\"Connectors\":{},\"Model\":\"EscapePod_Engine\"},\"Connector_Gun\":{\"Connectors\":{},\"Model\":\"OB1_Gun\"},\"Connector_Gun 1\":{\"Connectors\":{},\"Model\":\"OB1_Gun\"}},\"Model\":\"XW_R_Wing\"}},\"Model\":\"Pirate_Core_Connectors\"},\"rotation\":{\"x\":-0.322199881076813,\"y\":0.766607463359833,\"z\":-0.109856992959976,\"w\":0.544455587863922}}"),
+			Location.Wheel
+		));
+
+		// Two colours and three pairs (6, 5 and 4, each with 10).
+		missions.Add(new Mission(
+			48,
+			Mission.Eras.Era3,
+			Mission.MissionTypes.CharactersWithoutShip_ConstraintBased,
+			CharactersManager.Instance.characterForID(LegoCharacterID.KyloRen),
+			"MISSION/DIALOGUE48",
+			"MISSION/REWARD48",
+			Mission.Difficulty.Medium,
+			2000,
+			 PartsManager.Instance.partForName("XW_L_Wing_05"),
+			 PartsManager.Instance.partForName("TIE_Gun_06"),
+			 PartsManager.Instance.partForName("XW_R_Wing_05"),
+			null, 
+			BrickColorCategory.Orange,
+			BrickColorCategory.Red,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			6,
+			10,
+			5,
+			10,
+			4,
+			10,
+			0,	
+			0,
+			null,
+			Location.Wheel
+		));
+			
+		// Only the last pair is set (8/10), with wing parts in slots one and three.
+		missions.Add(new Mission(
+			49,
+			Mission.Eras.Era3,
+			Mission.MissionTypes.CharactersWithoutShip_ConstraintBased,
+			CharactersManager.Instance.characterForID(LegoCharacterID.KyloRen),
+			"MISSION/DIALOGUE49",
+			"MISSION/REWARD49",
+			Mission.Difficulty.Medium,
+			2000,
+			 PartsManager.Instance.partForName("Pirate_L_Wing_06"),
+			null,
+			 PartsManager.Instance.partForName("Pirate_R_Wing_06"),
+			null,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			8,
+			10,
+			null,
+			Location.Wheel
+		));
+
+		// The location switches here from Wheel to Lothal. This is the first entry with a location
+		// other than Wheel.
+		missions.Add(new Mission(
+			50,
+			Mission.Eras.Era3,
+			Mission.MissionTypes.Replica,
+			CharactersManager.Instance.characterForID(LegoCharacterID.DarthVader),
+			"MISSION/DIALOGUE50",
+			"MISSION/REWARD50",
+			Mission.Difficulty.Hard,
+		    3000,
+			null,
+			null,
+			null,
+			null,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			ModelSpecification.FromJson("{\"Core\":{\"Connectors\":{\"Connector_Gun\":{\"Connectors\":{},\"Model\":\"Tie_Gun\",\"Palette\":[]},\"Connector_Gun 1\":{\"Connectors\":{},\"Model\":\"Tie_Gun\",\"Palette\":[]},\"Connector_L_Wing\":{\"Connectors\":{},\"Model\":\"VT_L_Wing\",\"Palette\":[]},\"Connector_R_Wing\":{\"Connectors\":{},\"Model\":\"VT_R_Wing\",\"Palette\":[]}},\"Model\":\"VT_Core\",\"Palette\":[{\"MaterialName\":\"Mat 1\",\"OriginalColor\":{\"r\":124,\"g\":124,\"b\":124,\"a\":255},\"SavedColor\":{\"r\":124,\"g\":124,\"b\":124,\"a\":255}},{\"MaterialName\":\"Mat 2\",\"OriginalColor\":{\"r\":84,\"g\":84,\"b\":84,\"a\":255},\"SavedColor\":{\"r\":84,\"g\":84,\"b\":84,\"a\":255}},{\"MaterialName\":\"Mat 3\",\"OriginalColor\":{\"r\":40,\"g\":40,\"b\":40,\"a\":255},\"SavedColor\":{\"r\":40,\"g\":40,\"b\":40,\"a\":255}}]},\"rotation\":{\"x\":0.0085280779749155,\"y\":-0.554755032062531,\"z\":0.0109957195818424,\"w\":-0.831897258758545}}"),
+			Location.Lothal
+		));
+			
+		// The model repeats mission 1's layout with changed gun models and different saved
+		// colours.
+		missions.Add(new Mission(
+			51,
+			Mission.Eras.Era3,
+			Mission.MissionTypes.CharactersWithShip_CustomizeShip,
+			CharactersManager.Instance.characterForID(LegoCharacterID.DarthVader),
+			"MISSION/DIALOGUE51",
+			"MISSION/REWARD51",
+			Mission.Difficulty.Medium,
+			2000,
+			 PartsManager.Instance.partForName("OB1_L_Wing_09"),
+			null,
+			 PartsManager.Instance.partForName("OB1_R_Wing_09"),
+			null,
+			BrickColorCategory.Black,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			ModelSpecification.FromJson("{\"Core\":{\"Connectors\":{\"Connector_Engine\":{\"Connectors\":{},\"Model\":\"OB1_Engine\",\"Palette\":[]},\"Connector_Engine 1\":{\"Connectors\":{},\"Model\":\"OB1_Engine\",\"Palette\":[]},\"Connector_Gun\":{\"Connectors\":{},\"Model\":\"Tie_Gun\",\"Palette\":[]},\"Connector_Gun 1\":{\"Connectors\":{},\"Model\":\"Tie_Gun\",\"Palette\":[]},\"Connector_L_Wing\":{\"Connectors\":{\"Connector_Flap\":{\"Connectors\":{},\"Model\":\"OB1_Flap\",\"Palette\":[]},\"Connector_Flap 1\":{\"Connectors\":{},\"Model\":\"OB1_Flap\",\"Palette\":[]},\"Connector_Gun\":{\"Connectors\":{},\"Model\":\"OB1_Gun\",\"Palette\":[]}},\"Model\":\"OB1_L_Wing\",\"Palette\":[]},\"Connector_R_Wing\":{\"Connectors\":{\"Connector_Flap\":{\"Connectors\":{},\"Model\":\"OB1_Flap\",\"Palette\":[]},\"Connector_Flap 1\":{\"Connectors\":{},\"Model\":\"OB1_Flap\",\"Palette\":[]},\"Connector_Gun\":{\"Connectors\":{},\"Model\":\"OB1_Gun\",\"Palette\":[]}},\"Model\":\"OB1_R_Wing\",\"Palette\":[]}},\"Model\":\"OB1_Core\",\"Palette\":[{\"MaterialName\":\"Mat 1\",\"OriginalColor\":{\"r\":124,\"g\":124,\"b\":124,\"a\":255},\"SavedColor\":{\"r\":124,\"g\":124,\"b\":124,\"a\":255}},{\"MaterialName\":\"Mat 2\",\"OriginalColor\":{\"r\":84,\"g\":84,\"b\":84,\"a\":255},\"SavedColor\":{\"r\":143,\"g\":43,\"b\":43,\"a\":255}},{\"MaterialName\":\"Mat 3\",\"OriginalColor\":{\"r\":30,\"g\":30,\"b\":30,\"a\":255},\"SavedColor\":{\"r\":72,\"g\":56,\"b\":59,\"a\":255}},{\"MaterialName\":\"Mat 4\",\"OriginalColor\":{\"r\":0,\"g\":76,\"b\":138,\"a\":255},\"SavedColor\":{\"r\":83,\"g\":83,\"b\":83,\"a\":255}}]},\"rotation\":{\"x\":-0.211600214242935,\"y\":0.709937512874603,\"z\":-0.244514137506485,\"w\":0.625641345977783}}"),
+			Location.Lothal			
+		));
+			
+		// Hard Replica with a three-entry palette.
+		missions.Add(new Mission(
+			52,
+			Mission.Eras.Era3,
+			Mission.MissionTypes.Replica,
+			CharactersManager.Instance.characterForID(LegoCharacterID.AWingPilot),
+			"MISSION/DIALOGUE52",
+			"MISSION/REWARD52",
+			Mission.Difficulty.Hard,
+			3000,
+			null,
+			null,
+			null,
+			null,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			ModelSpecification.FromJson("{\"Core\":{\"Connectors\":{\"Connector_Engine\":{\"Connectors\":{},\"Model\":\"AW_Engine\",\"Palette\":[]},\"Connector_Engine 1\":{\"Connectors\":{},\"Model\":\"AW_Engine\",\"Palette\":[]},\"Connector_Gun\":{\"Connectors\":{},\"Model\":\"AW_Gun\",\"Palette\":[]},\"Connector_Gun 1\":{\"Connectors\":{},\"Model\":\"AW_Gun\",\"Palette\":[]}},\"Model\":\"AW_Core\",\"Palette\":[{\"MaterialName\":\"Mat 1\",\"OriginalColor\":{\"r\":124,\"g\":124,\"b\":124,\"a\":255},\"SavedColor\":{\"r\":124,\"g\":124,\"b\":124,\"a\":255}},{\"MaterialName\":\"Mat 2\",\"OriginalColor\":{\"r\":84,\"g\":84,\"b\":84,\"a\":255},\"SavedColor\":{\"r\":84,\"g\":84,\"b\":84,\"a\":255}},{\"MaterialName\":\"Mat 3\",\"OriginalColor\":{\"r\":40,\"g\":40,\"b\":40,\"a\":255},\"SavedColor\":{\"r\":40,\"g\":40,\"b\":40,\"a\":255}}]},\"rotation\":{\"x\":-0.113160200417042,\"y\":0.624939858913422,\"z\":-0.115604370832443,\"w\":0.763728141784668}}"),
+			Location.Lothal
+		));
+			
+		// FreeBuild entry that lists two wing parts.
+		missions.Add(new Mission(
+			53,
+			Mission.Eras.Era3,
+			Mission.MissionTypes.CharactersWithoutShip_FreeBuild,
+			CharactersManager.Instance.characterForID(LegoCharacterID.Leia_Era2),
+			"MISSION/DIALOGUE53",
+			"MISSION/REWARD53",
+			Mission.Difficulty.Easy,
+			1000,
+			 PartsManager.Instance.partForName("Pirate_L_Wing_08"),
+			null,
+			 PartsManager.Instance.partForName("Pirate_R_Wing_08"),
+			null,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			null,
+			Location.Lothal
+		));
+			
+		// The first pair is 3/10 and the third pair is 7/10. The model is a bare core with a
+		// palette.
+		missions.Add(new Mission(
+			54,
+			Mission.Eras.Era3,
+			Mission.MissionTypes.CharactersWithShip_CustomizeShip,
+			CharactersManager.Instance.characterForID(LegoCharacterID.Leia_Era2),
+			"MISSION/DIALOGUE54",
+			"MISSION/REWARD54",
+			Mission.Difficulty.Medium,
+			2000,
+			 PartsManager.Instance.partForName("AW_Engine_02"),
+			null,
+			null,
+			null,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			3,
+			10,
+			0,
+			0,
+			7,
+			10,
+			0,
+			0,
+			ModelSpecification.FromJson("{\"Core\":{\"Connectors\":{},\"Model\":\"AW_Core\",\"Palette\":[{\"MaterialName\":\"Mat 1\",\"OriginalColor\":{\"r\":124,\"g\":124,\"b\":124,\"a\":255},\"SavedColor\":{\"r\":124,\"g\":124,\"b\":124,\"a\":255}},{\"MaterialName\":\"Mat 2\",\"OriginalColor\":{\"r\":84,\"g\":84,\"b\":84,\"a\":255},\"SavedColor\":{\"r\":84,\"g\":84,\"b\":84,\"a\":255}},{\"MaterialName\":\"Mat 3\",\"OriginalColor\":{\"r\":40,\"g\":40,\"b\":40,\"a\":255},\"SavedColor\":{\"r\":40,\"g\":40,\"b\":40,\"a\":255}}]},\"rotation\":{\"x\":-0.159625262022018,\"y\":0.530416011810303,\"z\":-0.0863619446754456,\"w\":0.828082323074341}}"),
+			Location.Lothal
+		));
+			
+		// The second and third pairs are each 4/10.
+		missions.Add(new Mission(
+			55,
+			Mission.Eras.Era3,
+			Mission.MissionTypes.CharactersWithoutShip_ConstraintBased,
+			CharactersManager.Instance.characterForID(LegoCharacterID.Kanaan),
+			"MISSION/DIALOGUE55",
+			"MISSION/REWARD55",
+			Mission.Difficulty.Medium,
+			2000,
+			 PartsManager.Instance.partForName("SS_L_Wing_03"),
+			null,
+							 PartsManager.Instance.partForName("SS_R_Wing_03"),
+			null,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			4,
+			10,
+			4,
+			10,
+			0,
+			0,
+			null,
+			Location.Lothal
+		));
+			
+		// The model string is identical to mission 54's.
+		missions.Add(new Mission(
+			56,
+			Mission.Eras.Era3,
+			Mission.MissionTypes.CharactersWithShip_FixShip,
+			CharactersManager.Instance.characterForID(LegoCharacterID.Ezra),
+			"MISSION/DIALOGUE56",
+			"MISSION/REWARD56",
+			Mission.Difficulty.Medium,
+			2000,
+			PartsManager.Instance.partForName("AW_L_Wing_02"),
+			null,
+							 PartsManager.Instance.partForName("AW_R_Wing_02"),
+			null,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			0,
+			0,
+			4,
+			10,
+			0,
+			0,
+			ModelSpecification.FromJson("{\"Core\":{\"Connectors\":{},\"Model\":\"AW_Core\",\"Palette\":[{\"MaterialName\":\"Mat 1\",\"OriginalColor\":{\"r\":124,\"g\":124,\"b\":124,\"a\":255},\"SavedColor\":{\"r\":124,\"g\":124,\"b\":124,\"a\":255}},{\"MaterialName\":\"Mat 2\",\"OriginalColor\":{\"r\":84,\"g\":84,\"b\":84,\"a\":255},\"SavedColor\":{\"r\":84,\"g\":84,\"b\":84,\"a\":255}},{\"MaterialName\":\"Mat 3\",\"OriginalColor\":{\"r\":40,\"g\":40,\"b\":40,\"a\":255},\"SavedColor\":{\"r\":40,\"g\":40,\"b\":40,\"a\":255}}]},\"rotation\":{\"x\":-0.159625262022018,\"y\":0.530416011810303,\"z\":-0.0863619446754456,\"w\":0.828082323074341}}"),
+			Location.Lothal
+		));
+			
+		// Colours only (White and Orange) with two wing parts. The starting model is VT-based.
+		missions.Add(new Mission(
+			57,
+			Mission.Eras.Era3,
+			Mission.MissionTypes.CharactersWithShip_CustomizeShip,
+			CharactersManager.Instance.characterForID(LegoCharacterID.Sabine),
+			"MISSION/DIALOGUE57",
+			"MISSION/REWARD57",
+			Mission.Difficulty.Medium,
+			2000,
+			PartsManager.Instance.partForName("Tie_L_Wing_09"),
+			null,
+							 PartsManager.Instance.partForName("Tie_R_Wing_09"),
+			null,
+			BrickColorCategory.White,
+			BrickColorCategory.Orange,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			ModelSpecification.FromJson("{\"Core\":{\"Connectors\":{\"Connector_Gun\":{\"Connectors\":{},\"Model\":\"Tie_Gun\",\"Palette\":[]},\"Connector_Gun 1\":{\"Connectors\":{},\"Model\":\"Tie_Gun\",\"Palette\":[]},\"Connector_L_Wing\":{\"Connectors\":{},\"Model\":\"VT_L_Wing\",\"Palette\":[]},\"Connector_R_Wing\":{\"Connectors\":{},\"Model\":\"VT_R_Wing\",\"Palette\":[]}},\"Model\":\"VT_Core\",\"Palette\":[{\"MaterialName\":\"Mat 1\",\"OriginalColor\":{\"r\":124,\"g\":124,\"b\":124,\"a\":255},\"SavedColor\":{\"r\":124,\"g\":124,\"b\":124,\"a\":255}},{\"MaterialName\":\"Mat 2\",\"OriginalColor\":{\"r\":84,\"g\":84,\"b\":84,\"a\":255},\"SavedColor\":{\"r\":84,\"g\":84,\"b\":84,\"a\":255}},{\"MaterialName\":\"Mat 3\",\"OriginalColor\":{\"r\":40,\"g\":40,\"b\":40,\"a\":255},\"SavedColor\":{\"r\":40,\"g\":40,\"b\":40,\"a\":255}}]},\"rotation\":{\"x\":0.0085280891507864,\"y\":-0.554755091667175,\"z\":0.0109957158565521,\"w\":-0.831897377967834}}"),
+			Location.Lothal
+		));
+
+		// The third pair is negative (-2/10). Nested connector models here use numbered variants
+		// such as "Tie_L_Wing_08".
+		missions.Add(new Mission(
+			58,
+			Mission.Eras.Era3,
+			Mission.MissionTypes.CharactersWithShip_CustomizeShip,
+			CharactersManager.Instance.characterForID(LegoCharacterID.Sabine),
+			"MISSION/DIALOGUE58",
+			"MISSION/REWARD58",
+			Mission.Difficulty.Medium,
+			2000,
+			PartsManager.Instance.partForName("Tie_L_Wing_08"),
+			null,
+							 PartsManager.Instance.partForName("Tie_R_Wing_08"),
+			null,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			0,
+			0,
+			-2,
+			10,
+			0,
+			0,
+			ModelSpecification.FromJson("{\"Core\":{\"Connectors\":{\"Connector_Engine\":{\"Connectors\":{},\"Model\":\"VT_Engine_02\",\"Palette\":[]},\"Connector_Gun\":{\"Connectors\":{},\"Model\":\"Tie_Gun\",\"Palette\":[]},\"Connector_Gun 1\":{\"Connectors\":{},\"Model\":\"Tie_Gun\",\"Palette\":[]},\"Connector_L_Wing\":{\"Connectors\":{\"Connector_Engine\":{\"Connectors\":{},\"Model\":\"Pirate_Engine_05\",\"Palette\":[]},\"Connector_Flap\":{\"Connectors\":{},\"Model\":\"Tie_Flap\",\"Palette\":[]}},\"Model\":\"Tie_L_Wing_08\",\"Palette\":[]},\"Connector_R_Wing\":{\"Connectors\":{\"Connector_Engine\":{\"Connectors\":{},\"Model\":\"Pirate_Engine_05\",\"Palette\":[]},\"Connector_Flap\":{\"Connectors\":{},\"Model\":\"Tie_Flap\",\"Palette\":[]}},\"Model\":\"Tie_R_Wing_08\",\"Palette\":[]}},\"Model\":\"VT_Core\",\"Palette\":[{\"MaterialName\":\"Mat 1\",\"OriginalColor\":{\"r\":124,\"g\":124,\"b\":124,\"a\":255},\"SavedColor\":{\"r\":124,\"g\":124,\"b\":124,\"a\":255}},{\"MaterialName\":\"Mat 2\",\"OriginalColor\":{\"r\":84,\"g\":84,\"b\":84,\"a\":255},\"SavedColor\":{\"r\":84,\"g\":84,\"b\":84,\"a\":255}},{\"MaterialName\":\"Mat 3\",\"OriginalColor\":{\"r\":40,\"g\":40,\"b\":40,\"a\":255},\"SavedColor\":{\"r\":40,\"g\":40,\"b\":40,\"a\":255}}]},\"rotation\":{\"x\":-0.135001093149185,\"y\":0.471110105514526,\"z\":0.0312744416296482,\"w\":0.871121048927307}}"),
+			Location.Lothal
+		));
+			
+		// FreeBuild, all slots empty.
+		missions.Add(new Mission(
+			59,
+			Mission.Eras.Era3,
+			Mission.MissionTypes.CharactersWithoutShip_FreeBuild,
+			CharactersManager.Instance.characterForID(LegoCharacterID.Kallus),
+			"MISSION/DIALOGUE59",
+			"MISSION/REWARD59",
+			Mission.Difficulty.Easy,
+			1000,
+			null,
+			null,
+			null,
+			null,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			null,
+			Location.Lothal
+		));
+			
+		// The first and second pairs are each 4/10, with three parts.
+		missions.Add(new Mission(
+			60,
+			Mission.Eras.Era3,
+			Mission.MissionTypes.CharactersWithoutShip_ConstraintBased,
+			CharactersManager.Instance.characterForID(LegoCharacterID.Kallus),
+			"MISSION/DIALOGUE60",
+			"MISSION/REWARD60",
+			Mission.Difficulty.Medium,
+			2000,
+			 PartsManager.Instance.partForName("SSpeeder_L_Wing_03"),
+			 PartsManager.Instance.partForName("SSpeeder_Gun_02"),
+							 PartsManager.Instance.partForName("SSpeeder_R_Wing_03"),
+			null,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			4,
+			10,
+			4,
+			10,
+			0,
+			0,
+			0,
+			0,
+			null,
+			Location.Lothal
+		));
+			
+		// Two colours (Red and Black) and the second pair at 4/10.
+		missions.Add(new Mission(
+			61,
+			Mission.Eras.Era3,
+			Mission.MissionTypes.CharactersWithShip_CustomizeShip,
+			CharactersManager.Instance.characterForID(LegoCharacterID.Inquisitor),
+			"MISSION/DIALOGUE61",
+			"MISSION/REWARD61",
+			Mission.Difficulty.Medium,
+			2000,
+			PartsManager.Instance.partForName("OB1_L_Wing_08"),
+			null,
+							 PartsManager.Instance.partForName("OB1_R_Wing_08"),
+			null,
+			BrickColorCategory.Red,
+			BrickColorCategory.Black,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			4,
+			10,
+			0,
+			0,
+			0,
+			0,
+			ModelSpecification.FromJson("{\"Core\":{\"Connectors\":{\"Connector_Engine\":{\"Connectors\":{},\"Model\":\"OB1_Engine\",\"Palette\":[]},\"Connector_Engine 1\":{\"Connectors\":{},\"Model\":\"OB1_Engine\",\"Palette\":[]},\"Connector_Gun\":{\"Connectors\":{},\"Model\":\"Tie_Gun\",\"Palette\":[]},\"Connector_Gun 1\":{\"Connectors\":{},\"Model\":\"Tie_Gun\",\"Palette\":[]},\"Connector_R_Wing\":{\"Connectors\":{},\"Model\":\"OB1_R_Wing\",\"Palette\":[]}},\"Model\":\"OB1_Core\",\"Palette\":[{\"MaterialName\":\"Mat 1\",\"OriginalColor\":{\"r\":124,\"g\":124,\"b\":124,\"a\":255},\"SavedColor\":{\"r\":124,\"g\":124,\"b\":124,\"a\":255}},{\"MaterialName\":\"Mat 2\",\"OriginalColor\":{\"r\":84,\"g\":84,\"b\":84,\"a\":255},\"SavedColor\":{\"r\":83,\"g\":83,\"b\":83,\"a\":255}},{\"MaterialName\":\"Mat 3\",\"OriginalColor\":{\"r\":30,\"g\":30,\"b\":30,\"a\":255},\"SavedColor\":{\"r\":23,\"g\":23,\"b\":23,\"a\":255}},{\"MaterialName\":\"Mat 4\",\"OriginalColor\":{\"r\":0,\"g\":76,\"b\":138,\"a\":255},\"SavedColor\":{\"r\":110,\"g\":13,\"b\":14,\"a\":255}}]},\"rotation\":{\"x\":-0.00206144154071808,\"y\":0.715312361717224,\"z\":-0.122909292578697,\"w\":0.687908113002777}}"),
+			Location.Lothal
+		));
+
+		// The location switches to Hoth. This Hard Replica has a score of 3000.
+		missions.Add(new Mission(
+			62,
+			Mission.Eras.Era3,
+			Mission.MissionTypes.Replica,
+			CharactersManager.Instance.characterForID(LegoCharacterID.Rowan),
+			"MISSION/DIALOGUE62",
+			"MISSION/REWARD62",
+			Mission.Difficulty.Hard,
+			3000,
+			null,
+			null,
+			null,
+			null,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			ModelSpecification.FromJson("{\"Core\":{\"Connectors\":{\"Connector_Engine\":{\"Connectors\":{},\"Model\":\"Pirate_Engine_02\",\"Palette\":[]},\"Connector_Engine 1\":{\"Connectors\":{},\"Model\":\"Pirate_Engine_02\",\"Palette\":[]},\"Connector_Engine 2\":{\"Connectors\":{},\"Model\":\"Pirate_Engine_02\",\"Palette\":[]},\"Connector_L_Wing\":{\"Connectors\":{\"Connector_Gun\":{\"Connectors\":{},\"Model\":\"SS_Gun_02\",\"Palette\":[]},\"Connector_Gun 1\":{\"Connectors\":{},\"Model\":\"SS_Gun_02\",\"Palette\":[]},\"Connector_Gun 2\":{\"Connectors\":{},\"Model\":\"SS_Gun\",\"Palette\":[]}},\"Model\":\"SS_L_Wing\",\"Palette\":[]},\"Connector_R_Wing\":{\"Connectors\":{\"Connector_Gun\":{\"Connectors\":{},\"Model\":\"SS_Gun_02\",\"Palette\":[]},\"Connector_Gun 1\":{\"Connectors\":{},\"Model\":\"SS_Gun_02\",\"Palette\":[]},\"Connector_Gun 2\":{\"Connectors\":{},\"Model\":\"SS_Gun\",\"Palette\":[]}},\"Model\":\"SS_R_Wing\",\"Palette\":[]}},\"Model\":\"SS_Core\",\"Palette\":[{\"MaterialName\":\"Mat 1\",\"OriginalColor\":{\"r\":124,\"g\":124,\"b\":124,\"a\":255},\"SavedColor\":{\"r\":124,\"g\":124,\"b\":124,\"a\":255}},{\"MaterialName\":\"Mat 3\",\"OriginalColor\":{\"r\":40,\"g\":40,\"b\":40,\"a\":255},\"SavedColor\":{\"r\":40,\"g\":40,\"b\":40,\"a\":255}},{\"MaterialName\":\"Mat 9\",\"OriginalColor\":{\"r\":24,\"g\":44,\"b\":76,\"a\":255},\"SavedColor\":{\"r\":24,\"g\":44,\"b\":76,\"a\":255}}]},\"rotation\":{\"x\":-0.0963571593165398,\"y\":0.466463088989258,\"z\":-0.103109210729599,\"w\":0.873210251331329}}"),
+			Location.Hoth
+		));
+
+		// FreeBuild, all slots empty.
+		missions.Add(new Mission(
+			63,
+			Mission.Eras.Era3,
+			Mission.MissionTypes.CharactersWithoutShip_FreeBuild,
+			CharactersManager.Instance.characterForID(LegoCharacterID.Rowan),
+			"MISSION/DIALOGUE63",
+			"MISSION/REWARD63",
+			Mission.Difficulty.Easy,
+			1000,
+			null,
+			null,
+			null,
+			null,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			null,
+			Location.Hoth
+		));
+			
+		// The starting model has only one wing attached, for the player to fix. The second pair is
+		// 4/10 and the third is 5/10.
+		missions.Add(new Mission(
+			64,
+			Mission.Eras.Era3,
+			Mission.MissionTypes.CharactersWithShip_FixShip,
+			CharactersManager.Instance.characterForID(LegoCharacterID.Kordi),
+			"MISSION/DIALOGUE64",
+			"MISSION/REWARD64",
+			Mission.Difficulty.Medium,
+			2000,
+			PartsManager.Instance.partForName("SS_L_Wing_02"),
+			null,
+							 PartsManager.Instance.partForName("SS_R_Wing_02"),
+			null,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			4,
+			10,
+			5,
+			10,
+			0,
+			0,
+			ModelSpecification.FromJson("{\"Core\":{\"Connectors\":{\"Connector_Engine 1\":{\"Connectors\":{},\"Model\":\"Pirate_Engine_02\",\"Palette\":[]},\"Connector_L_Wing\":{\"Connectors\":{},\"Model\":\"SS_L_Wing_02\",\"Palette\":[]}},\"Model\":\"SS_Core\",\"Palette\":[{\"MaterialName\":\"Mat 1\",\"OriginalColor\":{\"r\":124,\"g\":124,\"b\":124,\"a\":255},\"SavedColor\":{\"r\":124,\"g\":124,\"b\":124,\"a\":255}},{\"MaterialName\":\"Mat 3\",\"OriginalColor\":{\"r\":40,\"g\":40,\"b\":40,\"a\":255},\"SavedColor\":{\"r\":40,\"g\":40,\"b\":40,\"a\":255}},{\"MaterialName\":\"Mat 9\",\"OriginalColor\":{\"r\":24,\"g\":44,\"b\":76,\"a\":255},\"SavedColor\":{\"r\":24,\"g\":44,\"b\":76,\"a\":255}}]},\"rotation\":{\"x\":0.0289548002183437,\"y\":-0.50955057144165,\"z\":0.0331388339400291,\"w\":-0.859314680099487}}"),
+			Location.Hoth
+		));
+			
+		// Two colours and the third pair at 6/10, with one engine part.
+		missions.Add(new Mission(
+			65,
+			Mission.Eras.Era3,
+			Mission.MissionTypes.CharactersWithShip_CustomizeShip,
+			CharactersManager.Instance.characterForID(LegoCharacterID.Kordi),
+			"MISSION/DIALOGUE65",
+			"MISSION/REWARD65",
+			Mission.Difficulty.Medium,
+			2000,
+			 PartsManager.Instance.partForName("EF_Engine_03"),
+			null,
+			null,
+			null,
+			BrickColorCategory.Red,
+			BrickColorCategory.Yellow,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			0,
+			0,
+			6,
+			10,
+			0,
+			0,
+			ModelSpecification.FromJson("{\"Core\":{\"Connectors\":{\"Connector_L_Wing\":{\"Connectors\":{},\"Model\":\"XW_L_Wing\",\"Palette\":[]},\"Connector_R_Wing\":{\"Connectors\":{},\"Model\":\"XW_R_Wing\",\"Palette\":[]}},\"Model\":\"XW_Core\",\"Palette\":[{\"MaterialName\":\"Mat 3\",\"OriginalColor\":{\"r\":27,\"g\":27,\"b\":27,\"a\":255},\"SavedColor\":{\"r\":16,\"g\":16,\"b\":16,\"a\":255}},{\"MaterialName\":\"Mat 13\",\"OriginalColor\":{\"r\":189,\"g\":101,\"b\":21,\"a\":255},\"SavedColor\":{\"r\":186,\"g\":173,\"b\":148,\"a\":255}},{\"MaterialName\":\"Mat 1\",\"OriginalColor\":{\"r\":122,\"g\":122,\"b\":122,\"a\":255},\"SavedColor\":{\"r\":124,\"g\":124,\"b\":124,\"a\":255}},{\"MaterialName\":\"Mat 2\",\"OriginalColor\":{\"r\":78,\"g\":78,\"b\":78,\"a\":255},\"SavedColor\":{\"r\":83,\"g\":83,\"b\":83,\"a\":255}}]},\"rotation\":{\"x\":0.0229896605014801,\"y\":-0.556480467319489,\"z\":0.103695377707481,\"w\":-0.824043869972229}}"),
+			Location.Hoth
+		));
+			
+		// FreeBuild, all slots empty.
+		missions.Add(new Mission(
+			66,
+			Mission.Eras.Era3,
+			Mission.MissionTypes.CharactersWithoutShip_FreeBuild,
+			CharactersManager.Instance.characterForID(LegoCharacterID.Zander),
+			"MISSION/DIALOGUE66",
+			"MISSION/REWARD66",
+			Mission.Difficulty.Easy,
+			1000,
+			null,
+			null,
+			null,
+			null,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			null,
+			Location.Hoth
+		));
+			
+		// The first pair is 4/10 and the second is 6/10.
+		missions.Add(new Mission(
+			67,
+			Mission.Eras.Era3,
+			Mission.MissionTypes.CharactersWithShip_CustomizeShip,
+			CharactersManager.Instance.characterForID(LegoCharacterID.Zander),
+			"MISSION/DIALOGUE67",
+			"MISSION/REWARD67",
+			Mission.Difficulty.Medium,
+			2000,
+			PartsManager.Instance.partForName("EscapePod_L_Wing_07"),
+			null,
+							 PartsManager.Instance.partForName("EscapePod_R_Wing_07"),
+			null,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			4,
+			10,
+			6,
+			10,
+			0,
+			0,
+			0,
+			0,
+			ModelSpecification.FromJson("{\"Core\":{\"Connectors\":{\"Connector_Engine 2\":{\"Connectors\":{},\"Model\":\"EscapePod_Engine\",\"Palette\":[]},\"Connector_Engine 3\":{\"Connectors\":{},\"Model\":\"EscapePod_Engine\",\"Palette\":[]}},\"Model\":\"EscapePod_Core_Connectors\",\"Palette\":[{\"MaterialName\":\"Mat 1\",\"OriginalColor\":{\"r\":122,\"g\":122,\"b\":122,\"a\":255},\"SavedColor\":{\"r\":122,\"g\":122,\"b\":122,\"a\":255}},{\"MaterialName\":\"Mat 2\",\"OriginalColor\":{\"r\":78,\"g\":78,\"b\":78,\"a\":255},\"SavedColor\":{\"r\":78,\"g\":78,\"b\":78,\"a\":255}},{\"MaterialName\":\"Mat 3\",\"OriginalColor\":{\"r\":27,\"g\":27,\"b\":27,\"a\":255},\"SavedColor\":{\"r\":27,\"g\":27,\"b\":27,\"a\":255}},{\"MaterialName\":\"Mat 10\",\"OriginalColor\":{\"r\":169,\"g\":153,\"b\":109,\"a\":255},\"SavedColor\":{\"r\":169,\"g\":153,\"b\":109,\"a\":255}}]},\"rotation\":{\"x\":0.0236938577145338,\"y\":0.710710346698761,\"z\":-0.158552870154381,\"w\":-0.684974849224091}}"),
+			Location.Hoth
+		));
+
+		// Hard Replica with a score of 3000.
+		missions.Add(new Mission(
+			68,
+			Mission.Eras.Era3,
+			Mission.MissionTypes.Replica,
+			CharactersManager.Instance.characterForID(LegoCharacterID.Naare),
+			"MISSION/DIALOGUE68",
+			"MISSION/REWARD68",
+			Mission.Difficulty.Hard,
+			3000,
+			null,
+			null,
+			null,
+			null,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			ModelSpecification.FromJson("{\"Core\":{\"Connectors\":{\"Connector_Engine\":{\"Connectors\":{},\"Model\":\"EF_Engine\",\"Palette\":[]},\"Connector_Gun\":{\"Connectors\":{},\"Model\":\"SS_Gun\",\"Palette\":[]},\"Connector_Gun 1\":{\"Connectors\":{},\"Model\":\"SS_Gun\",\"Palette\":[]},\"Connector_L_Wing\":{\"Connectors\":{\"Connector_Engine\":{\"Connectors\":{},\"Model\":\"EF_Engine\",\"Palette\":[]}},\"Model\":\"EF_L_Wing\",\"Palette\":[]},\"Connector_R_Wing\":{\"Connectors\":{\"Connector_Engine\":{\"Connectors\":{},\"Model\":\"EF_Engine\",\"Palette\":[]}},\"Model\":\"EF_R_Wing\",\"Palette\":[]}},\"Model\":\"EF_Core\",\"Palette\":[{\"MaterialName\":\"Mat 3\",\"OriginalColor\":{\"r\":27,\"g\":27,\"b\":27,\"a\":255},\"SavedColor\":{\"r\":27,\"g\":27,\"b\":27,\"a\":255}},{\"MaterialName\":\"Mat 1\",\"OriginalColor\":{\"r\":122,\"g\":122,\"b\":122,\"a\":255},\"SavedColor\":{\"r\":122,\"g\":122,\"b\":122,\"a\":255}},{\"MaterialName\":\"Mat 7\",\"OriginalColor\":{\"r\":81,\"g\":16,\"b\":28,\"a\":255},\"SavedColor\":{\"r\":81,\"g\":16,\"b\":28,\"a\":255}}]},\"rotation\":{\"x\":-0.172718286514282,\"y\":0.860873341560364,\"z\":-0.0956808850169182,\"w\":0.468946307897568}}"),
+			Location.Hoth
+		));
+			
+		// The second pair is 4/10 and the third is 6/10.
+		missions.Add(new Mission(
+			69,
+			Mission.Eras.Era3,
+			Mission.MissionTypes.CharactersWithShip_FixShip,
+			CharactersManager.Instance.characterForID(LegoCharacterID.Naare),
+			"MISSION/DIALOGUE69",
+			"MISSION/REWARD69",
+			Mission.Difficulty.Medium,
+			2000,
+			 PartsManager.Instance.partForName("EF_L_Wing_02"),
+			null,
+							 PartsManager.Instance.partForName("EF_R_Wing_02"),
+			null,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			4,
+			10,
+			6,
+			10,
+			0,
+			0,
+			ModelSpecification.FromJson("{\"Core\":{\"Connectors\":{},\"Model\":\"EF_Core\",\"Palette\":[{\"MaterialName\":\"Mat 1\",\"OriginalColor\":{\"r\":124,\"g\":124,\"b\":124,\"a\":255},\"SavedColor\":{\"r\":124,\"g\":124,\"b\":124,\"a\":255}},{\"MaterialName\":\"Mat 2\",\"OriginalColor\":{\"r\":84,\"g\":84,\"b\":84,\"a\":255},\"SavedColor\":{\"r\":84,\"g\":84,\"b\":84,\"a\":255}},{\"MaterialName\":\"Mat 3\",\"OriginalColor\":{\"r\":40,\"g\":40,\"b\":40,\"a\":255},\"SavedColor\":{\"r\":40,\"g\":40,\"b\":40,\"a\":255}}]},\"rotation\":{\"x\":-0.0516186207532883,\"y\":0.55484938621521,\"z\":-0.053497064858675,\"w\":0.828622817993164}}"),
+			Location.Hoth
+		));
+			
+		// Hard Replica with a score of 3000.
+		missions.Add(new Mission(
+			70,
+			Mission.Eras.Era3,
+			Mission.MissionTypes.Replica,
+			CharactersManager.Instance.characterForID(LegoCharacterID.Luke_Hoth),
+			"MISSION/DIALOGUE70",
+			"MISSION/REWARD70",
+			Mission.Difficulty.Hard,
+			3000,
+			null,
+			null,
+			null,
+			null,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			ModelSpecification.FromJson("{\"Core\":{\"Connectors\":{\"Connector_L_Wing\":{\"Connectors\":{\"Connector_Engine\":{\"Connectors\":{},\"Model\":\"SSpeeder_Engine\",\"Palette\":[]},\"Connector_Gun\":{\"Connectors\":{},\"Model\":\"SSpeeder_Gun\",\"Palette\":[]},\"Connector_Gun 1\":{\"Connectors\":{},\"Model\":\"Tie_Gun\",\"Palette\":[]}},\"Model\":\"SSpeeder_L_Wing\",\"Palette\":[]},\"Connector_R_Wing\":{\"Connectors\":{\"Connector_Engine\":{\"Connectors\":{},\"Model\":\"SSpeeder_Engine\",\"Palette\":[]},\"Connector_Gun\":{\"Connectors\":{},\"Model\":\"SSpeeder_Gun\",\"Palette\":[]},\"Connector_Gun 1\":{\"Connectors\":{},\"Model\":\"Tie_Gun\",\"Palette\":[]}},\"Model\":\"SSpeeder_R_Wing\",\"Palette\":[]}},\"Model\":\"SSpeeder_Core\",\"Palette\":[{\"MaterialName\":\"Mat 0\",\"OriginalColor\":{\"r\":191,\"g\":191,\"b\":190,\"a\":255},\"SavedColor\":{\"r\":191,\"g\":191,\"b\":190,\"a\":255}},{\"MaterialName\":\"Mat 3\",\"OriginalColor\":{\"r\":40,\"g\":40,\"b\":40,\"a\":255},\"SavedColor\":{\"r\":40,\"g\":40,\"b\":40,\"a\":255}},{\"MaterialName\":\"Mat 15\",\"OriginalColor\":{\"r\":194,\"g\":163,\"b\":0,\"a\":255},\"SavedColor\":{\"r\":194,\"g\":163,\"b\":0,\"a\":255}}]},\"rotation\":{\"x\":-0.0341040343046188,\"y\":-0.596999406814575,\"z\":0.127080202102661,\"w\":-0.791378021240234}}"),
+			Location.Hoth
+		));
+			
+		// The starting model has only the right wing attached.
+		missions.Add(new Mission(
+			71,
+			Mission.Eras.Era3,
+			Mission.MissionTypes.CharactersWithShip_CustomizeShip,
+			CharactersManager.Instance.characterForID(LegoCharacterID.SnowTrooper),
+			"MISSION/DIALOGUE71",
+			"MISSION/REWARD71",
+			Mission.Difficulty.Medium,
+			2000,
+			 PartsManager.Instance.partForName("SSpeeder_L_Wing_02"),
+			null,
+							 PartsManager.Instance.partForName("SSpeeder_R_Wing_02"),
+			null,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			4,
+			10,
+			2,
+			10,
+			0,
+			0,
+			ModelSpecification.FromJson("{\"Core\":{\"Connectors\":{\"Connector_R_Wing\":{\"Connectors\":{},\"Model\":\"SSpeeder_R_Wing\",\"Palette\":[]}},\"Model\":\"SSpeeder_Core\",\"Palette\":[{\"MaterialName\":\"Mat 0\",\"OriginalColor\":{\"r\":191,\"g\":191,\"b\":190,\"a\":255},\"SavedColor\":{\"r\":191,\"g\":191,\"b\":190,\"a\":255}},{\"MaterialName\":\"Mat 3\",\"OriginalColor\":{\"r\":40,\"g\":40,\"b\":40,\"a\":255},\"SavedColor\":{\"r\":40,\"g\":40,\"b\":40,\"a\":255}},{\"MaterialName\":\"Mat 15\",\"OriginalColor\":{\"r\":194,\"g\":163,\"b\":0,\"a\":255},\"SavedColor\":{\"r\":194,\"g\":163,\"b\":0,\"a\":255}}]},\"rotation\":{\"x\":0.205952256917953,\"y\":-0.603533029556274,\"z\":0.0918935537338257,\"w\":-0.764779329299927}}"),
+			Location.Hoth
+		));
+			
+		// The second pair is 6/10 and the third is 4/10.
+		missions.Add(new Mission(
+			72,
+			Mission.Eras.Era3,
+			Mission.MissionTypes.CharactersWithoutShip_ConstraintBased,
+			CharactersManager.Instance.characterForID(LegoCharacterID.Chewbacca),
+			"MISSION/DIALOGUE72",
+			"MISSION/REWARD72",
+			Mission.Difficulty.Medium,
+			2000,
+			 PartsManager.Instance.partForName("SSpeeder_L_Wing_04"),
+			null,
+							 PartsManager.Instance.partForName("SSpeeder_R_Wing_04"),
+			null,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			6,
+			10,
+			4,
+			10,
+			0,
+			0,
+			null,
+			Location.Hoth
+		));
+			
+		// FreeBuild entry with wing parts.
+		missions.Add(new Mission(
+			73,
+			Mission.Eras.Era3,
+			Mission.MissionTypes.CharactersWithoutShip_FreeBuild,
+			CharactersManager.Instance.characterForID(LegoCharacterID.HanSolo_Hoth),
+			"MISSION/DIALOGUE73",
+			"MISSION/REWARD73",
+			Mission.Difficulty.Easy,
+			1000,
+			 PartsManager.Instance.partForName("OB1_L_Wing_10"),
+			null,
+							 PartsManager.Instance.partForName("OB1_R_Wing_10"),
+			null,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			null,
+			Location.Hoth
+		));
+			
+		// The location switches to Jakku. Three colours are set.
+		missions.Add(new Mission(
+			74,
+			Mission.Eras.Era3,
+			Mission.MissionTypes.CharactersWithShip_CustomizeShip,
+			CharactersManager.Instance.characterForID(LegoCharacterID.Rey),
+			"MISSION/DIALOGUE74",
+			"MISSION/REWARD74",
+			Mission.Difficulty.Medium,
+			2000,
+			PartsManager.Instance.partForName("Tie_L_Wing_07"),
+			null,
+							 PartsManager.Instance.partForName("Tie_R_Wing_07"),
+			null,
+			BrickColorCategory.Yellow,
+			BrickColorCategory.Red,
+			BrickColorCategory.Orange,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			4,
+			10,
+			2,
+			10,
+			0,
+			0,
+			ModelSpecification.FromJson("{\"Core\":{\"Connectors\":{},\"Model\":\"Tie_Core_Connectors\",\"Palette\":[{\"MaterialName\":\"Mat 3\",\"OriginalColor\":{\"r\":27,\"g\":27,\"b\":27,\"a\":255},\"SavedColor\":{\"r\":27,\"g\":27,\"b\":27,\"a\":255}},{\"MaterialName\":\"Mat 6\",\"OriginalColor\":{\"r\":151,\"g\":0,\"b\":0,\"a\":255},\"SavedColor\":{\"r\":151,\"g\":0,\"b\":0,\"a\":255}},{\"MaterialName\":\"Mat 1\",\"OriginalColor\":{\"r\":122,\"g\":122,\"b\":122,\"a\":255},\"SavedColor\":{\"r\":122,\"g\":122,\"b\":122,\"a\":255}},{\"MaterialName\":\"Mat 2\",\"OriginalColor\":{\"r\":78,\"g\":78,\"b\":78,\"a\":255},\"SavedColor\":{\"r\":78,\"g\":78,\"b\":78,\"a\":255}}]},\"rotation\":{\"x\":-0.0878088176250458,\"y\":0.534960925579071,\"z\":-0.0608337670564651,\"w\":0.838096499443054}}"),
+			Location.Jakku
+		));
+			
+		// FreeBuild, all slots empty.
+		missions.Add(new Mission(
+			75,
+			Mission.Eras.Era3,
+			Mission.MissionTypes.CharactersWithoutShip_FreeBuild,
+			CharactersManager.Instance.characterForID(LegoCharacterID.Rey),
+			"MISSION/DIALOGUE75",
+			"MISSION/REWARD75",
+			Mission.Difficulty.Easy,
+			1000,
+			null,
+			null,
+			null,
+			null,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			null,
+			Location.Jakku
+		));
+
+		// The first pair is 4/10 and the third is 6/10, with one engine part.
+		missions.Add(new Mission(
+			76,
+			Mission.Eras.Era3,
+			Mission.MissionTypes.CharactersWithoutShip_ConstraintBased,
+			CharactersManager.Instance.characterForID(LegoCharacterID.Finn),
+			"MISSION/DIALOGUE76",
+			"MISSION/REWARD76",
+			Mission.Difficulty.Medium,
+			2000,
+			 PartsManager.Instance.partForName("VT_Engine_02"),
+			null,
+			null,
+			null,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			4,
+			10,
+			0,
+			0,
+			6,
+			10,
+			0,
+			0,
+			null,
+			Location.Jakku
+		));
+			
+		// FreeBuild, all slots empty.
+		missions.Add(new Mission(
+			77,
+			Mission.Eras.Era3,
+			Mission.MissionTypes.CharactersWithoutShip_FreeBuild,
+			CharactersManager.Instance.characterForID(LegoCharacterID.Finn),
+			"MISSION/DIALOGUE77",
+			"MISSION/REWARD77",
+			Mission.Difficulty.Easy,
+			1000,
+			null,
+			null,
+			null,
+			null,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			null,
+			Location.Jakku
+		));
+
+		// This entry's id is 98, and its dialogue and reward keys use the same number. The keys
+		// are built from the id, so changing one means changing all three.
+		missions.Add(new Mission(
+			98,
+			Mission.Eras.Era3,
+			Mission.MissionTypes.CharactersWithoutShip_ConstraintBased,
+			CharactersManager.Instance.characterForID(LegoCharacterID.BB8),
+			"MISSION/DIALOGUE98",
+			"MISSION/REWARD98",
+			Mission.Difficulty.Medium,
+			2000,
+			null,
+			null,
+			null,
+			null,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			6,
+			10,
+			0,
+			0,
+			0,
+			0,
+			null,
+			Location.Jakku
+		));
+
+		// Easy Customize entry with a score of 1000, and the second and third pairs each at 2/10.
+		missions.Add(new Mission(
+			79,
+			Mission.Eras.Era3,
+			Mission.MissionTypes.CharactersWithShip_CustomizeShip,
+			CharactersManager.Instance.characterForID(LegoCharacterID.LeiaOld),
+			"MISSION/DIALOGUE79",
+			"MISSION/REWARD79",
+			Mission.Difficulty.Easy,
+			1000,
+			PartsManager.Instance.partForName("Pirate_L_Wing_07"),
+			null,
+								 PartsManager.Instance.partForName("Pirate_R_Wing_07"),
+			null,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			2,
+			10,
+			2,
+			10,
+			0,
+			0,
+			ModelSpecification.FromJson("{\"Core\":{\"Connectors\":{\"Connector_Gun\":{\"Connectors\":{},\"Model\":\"Pirate_Gun\",\"Palette\":[]},\"Connector_Gun 1\":{\"Connectors\":{},\"Model\":\"Pirate_Gun\",\"Palette\":[]}},\"Model\":\"Pirate_Core_Connectors\",\"Palette\":[{\"MaterialName\":\"Mat 1\",\"OriginalColor\":{\"r\":122,\"g\":122,\"b\":122,\"a\":255},\"SavedColor\":{\"r\":122,\"g\":122,\"b\":122,\"a\":255}},{\"MaterialName\":\"Mat 2\",\"OriginalColor\":{\"r\":78,\"g\":78,\"b\":78,\"a\":255},\"SavedColor\":{\"r\":78,\"g\":78,\"b\":78,\"a\":255}},{\"MaterialName\":\"Mat 3\",\"OriginalColor\":{\"r\":27,\"g\":27,\"b\":27,\"a\":255},\"SavedColor\":{\"r\":27,\"g\":27,\"b\":27,\"a\":255}},{\"MaterialName\":\"Mat 5\",\"OriginalColor\":{\"r\":102,\"g\":91,\"b\":73,\"a\":255},\"SavedColor\":{\"r\":102,\"g\":91,\"b\":73,\"a\":255}}]},\"rotation\":{\"x\":-0.132577359676361,\"y\":0.739251434803009,\"z\":-0.133720144629478,\"w\":0.646567344665527}}"),
+			Location.Jakku
+		));
+
+		// The second and third pairs are each 4/10, starting from a bare core.
+		missions.Add(
+			new Mission(
+				80,
+				Mission.Eras.Era3,
+				Mission.MissionTypes.CharactersWithShip_FixShip,
+				CharactersManager.Instance.characterForID(LegoCharacterID.BB8),
+				"MISSION/DIALOGUE80",
+				"MISSION/REWARD80",
+				Mission.Difficulty.Medium,
+				2000,
+				 PartsManager.Instance.partForName("XW_L_Wing_07"),
+				null,
+								 PartsManager.Instance.partForName("XW_R_Wing_07"),
+				null,
+				BrickColorCategory.NONE,
+				BrickColorCategory.NONE,
+				BrickColorCategory.NONE,
+				BrickColorCategory.NONE,
+				0,
+				0,
+				4,
+				10,
+				4,
+				10,
+				0,
+				0,
+				ModelSpecification.FromJson("{\"Core\":{\"Connectors\":{},\"Model\":\"XW_Core\",\"Palette\":[{\"MaterialName\":\"Mat 3\",\"OriginalColor\":{\"r\":27,\"g\":27,\"b\":27,\"a\":255},\"SavedColor\":{\"r\":27,\"g\":27,\"b\":27,\"a\":255}},{\"MaterialName\":\"Mat 13\",\"OriginalColor\":{\"r\":189,\"g\":101,\"b\":21,\"a\":255},\"SavedColor\":{\"r\":189,\"g\":101,\"b\":21,\"a\":255}},{\"MaterialName\":\"Mat 1\",\"OriginalColor\":{\"r\":122,\"g\":122,\"b\":122,\"a\":255},\"SavedColor\":{\"r\":122,\"g\":122,\"b\":122,\"a\":255}},{\"MaterialName\":\"Mat 2\",\"OriginalColor\":{\"r\":78,\"g\":78,\"b\":78,\"a\":255},\"SavedColor\":{\"r\":78,\"g\":78,\"b\":78,\"a\":255}}]},\"rotation\":{\"x\":-0.0100016891956329,\"y\":0.434836626052856,\"z\":0.00839003920555115,\"w\":0.900414764881134}}"),
+				Location.Jakku
+			)
+		);
+
+		// FreeBuild, all slots empty.
+		missions.Add(new Mission(
+			81,
+			Mission.Eras.Era3,
+			Mission.MissionTypes.CharactersWithoutShip_FreeBuild,
+			CharactersManager.Instance.characterForID(LegoCharacterID.KyloRen),
+			"MISSION/DIALOGUE81",
+			"MISSION/REWARD81",
+			Mission.Difficulty.Easy,
+			1000,
+			null,
+			null,
+			null,
+			null,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			null,
+			Location.Jakku
+		));
+
+		// Three pairs are set (4, 4 and 6, each with 10).
+		missions.Add(new Mission(
+			82,
+			Mission.Eras.Era3,
+			Mission.MissionTypes.CharactersWithoutShip_ConstraintBased,
+			CharactersManager.Instance.characterForID(LegoCharacterID.KyloRen),
+			"MISSION/DIALOGUE82",
+			"MISSION/REWARD82",
+			Mission.Difficulty.Medium,
+			2000,
+			 PartsManager.Instance.partForName("EF_L_Wing_03"),
+			 PartsManager.Instance.partForName("EF_Engine_02"),
+							 PartsManager.Instance.partForName("EF_R_Wing_03"),
+			null,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			4,
+			10,
+			4,
+			10,
+			6,
+			10,
+			0,
+			0,
+			null,
+			Location.Jakku
+		));
+
+		// FreeBuild, all slots empty.
+		missions.Add(new Mission(
+			83,
+			Mission.Eras.Era3,
+			Mission.MissionTypes.CharactersWithoutShip_FreeBuild,
+			CharactersManager.Instance.characterForID(LegoCharacterID.UnkarPlutt),
+			"MISSION/DIALOGUE83",
+			"MISSION/REWARD83",
+			Mission.Difficulty.Easy,
+			1000,
+			null,
+			null,
+			null,
+			null,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			null,
+			Location.Jakku
+		));
+			
+		// FreeBuild, all slots empty.
+		missions.Add(new Mission(
+			84,
+			Mission.Eras.Era3,
+			Mission.MissionTypes.CharactersWithoutShip_FreeBuild,
+			CharactersManager.Instance.characterForID(LegoCharacterID.CaptainPhasma),
+			"MISSION/DIALOGUE84",
+			"MISSION/REWARD84",
+			Mission.Difficulty.Easy,
+			1000,
+			null,
+			null,
+			null,
+			null,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			null,
+			Location.Jakku
+		));
+			
+		// The second pair is 6/10 and the third is 4/10.
+		missions.Add(new Mission(
+			85,
+			Mission.Eras.Era3,
+			Mission.MissionTypes.CharactersWithShip_CustomizeShip,
+			CharactersManager.Instance.characterForID(LegoCharacterID.FlameTrooper),
+			"MISSION/DIALOGUE85",
+			"MISSION/REWARD85",
+			Mission.Difficulty.Medium,
+			2000,
+			PartsManager.Instance.partForName("XW_L_Wing_08"),
+			null,
+							 PartsManager.Instance.partForName("XW_R_Wing_08"),
+			null,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			6,
+			10,
+			4,
+			10,
+			0,
+			0,
+			ModelSpecification.FromJson("{\"Core\":{\"Connectors\":{},\"Model\":\"XW_Core\",\"Palette\":[{\"MaterialName\":\"Mat 3\",\"OriginalColor\":{\"r\":27,\"g\":27,\"b\":27,\"a\":255},\"SavedColor\":{\"r\":27,\"g\":27,\"b\":27,\"a\":255}},{\"MaterialName\":\"Mat 13\",\"OriginalColor\":{\"r\":189,\"g\":101,\"b\":21,\"a\":255},\"SavedColor\":{\"r\":189,\"g\":101,\"b\":21,\"a\":255}},{\"MaterialName\":\"Mat 1\",\"OriginalColor\":{\"r\":122,\"g\":122,\"b\":122,\"a\":255},\"SavedColor\":{\"r\":122,\"g\":122,\"b\":122,\"a\":255}},{\"MaterialName\":\"Mat 2\",\"OriginalColor\":{\"r\":78,\"g\":78,\"b\":78,\"a\":255},\"SavedColor\":{\"r\":78,\"g\":78,\"b\":78,\"a\":255}}]},\"rotation\":{\"x\":-0.0213591456413269,\"y\":0.50807523727417,\"z\":0.0236920937895775,\"w\":0.860721826553345}}"),
+			Location.Jakku
+		));
+			
+		// The location returns to Lothal after the Jakku entries, so locations are not grouped
+		// contiguously in the list.
+		missions.Add(new Mission(
+			86,
+			Mission.Eras.Era3,
+			Mission.MissionTypes.CharactersWithoutShip_FreeBuild,
+			CharactersManager.Instance.characterForID(LegoCharacterID.Zeb),
+			"MISSION/DIALOGUE86",
+			"MISSION/REWARD86",
+			Mission.Difficulty.Easy,
+			1000,
+			null,
+			null,
+			null,
+			null,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			0,
+			null,
+			Location.Lothal
+		));
+			
+		// The engine part is looked up by the name "SS_Engine", which has no numeric suffix.
+		missions.Add(new Mission(
+			87,
+			Mission.Eras.Era3,
+			Mission.MissionTypes.CharactersWithoutShip_ConstraintBased,
+			CharactersManager.Instance.characterForID(LegoCharacterID.Hera),
+			"MISSION/DIALOGUE87",
+			"MISSION/REWARD87",
+			Mission.Difficulty.Medium,
+			2000,
+			 PartsManager.Instance.partForName("SS_L_Wing_04"),
+			 PartsManager.Instance.partForName("SS_Engine"),
+			 PartsManager.Instance.partForName("SS_R_Wing_04"),
+			null,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			BrickColorCategory.NONE,
+			4,
+			10,
+			4,
+			10,
+			6,
+			10,
+			0,
+			0,
+			null,
+			Location.Lothal
+		));
+
+		// FreeBuild set on Hoth.
+		missions.Add(
+			new Mission(
+				88,
+				Mission.Eras.Era3,
+				Mission.MissionTypes.CharactersWithoutShip_FreeBuild,
+				CharactersManager.Instance.characterForID(LegoCharacterID.RogerBattleDroid),
+				"MISSION/DIALOGUE88",
+				"MISSION/REWARD88",
+				Mission.Difficulty.Easy,
+				1000,
+				null,
+				null,
+				null,
+				null,
+				BrickColorCategory.NONE,
+				BrickColorCategory.NONE,
+				BrickColorCategory.NONE,
+				BrickColorCategory.NONE,
+				0,
+				0,
+				0,
+				0,
+				0,
+				0,
+				0,
+				0,
+				null,
+				Location.Hoth
+			)
+		);
+			
+		// FreeBuild entry with wing parts.
+		missions.Add(
+			new Mission(
+				89,
+				Mission.Eras.Era3,
+				Mission.MissionTypes.CharactersWithoutShip_FreeBuild,
+				CharactersManager.Instance.characterForID(LegoCharacterID.Wampa),
+				"MISSION/DIALOGUE89",
+				"MISSION/REWARD89",
+				Mission.Difficulty.Easy,
+				1000,
+				 PartsManager.Instance.partForName("EscapePod_L_Wing_09"),
+				null,
+								 PartsManager.Instance.partForName("EscapePod_R_Wing_09"),
+				null,
+				BrickColorCategory.NONE,
+				BrickColorCategory.NONE,
+				BrickColorCategory.NONE,
+				BrickColorCategory.NONE,
+				0,
+				0,
+				0,
+				0,
+				0,
+				0,
+				0,
+				0,
+				null,
+				Location.Hoth
+			)
+		);
+			
+		// FreeBuild, all slots empty.
+		missions.Add(
+			new Mission(
+				90,
+				Mission.Eras.Era3,
+				Mission.MissionTypes.CharactersWithoutShip_FreeBuild,
+				CharactersManager.Instance.characterForID(LegoCharacterID.Dengar),
+				"MISSION/DIALOGUE90",
+				"MISSION/REWARD90",
+				Mission.Difficulty.Easy,
+				1000,
+				null,
+				null,
+				null,
+				null,
+				BrickColorCategory.NONE,
+				BrickColorCategory.NONE,
+				BrickColorCategory.NONE,
+				BrickColorCategory.NONE,
+				0,
+				0,
+				0,
+				0,
+				0,
+				0,
+				0,
+				0,
+				null,
+				Location.Hoth
+			)
+		);
+			
+		// Yellow plus the second pair at 4/10.
+		missions.Add(
+			new Mission(
+				91,
+				Mission.Eras.Era3,
+				Mission.MissionTypes.CharactersWithoutShip_ConstraintBased,
+				CharactersManager.Instance.characterForID(LegoCharacterID.JakkuScavenger),
+				"MISSION/DIALOGUE91",
+				"MISSION/REWARD91",
+				Mission.Difficulty.Medium,
+				2000,
+				 PartsManager.Instance.partForName("EF_L_Wing_04"),
+				null,
+								 PartsManager.Instance.partForName("EF_R_Wing_04"),
+				null,
+				BrickColorCategory.Yellow,
+				BrickColorCategory.NONE,
+				BrickColorCategory.NONE,
+				BrickColorCategory.NONE,
+				0,
+				0,
+				4,
+				10,
+				0,
+				0,
+				0,
+				0,
+				null,
+				Location.Jakku
+			)
+		);
+			
+		// Only the first pair is set (4/10); the starting model has engines but no guns.
+		missions.Add(
+			new Mission(
+				92,
+				Mission.Eras.Era3,
+				Mission.MissionTypes.CharactersWithShip_CustomizeShip,
+				CharactersManager.Instance.characterForID(LegoCharacterID.LorSanTekka),
+				"MISSION/DIALOGUE92",
+				"MISSION/REWARD92",
+				Mission.Difficulty.Medium,
+				2000,
+				 PartsManager.Instance.partForName("XW_L_Wing_09"),
+				null,
+								 PartsManager.Instance.partForName("XW_R_Wing_09"),
+				null,
+				BrickColorCategory.NONE,
+				BrickColorCategory.NONE,
+				BrickColorCategory.NONE,
+				BrickColorCategory.NONE,
+				4,
+				10,
+				0,
+				0,
+				0,
+				0,
+				0,
+				0,
+				ModelSpecification.FromJson("{\"Core\":{\"Connectors\":{\"Connector_L_Wing\":{\"Connectors\":{\"Connector_Engine\":{\"Connectors\":{},\"Model\":\"XW_Engine\",\"Palette\":[]},\"Connector_Engine 1\":{\"Connectors\":{},\"Model\":\"XW_Engine\",\"Palette\":[]}},\"Model\":\"XW_L_Wing\",\"Palette\":[]},\"Connector_R_Wing\":{\"Connectors\":{\"Connector_Engine\":{\"Connectors\":{},\"Model\":\"XW_Engine\",\"Palette\":[]},\"Connector_Engine 1\":{\"Connectors\":{},\"Model\":\"XW_Engine\",\"Palette\":[]}},\"Model\":\"XW_R_Wing\",\"Palette\":[]}},\"Model\":\"XW_Core\",\"Palette\":[{\"MaterialName\":\"Mat 3\",\"OriginalColor\":{\"r\":27,\"g\":27,\"b\":27,\"a\":255},\"SavedColor\":{\"r\":27,\"g\":27,\"b\":27,\"a\":255}},{\"MaterialName\":\"Mat 13\",\"OriginalColor\":{\"r\":189,\"g\":101,\"b\":21,\"a\":255},\"SavedColor\":{\"r\":189,\"g\":101,\"b\":21,\"a\":255}},{\"MaterialName\":\"Mat 1\",\"OriginalColor\":{\"r\":122,\"g\":122,\"b\":122,\"a\":255},\"SavedColor\":{\"r\":122,\"g\":122,\"b\":122,\"a\":255}},{\"MaterialName\":\"Mat 2\",\"OriginalColor\":{\"r\":78,\"g\":78,\"b\":78,\"a\":255},\"SavedColor\":{\"r\":78,\"g\":78,\"b\":78,\"a\":255}}]},\"rotation\":{\"x\":-0.143877074122429,\"y\":0.42474576830864,\"z\":-0.0230686329305172,\"w\":0.893509089946747}}"),
+				Location.Jakku	
+			)
+		);
+
+		// Era 3 covers ids 29 through 92, but the ids are not all consecutive.
+		return missions;
+	}
+}

@@ -1,0 +1,61 @@
+using UnityEngine;
+using System.Collections.Generic;
+using UnityEngine.UI;
+
+public class MissionsLogCharacterMissionList : MonoBehaviour {
+
+	public ScrollRect _scrollRect;
+	public MissionsLogDetails _missionsLogDetails;
+	public MissionsLogCharacterMissionItem _characterMissionItem;
+	List<MissionsLogCharacterMissionItem> missionItems = new List<MissionsLogCharacterMissionItem>();
+
+	/// <summary>
+	/// Replaces the list without destroying earlier items, so clearAllMissions must run first.
+	/// </summary>
+	public void setUpForMissions(List<Mission> missions) {
+
+		missionItems = new List<MissionsLogCharacterMissionItem>();
+		for (int i = 0; i < missions.Count; i++) {
+			MissionsLogCharacterMissionItem gameObject = CreateItem ();
+			gameObject.setUpForMission (_missionsLogDetails, missions[i]);
+		}
+
+		// fill in empty slots
+		int newCount = missions.Count > 9 ? 0 : 9 - missions.Count;
+		newCount += (missions.Count + newCount) % (3);
+
+		for (int j = 0; j < newCount; j++) {
+			CreateItem ();
+		}
+
+		// Any padding turns vertical scrolling off, and nothing here turns it back on.
+		if (newCount > 0) {			
+			// Disable Scrolling
+			_scrollRect.vertical = false;
+		}
+	}
+
+	public void clearAllMissions() {
+		foreach (MissionsLogCharacterMissionItem item in missionItems) {
+			DestroyImmediate(item.gameObject);
+		}
+		missionItems.Clear ();
+
+	}
+
+
+	MissionsLogCharacterMissionItem CreateItem() {
+
+		MissionsLogCharacterMissionItem gameObject = Instantiate (_characterMissionItem) as MissionsLogCharacterMissionItem;
+		// SetParent keeps the world transform, so z and scale are reset to sit flat at unit scale.
+		gameObject.transform.SetParent(this.transform);
+
+		RectTransform rect = gameObject.GetComponent<RectTransform>();
+		rect.localPosition = new Vector3(gameObject.transform.localPosition.x, gameObject.transform.localPosition.y, 0.0f);
+		rect.localScale = new Vector3(1.0f, 1.0f, 1.0f);	
+		missionItems.Add (gameObject);	
+
+		return gameObject;
+	}
+
+}
