@@ -308,7 +308,11 @@ public class AnalyticsManager
         return globalParameters;
     }
 
-    public void LogEvent(string eventName, IDictionary<string,string> parameters = null, bool includeCurrentScene = true, bool includeStateParams = true)
+    /// <summary>
+    /// Events go to the service synchronously, so every event, immediate or not, is sent at once,
+    /// before a scene change that follows the call.
+    /// </summary>
+    public void LogEvent(string eventName, IDictionary<string,string> parameters = null, bool includeCurrentScene = true, bool includeStateParams = true, bool immediate = false)
     {
         var pars = CompleteParameters(parameters, includeCurrentScene, includeStateParams);
 

@@ -510,7 +510,7 @@ public class BlueprintPicker : MonoBehaviour
                 m_list
                     .GetComponentsInChildren<BlueprintItem>()
                     .Where(x => x != null && x.gameObject != null && x.gameObject.activeSelf)
-                    .Index()
+                    .Select((x, i) => (i, x))
                     .Where(x => x.Item1 < prefabs.Count)
                     .Select(x => Tuple.Create(x.Item2, prefabs[x.Item1]))
                     .ForEach(x => x.Item1.Prefab.Value = x.Item2);

@@ -73,9 +73,9 @@ public class CharactersManager
         return allCharacters;
     }
 
-    public List<LegoCharacter> allActiveCharacters(Location location = Location.ePalace){
+    public List<LegoCharacter> allActiveCharacters(Location location = Location.None){
         // Keeps only characters with at least one mission at the location, which defaults to
-        // ePalace.
+        // None.
         return allCharacters.FindAll(x=>MissionsManager.Instance.missionsForCharacter(x, location).Count > 0);
     }
 

@@ -69,11 +69,10 @@ public class CoreSelectionTransition : MonoBehaviour
 				// value snaps to the target.
 				_zoomAlpha = Mathf.Lerp(_zoomAlpha, threshold, ZOOM_ALPHA_ALPHA);
 				// Zoom runs from 1 (builder) to ZoomMax (picker). _zoomValue stores the smoothed
-				// value minus 1, and the next tick adds no 1 back, so each fixed step lerps a
-				// 0-based value toward the 1-based target. The returned value is that offset
-				// rescaled from [threshold, ZoomMax-1-threshold] onto [1, ZoomMax]. With ZoomMax 2
+				// 1-based value, and 1 is subtracted only for the mapping: the offset is rescaled
+				// from [threshold, ZoomMax-1-threshold] onto [1, ZoomMax]. With ZoomMax 2
 				// and an offset of 0.5, InverseLerp(0.0125, 0.9875, 0.5) = 0.5, so Zoom is 1.5.
-				return Mathf.Lerp(1f, ZoomMax.Value, Mathf.InverseLerp(ZOOM_TARGET_THRESHOLD, ZoomMax.Value-1f-ZOOM_TARGET_THRESHOLD, _zoomValue = Mathf.Lerp(zoom, target, isNearTarget ? 1f : _zoomAlpha) - 1f));
+				return Mathf.Lerp(1f, ZoomMax.Value, Mathf.InverseLerp(ZOOM_TARGET_THRESHOLD, ZoomMax.Value-1f-ZOOM_TARGET_THRESHOLD, (_zoomValue = Mathf.Lerp(zoom, target, isNearTarget ? 1f : _zoomAlpha)) - 1f));
 			}).Track().DistinctUntilChanged().ToReadOnlyReactiveProperty().AddTo(this);
 		}
 		return _zoom;
@@ -342,7 +341,7 @@ public class CoreSelectionTransition : MonoBehaviour
 					GameStateManager.instance.specificationsManager.addUserModelSpecification(model.SaveSpecification(true));
 					// The newly added spec is taken to be the last user spec.
 					GameStateManager.instance.specificationsManager.currentShip = GameStateManager.instance.specificationsManager.userModelSpecifications.Last();
-					GameStateManager.instance.loadSceneDelayed(Scene.HANGAR, GameStateManager.LoadingScreenMode.ExcludeFromTransition, preview:true, onClipFinished:null, capture:null, sound:null);
+					GameStateManager.instance.loadSceneDelayed(Scene.HANGAR, GameStateManager.LoadingScreenMode.ExcludeFromTransition, true, null, null, null);
 				} else {
 					GameStateManager.instance.back();
 				}
@@ -359,7 +358,7 @@ public class CoreSelectionTransition : MonoBehaviour
 						ModelSpecification modelSpecification = model.SaveSpecification(true);
 						GameStateManager.instance.specificationsManager.replaceUserModelSpecification(GameStateManager.instance.specificationsManager.currentShipIndex, modelSpecification);
 						GameStateManager.instance.specificationsManager.currentShip = modelSpecification;
-						GameStateManager.instance.loadSceneDelayed(Scene.HANGAR, GameStateManager.LoadingScreenMode.ExcludeFromTransition, preview:true, onClipFinished:null, capture:null, sound:null);
+						GameStateManager.instance.loadSceneDelayed(Scene.HANGAR, GameStateManager.LoadingScreenMode.ExcludeFromTransition, true, null, null, null);
 					}
 					else
 					{
@@ -377,7 +376,7 @@ public class CoreSelectionTransition : MonoBehaviour
 			}
 			else if (GameStateManager.instance.getPreviousScene() == Scene.MISSIONSBRIEFING) {
 				GameStateManager.instance.currentMission = null;
-				GameStateManager.instance.loadSceneDelayed(Scene.MISSIONSOVERVIEW, GameStateManager.LoadingScreenMode.ExcludeFromTransition, preview:true, onClipFinished:null, capture:null, sound:null);
+				GameStateManager.instance.loadSceneDelayed(Scene.MISSIONSOVERVIEW, GameStateManager.LoadingScreenMode.ExcludeFromTransition, true, null, null, null);
 			}
 			else
 			{

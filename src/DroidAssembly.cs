@@ -129,7 +129,7 @@ public class DroidAssembly : MonoBehaviour
             .Where(x => power.Value < 1)
             .Where(x => isBuilding.Value)
             .CombineLatest(touch.MouseActive.Where(x => isBuilding.Value)
-            .Select(x => new mz<float, float, float, float>(touch.MouseActive.Value && isBuilding.Value ? 1 : 0, power.Value, Time.time, FORCE_DURATION)), (update, interpolation) => interpolation)
+            .Select(x => new { to = touch.MouseActive.Value && isBuilding.Value ? 1f : 0f, from = power.Value, startTime = Time.time, duration = FORCE_DURATION }), (update, interpolation) => interpolation)
             .Select(x => {
                 // The build window scales with the distance still to cover, so a full 0 to 1 build
                 // takes FORCE_DURATION seconds, while resuming from 0.6 needs only 0.4 * 3.5 = 1.4

@@ -154,7 +154,7 @@ public class ForceController : MonoBehaviour {
 				physics.rootSegment.SelectedConnector.Where (x => !ModelSegment.IsAttached (x)), // first or after attach/detach/pick
 				physics.rootSegment.OnContainerAttached.Where (x => physics.rootSegment.SelectedConnector.Value == x.transform).Select (x => (Transform) null), // even if connector was selected, we want null
 				physics.rootSegment.OnContainerDetached.Where (x => physics.rootSegment.SelectedConnector.Value == x.transform).Select (x => x.transform) // connector gets deselected on detach
-			) : Observable.Return ((Transform) null)).Select (x => x != null && !ModelSegment.IsAttached (x) && ModelSegment.GetConnectorType (x) != ModelSegment.ConnectorType.None ? x : null).ThrottleFrame (1)).ToReadOnlyReactiveProperty ().AddTo (this));
+			) : Observable.Return ((Transform) null)).Select (x => x != null && !ModelSegment.IsAttached (x) && ModelSegment.GetConnectorType (x) != ModelSegmentType.NULL ? x : null).ThrottleFrame (1)).ToReadOnlyReactiveProperty ().AddTo (this));
 		}
 	}
 	IReadOnlyReactiveProperty<Boolean> _deleteButtonPressed;

@@ -36,7 +36,8 @@ public enum Scene
     PHOTOS,
     VIDEOS,
     GALLERY,
-    BACK
+    BACK,
+    MISSIONRECAP
 }
 
 /// <summary>

@@ -10,7 +10,7 @@ internal static class GameStateManagerExtensions
     /// Restores normal time when the sequence completes, errors or is disposed. This undoes the
     /// timeScale of 0 set when a load pauses time.
     /// </summary>
-    public static UniRx.IObservable<T> UnpauseWhenDone<T>(this UniRx.IObservable<T> asyncOperation)
+    public static IObservable<T> UnpauseWhenDone<T>(this IObservable<T> asyncOperation)
     {
         return asyncOperation.Finally(() => Time.timeScale = 1);
     }
@@ -182,11 +182,12 @@ public class GameStateManager : MonoBehaviour
     public void loadSceneDelayed(Scene scene, LoadingScreenMode loadingScreen = LoadingScreenMode.ExcludeFromTransition,
         bool useTransition = true, ScreenTransition transitionOverride = null,
         ScreenTransitionCaptureMode? transitionCaptureModeOverride = null, Camera[] transitionCameras = null,
-        float delay = LOAD_SCENE_DELAY_DEFAULT, bool pauseTime = LOAD_SCENE_PAUSE_TIME_DEFAULT)
+        float delay = LOAD_SCENE_DELAY_DEFAULT, bool pauseTime = LOAD_SCENE_PAUSE_TIME_DEFAULT,
+        float? slideTransitionDuration = null, bool clearNavStack = false)
     {
         this.loadLocationSceneDelayed(this.getCurrentLocationScene().location, scene, 
             loadingScreen, useTransition, transitionOverride, transitionCaptureModeOverride, transitionCameras, 
-            delay, pauseTime);
+            delay, pauseTime, slideTransitionDuration, clearNavStack);
     }
 
 
@@ -194,7 +195,8 @@ public class GameStateManager : MonoBehaviour
         LoadingScreenMode loadingScreen = LoadingScreenMode.ExcludeFromTransition, 
         bool useTransition = true, ScreenTransition transitionOverride = null,
         ScreenTransitionCaptureMode? transitionCaptureModeOverride = null, Camera[] transitionCameras = null,
-        float delay = LOAD_SCENE_DELAY_DEFAULT, bool pauseTime = LOAD_SCENE_PAUSE_TIME_DEFAULT)
+        float delay = LOAD_SCENE_DELAY_DEFAULT, bool pauseTime = LOAD_SCENE_PAUSE_TIME_DEFAULT,
+        float? slideTransitionDuration = null, bool clearNavStack = false)
     {
         // A request made while any load is pending is silently ignored, not queued.
         if (!this.currentlyLoading && !this.currentlyLoadingDelayed)
@@ -205,7 +207,7 @@ public class GameStateManager : MonoBehaviour
             this.currentlyLoadingDelayed = true;
             StartCoroutine(loadLocationSceneDelayedCoroutine(location, scene, loadingScreen, 
                 useTransition, transitionOverride, transitionCaptureModeOverride, transitionCameras, 
-                delay, pauseTime));
+                delay, pauseTime, slideTransitionDuration, clearNavStack));
         }
     }
 
@@ -213,22 +215,23 @@ public class GameStateManager : MonoBehaviour
         LoadingScreenMode loadingScreen = LoadingScreenMode.ExcludeFromTransition,
         bool useTransition = true, ScreenTransition transitionOverride = null, 
         ScreenTransitionCaptureMode? transitionCaptureModeOverride = null, Camera[] transitionCameras = null,
-        float delay = LOAD_SCENE_DELAY_DEFAULT, bool pauseTime = LOAD_SCENE_PAUSE_TIME_DEFAULT)
+        float delay = LOAD_SCENE_DELAY_DEFAULT, bool pauseTime = LOAD_SCENE_PAUSE_TIME_DEFAULT,
+        float? slideTransitionDuration = null, bool clearNavStack = false)
     {
         // The delay is real time. The pause only begins once the load itself starts.
         yield return new WaitForSeconds(delay);
         loadLocationScene(location, scene, loadingScreen, useTransition, transitionOverride,
-            transitionCaptureModeOverride, transitionCameras, pauseTime);
+            transitionCaptureModeOverride, transitionCameras, pauseTime, slideTransitionDuration, clearNavStack);
     }
 
     public void loadScene(Scene scene, LoadingScreenMode loadingScreen = LoadingScreenMode.ExcludeFromTransition,
         bool useTransition = true, ScreenTransition transitionOverride = null,
         ScreenTransitionCaptureMode? transitionCaptureModeOverride = null, Camera[] transitionCameras = null,
-        bool pauseTime = LOAD_SCENE_PAUSE_TIME_DEFAULT)
+        bool pauseTime = LOAD_SCENE_PAUSE_TIME_DEFAULT, bool clearNavStack = false)
     {
         this.loadLocationScene(this.getCurrentLocationScene().location, scene, loadingScreen, 
             useTransition, transitionOverride, transitionCaptureModeOverride, transitionCameras, 
-            pauseTime);
+            pauseTime, null, clearNavStack);
     }
 
     public void loadHyperSpaceScene(Location location, Scene scene,
@@ -265,7 +268,8 @@ public class GameStateManager : MonoBehaviour
         LoadingScreenMode loadingScreen = LoadingScreenMode.ExcludeFromTransition, 
         bool useTransition = true, ScreenTransition transitionOverride = null, 
         ScreenTransitionCaptureMode? transitionCaptureModeOverride = null, 
-        Camera[] transitionCameras = null, bool pauseTime = LOAD_SCENE_PAUSE_TIME_DEFAULT)
+        Camera[] transitionCameras = null, bool pauseTime = LOAD_SCENE_PAUSE_TIME_DEFAULT,
+        float? slideTransitionDuration = null, bool clearNavStack = false)
     {
         if (currentlyLoading)
             return;
@@ -287,7 +291,7 @@ public class GameStateManager : MonoBehaviour
                 if (sceneName != null)
                 {
                     loadLevel(sceneName, loadingScreen, useTransition, 
-                        transitionCaptureModeOverride, transitionOverride, transitionCameras, pauseTime);
+                        transitionCaptureModeOverride, transitionOverride, transitionCameras, pauseTime, slideTransitionDuration);
                 }
                 else
                 {
@@ -313,12 +317,14 @@ public class GameStateManager : MonoBehaviour
                 // null left by a scene that has not started.
                 LocationScene currLoc = getCurrentLocationScene();
 
+                if (clearNavStack)
+                    sceneStack.Clear();
                 sceneStack.Push(currLoc);
                 _previousLocationScene = _currentLocationScene;
                 _currentLocationScene = new LocationScene(location, scene);
 
                 loadLevel(sceneName, loadingScreen, useTransition, transitionCaptureModeOverride,
-                    transitionOverride, transitionCameras, pauseTime);
+                    transitionOverride, transitionCameras, pauseTime, slideTransitionDuration);
             }
             else
             {
@@ -333,7 +339,7 @@ public class GameStateManager : MonoBehaviour
     private void loadLevel(string sceneName, LoadingScreenMode loadingScreen,
         bool useTransition, ScreenTransitionCaptureMode? screenTransitionCaptureModeOverride, 
         ScreenTransition transitionOverride = null, Camera[] transitionCameras = null, 
-        bool pauseTime = LOAD_SCENE_PAUSE_TIME_DEFAULT)
+        bool pauseTime = LOAD_SCENE_PAUSE_TIME_DEFAULT, float? transitionDuration = null)
     {
         // Low priority keeps transitions and the loading screen smooth while the loads run.
         Application.backgroundLoadingPriority = ThreadPriority.Low;
@@ -348,7 +354,7 @@ public class GameStateManager : MonoBehaviour
             }
 
             ScreenTransition.PrepareTransition(transitionOverride,
-                    screenTransitionCaptureModeOverride, transitionCameras)
+                    screenTransitionCaptureModeOverride, transitionCameras, transitionDuration)
                 .Do(x =>
                 {
                     // The transition object must outlive the scene change, because PlayAsync runs

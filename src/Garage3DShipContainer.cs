@@ -46,8 +46,8 @@ public class Garage3DShipContainer : MonoBehaviour
             // Box colliders are added to every mesh only around the ReCenter call and destroyed
             // right after, so the shown ships keep no colliders.
             var boxCols = component.GetComponentsInChildren<MeshRenderer>().Select(x => x.gameObject.AddComponent<BoxCollider>()).ToArray();
-            ModelRecenter.ReCenter(component.gameObject.transform.GetChild(0), ModelRecenter.CENTER_MODE.Minimum, true);
-            boxCols.ForEach(Destroy);
+            ModelRecenter.ReCenter(component.gameObject.transform.GetChild(0), ModelRecenter.CenterMode.Minimum, true);
+            boxCols.ForEach(x => Destroy(x));
 
             i++;
         }

@@ -1,7 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Containers;
-using MinimalFramework;
 using LinqTools;
 using MoreLinq;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using System.CodeDom;
-using Tools;
 using UnityEngine;
 using UniRx;
 

@@ -21,7 +21,7 @@ public class HangarShip : MonoBehaviour
 			segment.LoadSpecification(spec);
 			// Colliders are added to each mesh so the ship can be hit by clicks.
 			segment.GetComponentsInChildren<MeshRenderer>().ForEach(x => x.gameObject.AddComponent<BoxCollider>());
-			ModelRecenter.ReCenter(segment.transform.GetChild(0), ModelRecenter.CENTER_MODE.Minimum);
+			ModelRecenter.ReCenter(segment.transform.GetChild(0), ModelRecenter.CenterMode.Minimum);
 		}
 
 		rotating = false;

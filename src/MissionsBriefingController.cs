@@ -94,13 +94,13 @@ public class MissionsBriefingController : MonoBehaviour {
     public void backButtonSelected() {
         // With currentMission cleared, the overview picks a new set of missions on return.
         GameStateManager.instance.currentMission = null;
-        GameStateManager.instance.loadSceneDelayed(Scene.BACK, GameStateManager.LoadingScreenMode.ExcludeFromTransition, transition: true);
+        GameStateManager.instance.loadSceneDelayed(Scene.BACK, GameStateManager.LoadingScreenMode.ExcludeFromTransition, useTransition: true);
     }
 
     public void startMissionSelected() {
         SoundManager.instance.fadeOut(SoundEvent.MISSIONSBAY_MUSIC_LIGHT_SIDE);
         SoundManager.instance.fadeOut(SoundEvent.MISSIONSBAY_MUSIC_DARK_SIDE);
-        GameStateManager.instance.loadSceneDelayed(Scene.BUILDER, GameStateManager.LoadingScreenMode.ExcludeFromTransition, transition: true);
+        GameStateManager.instance.loadSceneDelayed(Scene.BUILDER, GameStateManager.LoadingScreenMode.ExcludeFromTransition, useTransition: true);
         var parameters = new Dictionary<string, string>(){
             {AnalyticsManager.PARAM_MISSION_ID, currentMission.missionNumber.ToString()}
         };

@@ -56,13 +56,13 @@ public class MissionsCompletedController : MonoBehaviour {
             part3.gameObject.SetActive(true);
             part3.Show();
         } else {
-			GameStateManager.instance.loadLocationSceneDelayed(Location.Wheel, Scene.HANGAR, GameStateManager.LoadingScreenMode.ExcludeFromTransition, transition: true);
+			GameStateManager.instance.loadLocationSceneDelayed(Location.Wheel, Scene.HANGAR, GameStateManager.LoadingScreenMode.ExcludeFromTransition, useTransition: true);
         }
     }
 
     public void part3PlanetSelected() {
         AnalyticsManager.Instance.LogEvent(AnalyticsManager.EVENT_MISSION_STAY);
-        GameStateManager.instance.loadLocationSceneDelayed(GameStateManager.instance.getCurrentLocationScene().location, Scene.MISSIONSOVERVIEW, GameStateManager.LoadingScreenMode.ExcludeFromTransition, transition: true);
+        GameStateManager.instance.loadLocationSceneDelayed(GameStateManager.instance.getCurrentLocationScene().location, Scene.MISSIONSOVERVIEW, GameStateManager.LoadingScreenMode.ExcludeFromTransition, useTransition: true);
     }
 
     public void part3WheelSelected() {
@@ -70,9 +70,9 @@ public class MissionsCompletedController : MonoBehaviour {
         // Already at the Wheel the hangar loads directly; from elsewhere it goes through
         // hyperspace.
         if (GameStateManager.instance.currentLocationScene.location == Location.Wheel) {
-            GameStateManager.instance.loadLocationSceneDelayed(Location.Wheel, Scene.HANGAR, GameStateManager.LoadingScreenMode.ExcludeFromTransition, transition: true);
+            GameStateManager.instance.loadLocationSceneDelayed(Location.Wheel, Scene.HANGAR, GameStateManager.LoadingScreenMode.ExcludeFromTransition, useTransition: true);
         } else {
-            GameStateManager.instance.loadHyperSpaceScene(Location.Wheel, Scene.HANGAR, GameStateManager.LoadingScreenMode.ExcludeFromTransition, transition: true);
+            GameStateManager.instance.loadHyperSpaceScene(Location.Wheel, Scene.HANGAR, GameStateManager.LoadingScreenMode.ExcludeFromTransition, useTransition: true);
         }
     }
 

@@ -43,7 +43,7 @@ public class MissionsLogDetails : MonoBehaviour {
 		GameStateManager.instance.currentMission = mission;
 
         // A single analytics parameter: the mission number as a string, keyed by mission id.
-        var analyticsData = new UniRx.Tuple<string, string>[]
+        var analyticsData = new System.Tuple<string, string>[]
         {
             UniRx.Tuple.Create(AnalyticsManager.PARAM_MISSION_ID, mission.missionNumber.ToString())
         }.ToDictionary(k => k.Item1, v => v.Item2);

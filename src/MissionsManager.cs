@@ -181,7 +181,7 @@ public class MissionsManager {
     /// Order matters: IsLastMission is checked before completedMissionWithShip, so its count of 1
     /// still includes this mission. The final unlock runs only after the save.
     /// </summary>
-    public void completedMission(Mission mission, ModelSpecification shipSpecification) {
+    public void completedMission(Mission mission, ModelSpecification shipSpecification = null) {
         GameStateManager.instance.setVisitMissionBay(true);
 
         if (IsLastMission) {
@@ -513,7 +513,7 @@ public class MissionsManager {
     bool addShipMissionIfNotExist(List<Mission> allMissions, ref List<Mission> selectedMissions) {
         if (selectedMissions.Count == 0 || selectedMissions[0].missionType == Mission.MissionTypes.CharactersWithoutShip_ConstraintBased || selectedMissions[0].missionType == Mission.MissionTypes.CharactersWithoutShip_FreeBuild) {
             foreach (Mission mission in allMissions) {
-                if (mission.missionType == Mission.MissionTypes.CharactersWithShip_FixShip || mission.missionType == Mission.MissionTypes.Replica || mission.missionType == Mission.MissionTypes.CharactersWithShip_FreeBuild) {
+                if (mission.missionType == Mission.MissionTypes.CharactersWithShip_FixShip || mission.missionType == Mission.MissionTypes.Replica || mission.missionType == Mission.MissionTypes.CharactersWithShip_CustomizeShip) {
                     selectedMissions.Insert(0, mission);
                     return true;
                 }

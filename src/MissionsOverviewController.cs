@@ -153,9 +153,9 @@ public class MissionsOverviewController : MonoBehaviour {
         missions = null;
         GameStateManager.instance.currentMission = null;
         if (GameStateManager.instance.currentLocationScene.location == Location.Wheel) {
-            GameStateManager.instance.loadLocationSceneDelayed(Location.Wheel, Scene.HANGAR, GameStateManager.LoadingScreenMode.ExcludeFromTransition, transition: true);
+            GameStateManager.instance.loadLocationSceneDelayed(Location.Wheel, Scene.HANGAR, GameStateManager.LoadingScreenMode.ExcludeFromTransition, useTransition: true);
         } else {
-            GameStateManager.instance.loadHyperSpaceScene(Location.Wheel, Scene.HANGAR, GameStateManager.LoadingScreenMode.ExcludeFromTransition, transition: true);
+            GameStateManager.instance.loadHyperSpaceScene(Location.Wheel, Scene.HANGAR, GameStateManager.LoadingScreenMode.ExcludeFromTransition, useTransition: true);
         }
     }
 
@@ -176,6 +176,6 @@ public class MissionsOverviewController : MonoBehaviour {
     /// </summary>
     public void loadNewMissions() {
         missions = null;
-        GameStateManager.instance.loadSceneDelayed(Scene.MISSIONSOVERVIEW, GameStateManager.LoadingScreenMode.ExcludeFromTransition, transition: true);
+        GameStateManager.instance.loadSceneDelayed(Scene.MISSIONSOVERVIEW, GameStateManager.LoadingScreenMode.ExcludeFromTransition, useTransition: true);
     }
 }

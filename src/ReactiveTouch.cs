@@ -115,7 +115,7 @@ public class ReactiveTouch : MonoBehaviour
 	/// in both frames with the same finger count, so adding or lifting a finger never shows up as a
 	/// pinch jump.
 	/// </summary>
-	public IReadOnlyReactiveProperty<float> Pinch => _pinch ?? (_pinch = LeakTrackingRx.Track<float>(Observable.EveryEndOfFrame().Select(x => new no<int, bool, float>(TouchCount.Value, MultiTouching.Value, MultiTouchSpan.Value)).Buffer(2, 1).Where(x => x[0].touchCount == x[1].touchCount && x[1].multiTouching && x[0].multiTouching && x[1].span != x[0].span).Select(x => x[1].span - x[0].span).DelayFrame(1)).ToReadOnlyReactiveProperty().AddTo(this));
+	public IReadOnlyReactiveProperty<float> Pinch => _pinch ?? (_pinch = LeakTrackingRx.Track<float>(Observable.EveryEndOfFrame().Select(x => new { touchCount = TouchCount.Value, multiTouching = MultiTouching.Value, span = MultiTouchSpan.Value }).Buffer(2, 1).Where(x => x[0].touchCount == x[1].touchCount && x[1].multiTouching && x[0].multiTouching && x[1].span != x[0].span).Select(x => x[1].span - x[0].span).DelayFrame(1)).ToReadOnlyReactiveProperty().AddTo(this));
 	IReadOnlyReactiveProperty<float> _pinch;
 
 	readonly Subject<Vector2> _click = new Subject<Vector2>();

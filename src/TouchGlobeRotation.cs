@@ -92,7 +92,7 @@ public class TouchGlobeRotation : ReactiveTouch
                     (pt, radii) => {
                         // Touches over UI never start a drag; null here leaves TrackStartNormal
                         // null, so no rotation target exists.
-                        if (IsOverUIElement(pt, inclusiveUI, includeUI))
+                        if (IsOverUIElement(pt, inclusiveUI, includeUI, excludeUI))
                         {
                             return null;
                         }

@@ -1,0 +1,86 @@
+using System.Collections;
+using System.Collections.Generic;
+using FullSerializer;
+using UnityEngine;
+
+/// <summary>
+/// The billboard in the mission bay. It fetches the billboard pages from the content feed, hands
+/// them to billboardUI and puts the first page's image on the billboard's screen; a tap on the
+/// billboard opens billboardUI through the overview controller.
+///
+/// Feed (GET ConfigManager.getVideoListUrl(), the content-promotion feed that also lists the
+/// videos), one object per page in display order, all values strings:
+///   { "billboard": { "&lt;pageId&gt;": { "image": "&lt;image url&gt;" } } }
+/// </summary>
+public class Billboard : MonoBehaviour
+{
+    public MissionsOverviewController missionsOverviewController;
+    public BillboardUI billboardUI;
+
+    private readonly List<BillboardDataItem> dataItems = new List<BillboardDataItem>();
+
+    void Start()
+    {
+        StartCoroutine(loadBillboard());
+    }
+
+    private IEnumerator loadBillboard()
+    {
+        WWW www = new WWW(ConfigManager.instance.getVideoListUrl());
+        yield return www;
+        LegoApi.Log(www);
+        Dictionary<string, fsData> pages = string.IsNullOrEmpty(www.error)
+            ? LegoApi.Child(LegoApi.ParseObject(www.text), "billboard") : null;
+        www.Dispose();
+        if (pages == null)
+            yield break;
+
+        foreach (string id in pages.Keys)
+        {
+            string image = LegoApi.Field(LegoApi.Child(pages, id), "image");
+            if (!string.IsNullOrEmpty(image))
+                dataItems.Add(new BillboardDataItem(dataItems.Count, image));
+        }
+        if (dataItems.Count == 0)
+            yield break;
+
+        billboardUI.setUpForDataItems(dataItems);
+        yield return StartCoroutine(showOnScreen(dataItems[0]));
+    }
+
+    /// <summary>
+    /// Puts the page's image on the billboard's screen, downloading it first if needed.
+    /// </summary>
+    private IEnumerator showOnScreen(BillboardDataItem item)
+    {
+        if (item.itemTexture == null)
+        {
+            WWW www = new WWW(item.imageURL);
+            yield return www;
+            LegoApi.Log(www);
+            if (string.IsNullOrEmpty(www.error))
+            {
+                item.itemTexture = new Texture2D(1, 1, TextureFormat.RGB24, false);
+                www.LoadImageIntoTexture(item.itemTexture);
+            }
+            www.Dispose();
+        }
+        if (item.itemTexture != null && billboardUI.billboardImageRenderer != null)
+            billboardUI.billboardImageRenderer.material.mainTexture = item.itemTexture;
+    }
+
+    void Update()
+    {
+        // The overview controller is disabled while a menu or the billboard itself is open.
+        if (dataItems.Count == 0 || missionsOverviewController == null || !missionsOverviewController.enabled
+            || missionsOverviewController.menuUp || !InputHelper.didTap())
+            return;
+
+        RaycastHit hit;
+        if (Physics.Raycast(Camera.main.ScreenPointToRay(InputHelper.inputPosition()), out hit)
+            && hit.transform != null && (hit.transform == transform || hit.transform.IsChildOf(transform)))
+        {
+            missionsOverviewController.billBoardSelected();
+        }
+    }
+}

@@ -1,0 +1,14 @@
+// Stand-in for FullSerializer's fsResult: the outcome of a (de)serialization.
+namespace FullSerializer
+{
+    public struct fsResult
+    {
+        public static readonly fsResult Success = new fsResult();
+
+        public string FormattedMessages { get; private set; }
+        public bool Failed => FormattedMessages != null;
+        public bool Succeeded => !Failed;
+
+        public static fsResult Fail(string message) => new fsResult { FormattedMessages = message ?? "failed" };
+    }
+}
