@@ -143,6 +143,25 @@ namespace Player
             {
                 case "Hangar": return HangarScene.Build;
                 case "Garage": return GarageScene.Build;
+                case "Builder":
+                case "Hoth_Builder":
+                case "Jakku_Builder":
+                case "Lothal_Builder": return () => { BuilderScene.Build(); MissionsScenes.BuilderPart(); };
+                case "MissionsOverview":
+                case "Hoth_MissionsOverview":
+                case "Jakku_MissionsOverview":
+                case "Lothal_MissionsOverview": return () => { MissionsScenes.Overview(); MediaScenes.BillboardPart(); };
+                case "MissionsBriefing":
+                case "Hoth_MissionsBriefing":
+                case "Jakku_MissionsBriefing":
+                case "Lothal_MissionsBriefing": return MissionsScenes.Briefing;
+                case "MissionsCompleted":
+                case "Hoth_MissionsCompleted":
+                case "Jakku_MissionsCompleted":
+                case "Lothal_MissionsCompleted": return MissionsScenes.Completed;
+                case "MissionsLog": return MissionsScenes.Log;
+                case "Videos": return MediaScenes.Videos;
+                case "Gallery": return MediaScenes.Gallery;
                 case "HyperSpace": return OtherScenes.HyperSpace;
                 case "Empty":
                 case "Tunnel":

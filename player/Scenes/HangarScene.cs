@@ -133,7 +133,7 @@ namespace Player
             selectGo.SetActive(false);
 
             // Galaxy map
-            var map = MapShell(canvas.transform, swipe, tutorial, droid);
+            var map = MapPart.Build(canvas.transform, swipe, tutorial, droid);
             mapButton.onClick.AddListener(map.showMapMenu);
             map.onSelectedLocationEvent.AddListener(hangar.LocationClicked);
             map.onPreSelectedLocationEvent.AddListener(hangar.zoomInOnShip);
@@ -250,30 +250,6 @@ namespace Player
             meter.forceBarTransform = (RectTransform)Kit.Image("ForceBar", go.transform, 0, -30, 900, 10).transform;
             meter.levelupSound = Kit.Audio(go, "force_levelup");
             return meter;
-        }
-
-        /// <summary>The map and its (inactive) menu; the planet list inside is later work.</summary>
-        static Map MapShell(Transform canvas, CameraSwipeController swipe, HangarTutorial tutorial, Droid droid)
-        {
-            var go = Kit.Panel("Map", canvas);
-            var map = go.AddComponent<Map>();
-            map.cameraController = swipe;
-            map.hangarTutorial = tutorial;
-            map.planets = Kit.Go("Planets", go.transform).transform;
-            map.onSelectedLocationEvent = new Map.selectedLocationEvent();
-            map.onPreSelectedLocationEvent = new Map.preSelectedLocationEvent();
-            var mapUI = Kit.Panel("MapUI", go.transform);
-            Kit.Animator(mapUI, "mapMenuIdle", "mapMenuIntro", "mapMenuOutro");
-            map.mapUI = mapUI;
-            map.mapOverlayUI = Kit.Panel("MapOverlayUI", go.transform);
-            map.flicker = Flicker("MapBackground", mapUI.transform);
-            var planetMenu = Kit.Panel("PlanetMenu", mapUI.transform).AddComponent<PlanetMenu>();
-            planetMenu._map = map;
-            planetMenu._droid = droid;
-            planetMenu._mapMenuAnimator = mapUI.GetComponent<Animator>();
-            mapUI.SetActive(false);
-            map.mapOverlayUI.SetActive(false);
-            return map;
         }
     }
 }
