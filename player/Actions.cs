@@ -157,6 +157,15 @@ namespace Player
             current = output;
             var go = GameObject.Find(name);
             if (go == null) { output?.Write("[action] no active object named " + name); return; }
+            // The click arrives inside the next frame, as the event system's input does (loads it asks for wait for the frame end).
+            Action send = null;
+            send = () => { Engine.BeforeUpdate -= send; Send(go, name); };
+            Engine.BeforeUpdate += send;
+            Frames(1);
+        }
+
+        void Send(GameObject go, string name)
+        {
             var data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, position = ScreenPoint(go), clickCount = 1, eligibleForClick = true };
             data.pressPosition = data.position;
             var pressed = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler);
@@ -164,7 +173,6 @@ namespace Player
             if (pressed != null) ExecuteEvents.Execute(pressed, data, ExecuteEvents.pointerUpHandler);
             var clicked = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerClickHandler);
             if (pressed == null && clicked == null) output?.Write("[action] " + name + " handles no click");
-            Frames(1);
         }
     }
 }

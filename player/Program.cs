@@ -130,8 +130,9 @@ namespace Player
                 Action build = Builder(name);
                 Engine.RegisterScene(name, () =>
                 {
-                    // The boot objects live in the scene the game starts in, as in the editor.
-                    if (!booted) { booted = true; Boot.Objects(); }
+                    // The boot objects live in the scene the game starts in, as in the editor (again when it
+                    // loads after the game state object went, as reset progress does).
+                    if (!booted || (name == firstScene && GameStateManager.instance == null)) { booted = true; Boot.Objects(); }
                     build();
                 });
             }

@@ -434,7 +434,7 @@ public class AnalyticsManager
         case "Photos":
         case "Publish":
         case "Videos":
-        case "Photobooth":
+        case "PhotoBooth":
             sceneName = sceneName.ToLower();
             break;
         case "MissionsOverview":

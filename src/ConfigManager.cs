@@ -648,6 +648,10 @@ public class ConfigManager : MonoBehaviour
             {
                 return false;
             }
+            if (appVersion > minVersion)
+            {
+                return true;
+            }
         }
         return true;
     }

@@ -47,6 +47,7 @@ public class DropdownButton : MonoBehaviour
             {
                 string item = items[i];
                 Button button = Instantiate(itemTemplate, list);
+                button.name = "Item " + i;
                 button.gameObject.SetActive(true);
                 button.GetComponent<RectTransform>().anchoredPosition = new Vector2(0f, -i * itemHeight);
                 Text text = button.GetComponentInChildren<Text>();

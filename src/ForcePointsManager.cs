@@ -76,7 +76,7 @@ public class ForcePointsManager
 	}
 
 	public int totalForcePoints() {
-		return 999999999;
+		return forcePoints;
 	}
 
 	public void resetForcePoints() {

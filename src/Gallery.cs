@@ -74,6 +74,7 @@ public class Gallery : MonoBehaviour
     private void addThumb(GalleryItem item)
     {
         GameObject go = Instantiate(thumbTemplate.gameObject);
+        go.name = "GalleryThumb " + item.id;
         go.transform.SetParent(content, false);
         GalleryThumb thumb = go.GetComponent<GalleryThumb>();
         // Filled in before activation, because an enabled tile starts loading its picture.

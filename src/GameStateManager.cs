@@ -71,7 +71,7 @@ public class GameStateManager : MonoBehaviour
         get
         {
             // True from the moment a delayed load is scheduled until LoadLevel finishes. Both
-            // flags are cleared together only at the end of LoadLevel.
+            // flags are cleared together at the end of LoadLevel, or when a load finds no scene.
             return currentlyLoading || currentlyLoadingDelayed;
         }
     }
@@ -299,12 +299,14 @@ public class GameStateManager : MonoBehaviour
                     // though nothing is loaded.
                     Debug.LogError("GameStateManager: scene not found " + previousLocationScene.scene);
                     currentlyLoading = false;
+                    currentlyLoadingDelayed = false;
                 }
             }
             else
             {
                 Debug.LogError("GameStateManager: no previous view to go back to");
                 currentlyLoading = false;
+                currentlyLoadingDelayed = false;
             }
         }
         else
@@ -331,6 +333,7 @@ public class GameStateManager : MonoBehaviour
                 // On an unknown scene, the history and current scene stay unchanged and the lock
                 // is released.
                 currentlyLoading = false;
+                currentlyLoadingDelayed = false;
                 Debug.LogError("GameStateManager: scene not found " + scene);
             }
         }

@@ -136,7 +136,7 @@ public class GarageForceDelete : MonoBehaviour
         LeakTrackingRx.Track(rBodies.ToObservable().SelectMany(x => x.OnCollisionEnterAsObservable()))
             .Subscribe(collision =>
             {
-                ModelPhysics.s_frameCollisions++;
+                s_frameCollisions++;
                 if(s_frameCollisions > 35 
                    || collision.contacts.Length == 0
                    || (collision.collider.gameObject.GetComponent<Rigidbody>() != null

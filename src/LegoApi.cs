@@ -56,10 +56,16 @@ public class LegoApi : MonoBehaviour
     }
 
     /// <summary>
-    /// Downloads the image and raises OnLoadPrivateImage with it; a failed download raises nothing.
+    /// Downloads the image for the signed-in player and raises OnLoadPrivateImage with it; without a
+    /// sign-in, or when the download fails, it raises nothing.
     /// </summary>
     public void loadPrivateImage(string url)
     {
+        if (!MyLego.LegoIdSdk.IsSignedIn)
+        {
+            Debug.Log("LegoApi: not signed in, private image not loaded: " + url);
+            return;
+        }
         StartCoroutine(loadPrivateImageAsync(url));
     }
 

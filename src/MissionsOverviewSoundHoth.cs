@@ -31,7 +31,7 @@ public class MissionsOverviewSoundHoth : MonoBehaviour {
 			battleStationAudio.Play();
 		}
 
-		if(rot > SCREEN_AUDIO_ANGLE_IN) {
+		if(rot < SCREEN_AUDIO_ANGLE_OUT) {
 			battleStationAudioVolume = 1.0f;
 		}
 

@@ -19,7 +19,7 @@ public class ModelSegment : MonoBehaviour
 	public const string CONNECTOR_PREFIX = "Connector_";
 	public const string ROOT_NAME = "Core";
 	// connector names end in a counter in any of these forms: "Engine 1", "L_Wing_2", "Gun (1)"
-	static readonly Regex CONNECTOR_NAME = new Regex(@"^(?:" + CONNECTOR_PREFIX + @")?(.*?)(?:[ _]\(?\d+\)?)?$");
+	static readonly Regex CONNECTOR_NAME = new Regex(@"^(?:" + CONNECTOR_PREFIX + @")?(.*?)(?:[ _]?\(?\d+\)?)?$");
 	static readonly Dictionary<string, GameObject> _prefabCache = new Dictionary<string, GameObject>();
 
 	public string prefabAssetPath = "Models/";

@@ -64,6 +64,7 @@ public class VideoLoader : MonoBehaviour
             int likes;
             int.TryParse(LegoApi.Field(video, "likes"), out likes);
             VideoThumb thumb = Instantiate(thumbTemplate.gameObject).GetComponent<VideoThumb>();
+            thumb.name = "Video " + entry.Key;
             thumb.transform.SetParent(videos.contentHolder, false);
             thumb.gameObject.SetActive(true);
             thumb.setUp(videos, entry.Key, LegoApi.Field(video, "title"), LegoApi.Field(video, "category"),

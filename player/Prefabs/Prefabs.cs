@@ -19,6 +19,9 @@ namespace Player
             foreach (var location in new[] { "Wheel", "Hoth", "Jakku", "Lothal" })
                 Engine.RegisterResource("Locations/Models/" + location, () => Kit.Model(location, null));
             SettingsPrefab.Register();
+            Models.Register();
+            MissionPrefabs.Register();
+            Minifigs.Register();
         }
 
         static Object LoadingScreen()

@@ -25,22 +25,33 @@ namespace Player
             settings.vibrateButton = (RectTransform)Kit.Ui("VibrationRow", canvas.transform, 0, 60, 800, 100).transform;
             settings.vibrationText = Kit.Text("VibrationText", settings.vibrateButton, "", -200, 0, 400, 80);
             settings.vibrationSwitch = Switch("VibrationSwitch", settings.vibrateButton);
-            settings.languageButton = (RectTransform)Kit.Button("LanguageButton", canvas.transform, settings.showLanguageSelect, 0, -166.7f, 800, 100).transform;
+            settings.languageButton = (RectTransform)Button(settings, "LanguageButton", canvas.transform, "showLanguageSelect", 0, -166.7f, 800, 100).transform;
             settings.languageText = Kit.Text("LanguageText", settings.languageButton, "", 0, 0, 700, 80);
             var legoId = Kit.Button("LegoIDButton", canvas.transform, null, 0, -300, 400, 100);
             settings.legoIDButton = legoId;
+            Kit.Text("LegoIDText", legoId.transform, "", 0, 0, 380, 80);
             settings.legoIdButton = (RectTransform)legoId.transform;
             settings.languageDropdown = (RectTransform)Kit.Panel("LanguageDropdown", canvas.transform).transform;
-            settings.languageDropdownBackground = (RectTransform)Kit.Button("LanguageDropdownBackground", settings.languageDropdown, settings.closeLanguageSelect, 0, 0, 1920, 1080).transform;
+            settings.languageDropdownBackground = (RectTransform)Button(settings, "LanguageDropdownBackground", settings.languageDropdown, "closeLanguageSelect", 0, 0, 1920, 1080).transform;
             settings.languageDropdownContainer = (RectTransform)Kit.Ui("LanguageList", settings.languageDropdown, 0, 0, 600, 900).transform;
-            Kit.Button("SettingsCloseButton", canvas.transform, settings.Close, 860, 460);
-            Kit.Button("TermsButton", canvas.transform, settings.showTerms, -600, -460);
-            Kit.Button("PolicyButton", canvas.transform, settings.showPolicy, -400, -460);
-            Kit.Button("CookiesButton", canvas.transform, settings.showCookies, -200, -460);
-            Kit.Button("ResetProgressButton", canvas.transform, settings.resetProgress, 200, -460);
-            Kit.Button("UnlockAllPartsButton", canvas.transform, settings.unlockAllParts, 400, -460);
-            Kit.Button("CompleteAllMissionsButton", canvas.transform, settings.completeAllMissions, 600, -460);
+            Button(settings, "SettingsCloseButton", canvas.transform, "Close", 860, 460);
+            Button(settings, "TermsButton", canvas.transform, "showTerms", -600, -460);
+            Button(settings, "PolicyButton", canvas.transform, "showPolicy", -400, -460);
+            Button(settings, "CookiesButton", canvas.transform, "showCookies", -200, -460);
+            Button(settings, "ResetProgressButton", canvas.transform, "resetProgress", 200, -460);
+            Button(settings, "UnlockAllPartsButton", canvas.transform, "unlockAllParts", 400, -460);
+            Button(settings, "CompleteAllMissionsButton", canvas.transform, "completeAllMissions", 600, -460);
             return canvas.gameObject;
+        }
+
+        /// <summary>A button whose click calls the settings method, copied with the prefab as an editor-set entry is.</summary>
+        static Button Button(Settings settings, string name, Transform parent, string method, float x, float y, float w = 160, float h = 80)
+        {
+            var button = Kit.Button(name, parent, null, x, y, w, h);
+            var click = button.gameObject.AddComponent<PrefabClick>();
+            click.target = settings;
+            click.method = method;
+            return button;
         }
 
         static Switch Switch(string name, Transform parent)

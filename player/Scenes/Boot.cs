@@ -21,6 +21,7 @@ namespace Player
             manager.killswitchScreen = screen;
             manager.killswitchTitle = Kit.Text("KillSwitchTitle", screen.transform, "", 0, 120, 900, 80);
             manager.killswitchText = Kit.Text("KillSwitchText", screen.transform, "", 0, 0, 900, 200);
+            Kit.Go("LegoIDLogin").AddComponent<LegoIDLogin>();
         }
 
         /// <summary>The scene's SoundManager; ambient events (playing on awake) fade in when it starts.</summary>

@@ -14,8 +14,10 @@ namespace Player
             Kit.EventSystem();
             Boot.Sounds(SoundEvent.GENERAL_AMBIENT);
 
-            // 3D ships: the first child of the container is the authored pose every ship spins from.
-            var ships = Kit.Go("Ships", null, new Vector3(0, 0, 0));
+            // 3D ships: the first child of the container is the authored pose every ship spins from; the
+            // container sits in the transform the hold-to-delete shakes.
+            var shake = Kit.Go("Shake");
+            var ships = Kit.Go("Ships", shake.transform);
             var pose = Kit.Go("ShipPose", ships.transform);
             pose.transform.rotation = Quaternion.Euler(300f, 180f, 20f);
             var ships3D = ships.AddComponent<Garage3DShipContainer>();
@@ -40,6 +42,7 @@ namespace Player
             var snap = scroll.AddComponent<SnapScrollList>();
             snap.m_scrollRect = scrollRect;
             snap.m_itemContainer = contentRT;
+            snap.Vertical.Value = false;
             var slots = content.AddComponent<GarageShipContainer>();
             slots.mainHud = hud;
             slots.shipContainerPrefab = Engine.Asset(() =>
@@ -61,33 +64,33 @@ namespace Player
             hud._sizeBar = Bar("SizeBar", hudGo.transform, 60);
             Kit.Button("BackButton", hudGo.transform, hud.BackClicked, -860, 460);
             Kit.Button("AddButton", hudGo.transform, hud.AddClicked, 860, -460);
-            hud._deleteButton = Kit.Button("DeleteButton", hudGo.transform, hud.DeleteClicked, 860, 460);
             hud._leftArrow = Kit.Button("LeftArrow", hudGo.transform, hud.LeftClicked, -800, 0, 80, 120);
             hud._rightArrow = Kit.Button("RightArrow", hudGo.transform, hud.RightClicked, 800, 0, 80, 120);
 
-            // Delete panel
+            // Delete panel: GarageDeleteHUD.Delete takes two arguments, so no button confirms from it; the
+            // hold-to-delete button calls it.
             var deleteGo = Kit.Panel("DeletePanel", canvas.transform);
             deleteGo.AddComponent<CanvasGroup>();
             var deleteHud = deleteGo.AddComponent<GarageDeleteHUD>();
             deleteHud.main = hud;
-            Kit.Button("ConfirmDeleteButton", deleteGo.transform, () => deleteHud.Delete(), -200, -200);
-            Kit.Button("CancelDeleteButton", deleteGo.transform, deleteHud.Hide, 200, -200);
             deleteGo.SetActive(false);
             hud._deleteHud = deleteHud;
 
-            // Hold-to-delete
+            // Hold-to-delete: the HUD's delete button, which ReloadShips hides when one ship is left.
             var force = ForceUI(canvas.transform, camera);
-            var holdButton = Kit.Button("ForceDeleteButton", hudGo.transform, null, 600, 460, 120, 120);
+            var holdButton = Kit.Button("DeleteButton", hudGo.transform, null, 860, 460, 120, 120);
+            hud._deleteButton = holdButton;
             var forceDelete = holdButton.gameObject.AddComponent<GarageForceDelete>();
             forceDelete.m_garageHUD = hud;
-            forceDelete.m_shakeTransform = Kit.Go("Shake", ships.transform).transform;
+            forceDelete.m_shakeTransform = shake.transform;
             forceDelete.m_forceController = force;
             forceDelete.m_forceDeleteButton = holdButton;
             forceDelete.m_shipContainer = ships.transform;
             forceDelete.m_shipList = snap;
 
             // The droid that walks in when the garage is empty
-            var droid = HangarScene.DroidSet(null);
+            var droid = HangarScene.DroidSet(null, new Vector3(0, -2, 0));
+            droid.moveDuration = 3;
             var way = droid.waypointsContainer.GetComponentsInChildren<Waypoint>();
             var garageDroid = Kit.Go("GarageDroid").AddComponent<GarageDroid>();
             garageDroid.droid = droid;
@@ -127,7 +130,23 @@ namespace Player
             bar.title = Kit.Text(name + "Title", go.transform, "", -300, 0, 200, 40);
             bar.segments = new Image[10];
             for (int i = 0; i < 10; i++) bar.segments[i] = Kit.Image("Segment" + i, go.transform, -180 + i * 40, 0, 36, 30);
+            var readout = go.AddComponent<LitSegments>();
+            readout.bar = bar;
+            readout.text = Kit.Text(name + "Lit", go.transform, "", 260, 0, 100, 40);
             return bar;
+        }
+    }
+
+    /// <summary>What a player reads off a bar of segments: how many are lit, as a text the output prints.</summary>
+    public class LitSegments : MonoBehaviour
+    {
+        public PowerBar bar;
+        public Text text;
+
+        void LateUpdate()
+        {
+            int lit = System.Array.FindAll(bar.segments, s => s.color != bar.offColor).Length;
+            text.text = lit + "/" + bar.segments.Length;
         }
     }
 }

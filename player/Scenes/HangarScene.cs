@@ -35,7 +35,7 @@ namespace Player
             hatch._hatchMask = Kit.Model("HatchMask", set.transform, new Vector3(0, -1.2f, 0));
             var noise = Kit.Go("NoiseContainer", set.transform);
 
-            var droid = DroidSet(set.transform);
+            var droid = DroidSet(set.transform, new Vector3(-4, -1, 2));
 
             // UI
             var canvas = Kit.Canvas("HangarCanvas");
@@ -72,8 +72,12 @@ namespace Player
             var shipIcon = Kit.Image("ShipIcon", canvas.transform, 0, 0, 80, 80).gameObject;
             hangarShip.shipIcon = shipIcon;
             hangarShip.shipIconNumber = Kit.Text("ShipIconNumber", shipIcon.transform).gameObject;
+            shipIcon.SetActive(false);
 
-            var newParts = Kit.Image("NewPartsBadge", builderButton.transform, 60, 40, 40, 40).gameObject;
+            // The new-parts dot by the hatch: shown with the main view, it counts PartsManager's new parts.
+            var newPartsImage = Kit.Image("NewPartsBadge", canvas.transform, 250, -250, 40, 40);
+            newPartsImage.raycastTarget = false;
+            var newParts = newPartsImage.gameObject;
             newParts.AddComponent<HangarNewPartsContainer>().text = Kit.Text("NewPartsCount", newParts.transform, "", 0, 0, 40, 40);
 
             var forceMeter = ForceMeterUI(canvas.transform);
@@ -102,17 +106,27 @@ namespace Player
             menu.droid = droid;
             menu.droidHitArea = droid.droidBody;
             menu.droidCanvas = droidCanvas;
-            menu.droidMenuAnimator = Kit.Animator(droidCanvas.gameObject, "droidMenuIntroReverse", "droidMenuIntro");
-            menu.flicker = Flicker("DroidMenuBackground", droidCanvas.transform);
-            Kit.Button("SettingsButton", droidCanvas.transform, menu.showSettings, 0, 0, 300, 100);
-            var close = Kit.Button("DroidMenuCloseButton", droidCanvas.transform, menu.closeDroidMenu, 800, 420);
+            // The menu's clips show its panel on the intro and hide it once the reverse intro has played.
+            var menuPanel = Kit.Panel("DroidMenuPanel", droidCanvas.transform);
+            menu.droidMenuAnimator = Kit.Animator(droidCanvas.gameObject);
+            menu.droidMenuAnimator.AddState("droidMenuIntroReverse", 0.5f);
+            menu.droidMenuAnimator.AddState("droidMenuHidden", 1f, new ShowOnState { target = menuPanel, active = false });
+            menu.droidMenuAnimator.AddState("droidMenuIntro", 0.5f, new ShowOnState { target = menuPanel, active = true });
+            menu.droidMenuAnimator.AddTransition("droidMenuIntroReverse", "droidMenuHidden");
+            menu.flicker = Flicker("DroidMenuBackground", menuPanel.transform);
+            Kit.Button("SettingsButton", menuPanel.transform, menu.showSettings, 0, 0, 300, 100);
+            Kit.Button("MissionsLogButton", menuPanel.transform, () => GameStateManager.instance.loadSceneDelayed(Scene.MISSIONSLOG), 0, -150, 300, 100);
+            var close = Kit.Button("DroidMenuCloseButton", menuPanel.transform, menu.closeDroidMenu, 800, 420);
             menu.closeButton = close.transform;
+            menuPanel.SetActive(false);
             var manager = menuGo.AddComponent<DroidManager>();
             manager.droid = droid;
             manager.hangarTutorial = tutorial;
             manager.cameraSwipeController = swipe;
             manager.mainCameraStartPosition = cameraStart.transform;
             manager.forceMeter = forceMeter;
+            forceMeter.cameraSwipeController = swipe;
+            forceMeter.droidMenu = menu;
             manager.disableScriptsDuringMenu = new MonoBehaviour[] { hatchClick, swipe };
             manager.disableGameObjectsDuringMenu = new[] { mainUI };
             manager.disableGameObjectsDuringAssembly = new[] { mainUI, forceMeter.gameObject };
@@ -126,8 +140,16 @@ namespace Player
             select.OnCharacterSelected = new SelectPilot.CharacterSelectedEvent();
             select.OnCharacterSelected.AddListener(hangar.CharacterSelected);
             Kit.Button("SelectPilotBackButton", selectGo.transform, select.Hide, -860, 460);
+            // The picker lays its items out from its top-left corner, as a horizontal scroll's content.
             var pickerArea = Kit.Ui("PilotScroll", selectGo.transform, 0, 0, 1800, 800);
             var pickerGo = Kit.Ui("CharacterPicker", pickerArea.transform, 0, 0, 1800, 800);
+            var pickerRT = (RectTransform)pickerGo.transform;
+            pickerRT.anchorMin = pickerRT.anchorMax = pickerRT.pivot = new Vector2(0, 1);
+            pickerRT.anchoredPosition = Vector2.zero;
+            var pilotScroll = pickerArea.AddComponent<ScrollRect>();
+            pilotScroll.vertical = false;
+            pilotScroll.content = pickerRT;
+            pilotScroll.viewport = (RectTransform)pickerArea.transform;
             var picker = pickerGo.AddComponent<CharacterPicker>();
             picker._characterContainer = PilotItem(picker);
             selectGo.SetActive(false);
@@ -158,10 +180,13 @@ namespace Player
             hangar.newPartsObject = newParts;
         }
 
-        /// <summary>The droid, its floor and a ring of four waypoints joined by straight splines.</summary>
-        public static Droid DroidSet(Transform parent)
+        /// <summary>
+        /// The droid, its floor and a ring of four waypoints around `at` joined by straight splines. The root stays at
+        /// the origin: Droid reads the splines' points both as world and as its container's local positions.
+        /// </summary>
+        public static Droid DroidSet(Transform parent, Vector3 at)
         {
-            var root = Kit.Go("Droid", parent, new Vector3(-4, -1, 2));
+            var root = Kit.Go("Droid", parent);
             var droid = root.AddComponent<Droid>();
             var floor = Kit.Go("Floor", root.transform);
             floor.transform.rotation = Quaternion.Euler(90, 0, 0);
@@ -185,7 +210,7 @@ namespace Player
             var points = new Waypoint[4];
             for (int i = 0; i < 4; i++)
             {
-                var w = Kit.Model("Waypoint" + i, ways.transform, corners[i]);
+                var w = Kit.Model("Waypoint" + i, ways.transform, at + corners[i]);
                 points[i] = w.AddComponent<Waypoint>();
             }
             for (int i = 0; i < 4; i++)
@@ -220,6 +245,8 @@ namespace Player
             return Engine.Asset(() =>
             {
                 var go = Kit.Ui("PilotItem", Kit.Canvas("PilotItemTemplate").transform, 0, 0, 378, 322);
+                var rt = (RectTransform)go.transform;
+                rt.anchorMin = rt.anchorMax = new Vector2(0, 1);
                 var item = go.AddComponent<CharacterPickerItem>();
                 item.itemFrame = Kit.Image("Frame", go.transform, 0, 0, 378, 322);
                 item.itemPortrait = Kit.Image("Portrait", go.transform, 0, 0, 300, 260);
@@ -228,8 +255,8 @@ namespace Player
                 item.normalFrameSprite = Kit.Sprite("frame_normal");
                 item.selectedFrameSprite = Kit.Sprite("frame_selected");
                 item.characterPicker = picker;
-                var button = go.AddComponent<Button>();
-                button.onClick.AddListener(item.itemSelected);
+                go.AddComponent<ButtonSound>();
+                go.AddComponent<CharacterPickerItemDown>().characterPickerItem = item;
                 item.pickerButton = go;
                 go.transform.SetParent(null, false);
                 return item;
@@ -247,9 +274,19 @@ namespace Player
             meter.badgeCircle = Kit.Image("BadgeCircle", go.transform, -450, 0, 80, 80);
             meter.animationIcon = Kit.Image("AnimationIcon", go.transform, -450, 0, 80, 80);
             meter.infoIcon = Kit.Image("InfoIcon", go.transform, 460, 0, 40, 40);
+            Kit.Button("ForceInfoButton", go.transform, meter.showInfoScreen, 460, 0, 60, 60);
             meter.forceBarTransform = (RectTransform)Kit.Image("ForceBar", go.transform, 0, -30, 900, 10).transform;
             meter.levelupSound = Kit.Audio(go, "force_levelup");
             return meter;
         }
+    }
+
+    /// <summary>What a state's clip does to an object's active flag: sets it on entering the state.</summary>
+    public class ShowOnState : StateMachineBehaviour
+    {
+        public GameObject target;
+        public bool active;
+
+        public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { target.SetActive(active); }
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for FullSerializer's fsSerializer, on Newtonsoft.Json. What it writes: public fields and
-// [SerializeField] fields (not [NonSerialized]), properties with a public getter and a setter of any
-// access (private setters included; indexers excluded), enums by name, lists, arrays, dictionaries,
+// [SerializeField] fields (not [NonSerialized]), auto-properties (or [fsProperty] ones) with a public getter and a
+// setter of any access (private setters included; indexers excluded; as fsConfig.SerializeNonAutoProperties = false), enums by name, lists, arrays, dictionaries,
 // nullable DateTime (ISO 8601), "$type" where the runtime type differs from the declared one. Unity
 // structs (Vector2/3/4, Quaternion, Color, Color32, ...) are written as their fields (x/y/z/w, r/g/b/a);
 // members holding Unity objects (GameObject, Sprite, ...) are left out. Types without a parameterless
@@ -88,7 +88,8 @@ namespace FullSerializer
                             members.Add(f);
                     if (IsUnityStruct(type)) continue;
                     foreach (PropertyInfo p in t.GetProperties(flags | BindingFlags.DeclaredOnly))
-                        if (p.GetMethod != null && p.GetMethod.IsPublic && p.SetMethod != null && p.GetIndexParameters().Length == 0)
+                        if (p.GetMethod != null && p.GetMethod.IsPublic && p.SetMethod != null && p.GetIndexParameters().Length == 0
+                            && (t.GetField("<" + p.Name + ">k__BackingField", flags | BindingFlags.DeclaredOnly) != null || Has(p, "fsPropertyAttribute")))
                             members.Add(p);
                 }
                 HashSet<string> names = new HashSet<string>();

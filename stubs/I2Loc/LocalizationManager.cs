@@ -20,6 +20,12 @@ namespace I2.Loc
 
         public static List<LanguageSource> Sources = new List<LanguageSource>();
 
+        // A reset of the engine (a new program start) forgets the language and the imported terms.
+        static LocalizationManager()
+        {
+            Engine.AfterReset += () => { currentLanguage = currentCode = null; shipped.mTerms.Clear(); Sources.Clear(); };
+        }
+
         /// <summary>Raised by LocalizeAll so that text on screen can be refreshed.</summary>
         public static event Action OnLocalizeEvent;
 

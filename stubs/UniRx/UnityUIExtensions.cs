@@ -38,10 +38,14 @@ namespace UniRx
             return button.onClick.AsObservable();
         }
 
-        /// <summary>Each scroll position change (normalized position), without an initial value.</summary>
+        /// <summary>The current normalized position on subscribe, then each change.</summary>
         public static IObservable<Vector2> OnValueChangedAsObservable(this ScrollRect scrollRect)
         {
-            return scrollRect.onValueChanged.AsObservable();
+            return Observable.Create<Vector2>(o =>
+            {
+                o.OnNext(scrollRect.normalizedPosition);
+                return scrollRect.onValueChanged.AsObservable().Subscribe(o);
+            });
         }
     }
 }

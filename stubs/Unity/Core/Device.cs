@@ -21,7 +21,10 @@ namespace UnityEngine
     public static class SystemInfo
     {
         public static int processorCount => Environment.ProcessorCount;
-        public static bool supportsVibration => true;
+        /// <summary>Whether the device has a vibrator; a host may set it (back to true on Engine.Reset).</summary>
+        public static bool supportsVibration { get; set; } = true;
+
+        static SystemInfo() { Engine.AfterReset += () => supportsVibration = true; }
     }
 
     public static class QualitySettings

@@ -2,7 +2,8 @@
 // AudioMixerGroup (UnityEngine.Audio). There is no audio device: a source only keeps its play
 // position, which advances in real time (Time.unscaledDeltaTime) times |pitch|, so isPlaying ends
 // when a non-looping clip of nonzero length has played through. OnPlayStateChanged reports
-// "play", "stop", "pause", "unpause", "oneshot" and "end" (clip played through) so a host can print them.
+// "play", "stop", "pause", "unpause", "oneshot", "end" (clip played through) and "volume A -> B" (a fade: a
+// run of volume changes in one direction over several frames on a source that was playing, once it settles) so a host can print them.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Audio;
@@ -48,8 +49,32 @@ namespace UnityEngine
         [NonSerialized] private bool paused;
         [NonSerialized] private float delay;
         [NonSerialized] private float position;
+        [NonSerialized] private float changeFrom = -1f;
+        [NonSerialized] private int changeFrame, changeStart;
+        [NonSerialized] private bool changeHeard;
 
-        public float volume { get { return m_Volume; } set { m_Volume = Mathf.Clamp01(value); } }
+        public float volume
+        {
+            get { return m_Volume; }
+            set
+            {
+                float v = Mathf.Clamp01(value);
+                if (v == m_Volume) return;
+                // A change against the direction of the current run ends that run and starts another.
+                if (changeFrom >= 0f && (v - m_Volume) * (m_Volume - changeFrom) < 0f) EndChange();
+                if (changeFrom < 0f) { changeFrom = m_Volume; changeHeard = false; changeStart = Time.frameCount; }
+                changeHeard |= playing;
+                changeFrame = Time.frameCount;
+                m_Volume = v;
+            }
+        }
+
+        private void EndChange()
+        {
+            if (changeHeard && changeFrom != m_Volume && changeFrame > changeStart)
+                Report("volume " + changeFrom.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture) + " -> " + m_Volume.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture));
+            changeFrom = -1f;
+        }
         public float pitch { get { return m_Pitch; } set { m_Pitch = Mathf.Clamp(value, -3f, 3f); } }
 
         /// <summary>Play position in seconds within the clip.</summary>
@@ -116,6 +141,8 @@ namespace UnityEngine
 
         void Update()
         {
+            // Settled once a whole frame has passed without a change (scripts may set it before or after this).
+            if (changeFrom >= 0f && Time.frameCount > changeFrame + 1) EndChange();
             if (!playing || paused || AudioListener.pause || !enabled) return;
             float dt = Time.unscaledDeltaTime;
             if (delay > 0f)

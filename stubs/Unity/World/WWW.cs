@@ -36,6 +36,7 @@ namespace UnityEngine
 
         readonly CancellationTokenSource m_Cancel = new CancellationTokenSource();
         volatile bool m_Done;
+        readonly ManualResetEventSlim m_Finished = new ManualResetEventSlim();
         float m_Progress;
         byte[] m_Bytes = new byte[0];
         string m_Charset;
@@ -107,6 +108,7 @@ namespace UnityEngine
             error = err;
             m_Progress = 1f;
             m_Done = true;
+            m_Finished.Set();
         }
 
         public string url { get; private set; }
@@ -142,7 +144,11 @@ namespace UnityEngine
 
         public void LoadImageIntoTexture(Texture2D tex) { tex.LoadImage(m_Bytes); }
 
-        public override bool keepWaiting { get { return !m_Done; } }
+        /// <summary>Frames run faster than real time here, so a yielded request holds the frame until it finishes (at most
+        /// WaitMs): a coroutine resumes on the first frame after its yield, whatever the network's speed.</summary>
+        public override bool keepWaiting { get { if (!m_Done) m_Finished.Wait(WaitMs); return !m_Done; } }
+
+        public static int WaitMs = 5000;
 
         /// <summary>Aborts a request still running.</summary>
         public void Dispose() { if (!m_Done) m_Cancel.Cancel(); }

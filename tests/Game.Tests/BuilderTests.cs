@@ -1,0 +1,99 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The builder jobs through the start program: a new ship from the garage (core picker, parts by force, back saves),
+// the ship reopened from the hangar and edited, and painting with colour schemes, each surviving a restart.
+public class BuilderTests : GameTest
+{
+    static StoredSpecificationsManager Ships { get { return GameStateManager.instance.specificationsManager; } }
+    static string Parts(ModelSpecification spec) { return string.Join(",", spec.allPartsDictionary().Values.Select(x => x.fileName)); }
+
+    void NewShipInBuilder()
+    {
+        Start();
+        // as a mission reward would have: a core with wing connectors
+        PartsManager.Instance.unlockPart(PartsManager.Instance.partForName("XW_Core_Connectors"), true);
+        Act("click Hatch", "wait 4", "click AddButton", "wait 6");
+    }
+
+    [Fact]
+    public void CoreFromGaragePartsByForceSavedAndEditedFromHangar()
+    {
+        NewShipInBuilder();
+        var root = GameObject.Find("Core").GetComponent<ModelSegment>();
+        Act("click CoreItem OB1_Core", "wait 1", "click AcceptCoreButton", "wait 1");
+        Assert.Contains("[sound] play GENERIC_LOCKED", Output.Lines);
+        Assert.Null(root.Model.Value);
+
+        Act("click CoreItem XW_Core_Connectors", "wait 1", "click AcceptCoreButton", "wait 3");
+        Assert.Contains(Output.Lines, l => l.StartsWith("[analytics] LogEvent builder-add-core") && l.Contains("core-id=7"));
+        Assert.Equal("XW_Core_Connectors", root.Model.Value.name);
+
+        Act("hold Connector_Engine 0.2", "wait 2");
+        var picker = Object.FindObjectOfType<BlueprintPicker>();
+        Assert.Contains("EscapePod_Engine_02", picker.Prefabs.Value);
+        Assert.True(picker.IsLocked("XW_Engine"));
+        Act("hold Connector_Engine 3", "wait 1", "hold Connector_L_Wing 0.2", "wait 1", "hold Connector_L_Wing 3", "wait 1");
+        Assert.Equal(20, ForcePointsManager.Instance.totalForcePoints());
+        Assert.Equal(5f / 20, Object.FindObjectOfType<ModelStatsController>().sizeBar.power, 3);
+
+        Act("click BackButton", "wait 5");
+        Assert.Equal("Hangar", Application.loadedLevelName);
+        Assert.Equal("XW_Core_Connectors,EscapePod_Engine_02,EscapePod_L_Wing_02", Parts(Ships.currentShip));
+
+        // reopened from the hangar: the engine held off is left out on back
+        Act("click Hatch", "wait 2", "click BuilderButton", "wait 5", "hold Connector_Engine 0.2", "wait 1", "hold Connector_Engine 3", "wait 2", "click BackButton", "wait 5");
+        Assert.Single(Ships.userModelSpecifications);
+        Assert.Equal("XW_Core_Connectors,EscapePod_L_Wing_02", Parts(Ships.currentShip));
+
+        Restart();
+        Assert.Equal("XW_Core_Connectors,EscapePod_L_Wing_02", Parts(Ships.currentShip));
+    }
+
+    [Fact]
+    public void PaintsSlotsAddsAndDeletesSchemesKeptOnShipAndRestart()
+    {
+        NewShipInBuilder();
+        Act("click AcceptCoreButton", "wait 3", "hold Connector_Engine 0.2", "wait 2");
+        var r0 = GameObject.Find("Core").GetComponent<ModelSegment>();
+        foreach (var c in r0.GetConnectorsInTree(false)) System.Console.WriteLine("CONN " + c.name + " " + Camera.main.WorldToScreenPoint(c.position));
+        System.Console.WriteLine("SEL " + r0.SelectedConnector.Value + " " + Object.FindObjectOfType<CoreSelectionTransition>().BuilderActive.Value);
+        Act("hold Connector_Engine 3", "wait 1", "click PaintButton", "wait 2");
+        var picker = Object.FindObjectOfType<PaintingModeController>().m_colorPicker;
+        Assert.Contains("[analytics] LogEvent builder-color-menu {current-section=builder}", Output.Lines);
+        int builtIn = picker.Schemes.Value.Count;
+
+        // quadrants of the centred scheme: slot 0, slot 2, slot 1 (the default is protected: the first edit clones it)
+        Act("tap 1000,200", "wait 2", "click Color906Hex0XFFE330", "wait 1", "click AcceptSchemeButton", "wait 2",
+            "tap 1000,120", "wait 2", "click Color903Hex0X00056C", "wait 1", "click AcceptSchemeButton", "wait 2",
+            "tap 920,120", "wait 2", "click Color909Hex0XF90B00", "wait 1", "click AcceptSchemeButton", "wait 2");
+        var painted = new[] { BrickColor.Color906Hex0XFFE330, BrickColor.Color909Hex0XF90B00, BrickColor.Color903Hex0X00056C };
+        Assert.Equal(painted, picker.CurrentScheme.Value.Take(3));
+        Assert.Equal(builtIn + 1, picker.Schemes.Value.Count);
+        var root = GameObject.Find("Core").GetComponent<ModelSegment>();
+        Assert.Equal(painted, root.ActivePalette.Take(3).Select(x => x.BrickColor));
+
+        // ADD clones the current scheme, the hold on delete removes it again; the protected default can't go
+        var add = Player.Actions.ScreenPoint(picker.m_schemeList.ItemContainer.GetChild(0).gameObject);
+        Act("tap " + add.x + "," + add.y, "wait 3", "click AcceptSchemeButton", "wait 2");
+        Assert.Equal(builtIn + 2, picker.Schemes.Value.Count);
+        Act("hold DeleteSchemeButton 3", "wait 3");
+        Assert.Contains("[analytics] LogEvent builder-color-delete {current-section=builder}", Output.Lines);
+        Assert.Equal(builtIn + 1, picker.Schemes.Value.Count);
+        picker.m_schemeList.Snap(1, true);
+        Act("wait 1", "hold DeleteSchemeButton 3", "wait 3");
+        Assert.Equal(builtIn + 1, picker.Schemes.Value.Count);
+
+        Act("click BuildButton", "wait 1", "click BackButton", "wait 5");
+        foreach (var l in Output.Lines.Skip(Output.Lines.Count - 40)) System.Console.WriteLine(l);
+        var saved = Ships.currentShip.Core.ToPalette().Take(3).Select(x => x.BrickColor);
+        Assert.Equal(painted, saved);
+
+        Restart();
+        Assert.Equal(painted, Ships.currentShip.Core.ToPalette().Take(3).Select(x => x.BrickColor));
+        Act("click Hatch", "wait 2", "click BuilderButton", "wait 5");
+        Assert.Equal(painted, GameObject.Find("Core").GetComponent<ModelSegment>().ActivePalette.Take(3).Select(x => x.BrickColor));
+        Assert.Equal(builtIn + 1, Object.FindObjectOfType<PaintingModeController>().m_colorPicker.Schemes.Value.Count);
+    }
+}

@@ -1,0 +1,126 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// J19 videos, J20 gallery, J21 mission-bay billboard: the lists come from the example content files served by the
+// server stand-in, the screens are driven the way a player would.
+public class MediaTests : GameTest, IDisposable
+{
+    readonly string folder = Path.Combine(Path.GetTempPath(), "media-test-" + Guid.NewGuid().ToString("N"));
+    readonly StubServer.ContentServer server;
+
+    public MediaTests() : this(null) { }
+
+    MediaTests(string unused, [CallerFilePath] string here = "")
+    {
+        string source = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(here), "..", "..", "player", "content"));
+        foreach (string file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
+        {
+            string target = Path.Combine(folder, Path.GetRelativePath(source, file));
+            Directory.CreateDirectory(Path.GetDirectoryName(target));
+            File.Copy(file, target);
+        }
+        server = StubServer.ContentServer.Start(folder, 0, 60);
+    }
+
+    void StartOnline(string scene) { Start(scene, false, "127.0.0.1:" + server.Port, 0.5f); }
+
+    [Fact]
+    public void VideosFilterByCategoryPlayPauseSeekAndReplayAfterTheEnd()
+    {
+        StartOnline("Videos");
+        var videos = UnityEngine.Object.FindObjectOfType<Videos>();
+        var player = videos.mediaPlayer;
+
+        Act("click Dropdown", "click Item 2");
+        Assert.Equal("MOVIES", videos.dropdown.label.text);
+        Assert.Null(GameObject.Find("Video falcon"));
+        Assert.NotNull(GameObject.Find("Video walker"));
+        Act("click Dropdown", "click Item 0");
+        Assert.NotNull(GameObject.Find("Video falcon"));
+
+        Act("click Video falcon", "wait 2");
+        Assert.Equal(MEDIAPLAYER_STATE.PLAYING, player.GetCurrentState());
+        Assert.Contains("[analytics] LogEvent video-play {current-section=videos, video-id=falcon}", Output.Lines);
+        Assert.Equal("12", videos.likeButton.likesText.text);
+
+        Act("click PlayButton", "wait 1");
+        Assert.Equal(MEDIAPLAYER_STATE.PAUSED, player.GetCurrentState());
+        Assert.InRange(player.GetSeekPosition(), 1500, 2500);
+
+        // Played on, then the slider dragged to 62 of 100 seeks to 62 % of the 30 s.
+        Act("click PlayButton", "drag 400,100 1140,100 0.3");
+        Assert.InRange(player.GetSeekPosition(), 18500, 19000);
+
+        Act("wait 12");
+        Assert.True(player.isEnded());
+        Assert.Same(videos.texPlay, videos.btnPlay.image.sprite);
+        Act("click PlayButton", "wait 0.5");
+        Assert.Equal(MEDIAPLAYER_STATE.PLAYING, player.GetCurrentState());
+        Assert.InRange(player.GetSeekPosition(), 1, 1000);
+
+        Act("click CloseButton");
+        Assert.False(videos.videoUI.activeSelf);
+    }
+
+    [Fact]
+    public void GalleryShowsPublicPrivateInModerationAndRejectedItems()
+    {
+        StartOnline("Gallery");
+        GalleryThumb Tile(string id) => GameObject.Find("GalleryThumb " + id).GetComponent<GalleryThumb>();
+
+        var shown = Tile("g1");
+        Assert.True(shown.thumbNail.enabled);
+        Assert.Equal(12, shown.thumbNail.texture.width);
+        Assert.True(shown.likeButton.gameObject.activeSelf);
+        // Private: never signed in here, so it keeps the placeholder.
+        Assert.False(Tile("g2").thumbNail.enabled);
+        Assert.Contains("[log] LegoApi: not signed in, private image not loaded: http://gallery.example/private/g2.png", Output.Lines);
+        Assert.True(Tile("g3").pendingDisplay.activeSelf);
+        Assert.False(Tile("g3").likeButton.gameObject.activeSelf);
+        Assert.True(Tile("g4").rejectedDisplay.activeSelf);
+        Assert.False(Tile("g4").pendingDisplay.activeSelf);
+        Assert.Equal(3, UnityEngine.Object.FindObjectOfType<Gallery>().loadedImages);
+
+        Act("click GalleryThumb g1", "click LikeButton", "wait 0.2", "click LikeButton", "wait 0.2");
+        Assert.Equal("Built on Hoth", GameObject.Find("DetailDescription").GetComponent<Text>().text);
+        Assert.Equal("6", shown.likeButton.likesText.text);
+        Assert.Single(server.RequestLog, r => r.StartsWith("POST /likes.example/v3/g1"));
+    }
+
+    [Fact]
+    public void BillboardOpensFromTheOverviewAndPagesThroughThreePages()
+    {
+        StartOnline("MissionsOverview");
+        var ui = UnityEngine.Object.FindObjectOfType<BillboardUI>();
+        var content = ui.scrollRect.content;
+        Assert.Equal(3, content.childCount);
+        Assert.Equal(32, ui.billboardImageRenderer.material.mainTexture.width);
+        Assert.False(ui.GetComponent<Canvas>().enabled);
+
+        Act("tap Billboard");
+        Assert.True(ui.GetComponent<Canvas>().enabled);
+        Assert.False(ui.leftButton.image.enabled);
+        Act("click BillboardRight", "wait 1", "click BillboardRight", "wait 1", "click BillboardRight", "wait 1");
+        Assert.Equal(-5120f, content.anchoredPosition.x, 1);
+        Assert.False(ui.rightButton.image.enabled);
+        Act("click BillboardLeft", "wait 1");
+        Assert.Equal(-2560f, content.anchoredPosition.x, 1);
+        Assert.Equal(3, server.RequestLog.Count(r => r.Contains("/images/page")));
+
+        Act("click BillboardClose");
+        Assert.False(ui.GetComponent<Canvas>().enabled);
+        Assert.True(UnityEngine.Object.FindObjectOfType<MissionsOverviewController>().enabled);
+    }
+
+    public new void Dispose()
+    {
+        base.Dispose();
+        server.Stop();
+        try { Directory.Delete(folder, true); } catch (IOException) { }
+    }
+}

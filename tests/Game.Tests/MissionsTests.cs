@@ -1,0 +1,145 @@
+using System.Linq;
+using UniRx;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// The mission jobs through the start program's scenes: the overview's offer (J12), the briefing and the mission
+// build (J13), completion and rewards (J14), the missions log and its replay (J15).
+public class MissionsTests : GameTest
+{
+    // The builder's force attaches a part the same way: a connector's prefab loaded attached.
+    static void Attach(string connector, string part)
+    {
+        var ship = Object.FindObjectOfType<MissionsBuilderController>().Ship;
+        ship.ToggleConnectorPrefabAsync(GameObject.Find(connector).transform, part, true, false).Subscribe();
+    }
+
+    static Mission Current { get { return GameStateManager.instance.currentMission; } }
+
+    // Overview -> first pilot -> briefing (typing skipped) -> OK -> builder, briefing overlay closed.
+    void ToBuilder(string overview)
+    {
+        Start(overview, seconds: 2);
+        Act("tap SpawnPoint1", "wait 2", "click BriefingBackground", "click OkButton", "wait 3", "click BriefingContinueButton", "wait 1");
+    }
+
+    // As an earlier run would have left it: mission 34 played and paid, its pilot met.
+    static void Played34()
+    {
+        var m = MissionsManager.Instance.missionForMissionNumber(34);
+        MissionsManager.Instance.unlockMission(m);
+        CharactersManager.Instance.unlockCharacter(m.legoCharacter);
+        MissionsManager.Instance.completedMission(m, m.startSpecification);
+        MissionsManager.Instance.giveRewardForMission(m);
+    }
+
+    [Fact]
+    public void FreshOverviewOffersMission34AndItsPilotOpensTheBriefing()
+    {
+        Start("MissionsOverview", seconds: 2);
+        Assert.Contains("[text] CurrentMission1: 34", Output.Lines);
+
+        Act("tap SpawnPoint1", "wait 2");
+
+        Assert.Equal("MissionsBriefing", Application.loadedLevelName);
+        Assert.Equal(34, Current.missionNumber);
+        Act("click BriefingBackground");
+        Assert.NotNull(GameObject.Find("OkButton"));
+        Assert.Null(GameObject.Find("ReplayButton"));
+    }
+
+    [Fact]
+    public void OverviewOffersStartPlanetOnFirstJakkuVisitAndSaysAllCompleteWhenNothingIsLeft()
+    {
+        Start("Jakku_MissionsOverview", seconds: 2);
+        Assert.Contains("[text] CurrentMission1: 79", Output.Lines);
+
+        MissionsManager.Instance.allMissions().ForEach(m => MissionsManager.Instance.completedMission(m));
+        Restart("MissionsOverview", 2);
+        Assert.Contains(Output.Lines, l => l.StartsWith("[dialog] info: !!!MISSIONBAY/ALLMISSIONSCOMPLETE1"));
+        Act("click InfoCloseButton", "wait 1");
+        Assert.Contains(Output.Lines, l => l.StartsWith("[dialog] info: !!!MISSIONBAY/ALLMISSIONSCOMPLETE2"));
+    }
+
+    [Fact]
+    public void MissionBuildShowsCompleteOnlyOnceTheTargetsAreMetAndAbortAsksFirst()
+    {
+        ToBuilder("MissionsOverview");
+        var ui = Object.FindObjectOfType<MissionsBuilderUI>();
+        var bars = ui.GetComponentsInChildren<PowerBar>();
+        Assert.Equal(new[] { "!!!GARAGE/STEERING" }, bars.Select(b => b.title.text));  // mission 34: steering 2 of 10
+
+        Attach("Connector_L_Wing", "Pirate_L_Wing");
+        Act("wait 0.5", "click CompleteMissionButton");
+        Assert.Contains("[action] no active object named CompleteMissionButton", Output.Lines);
+        Assert.Equal(0.1f, bars[0].power, 3);
+
+        Act("click AbortMissionButton");
+        Assert.Contains(Output.Lines, l => l.StartsWith("[dialog] confirm: !!!MISSIONBAY/ABORTBUILD"));
+        Act("click CancelButton", "wait 1");
+        Assert.Equal("Builder", Application.loadedLevelName);
+
+        Attach("Connector_R_Wing", "Pirate_R_Wing");
+        Act("wait 0.5", "click CompleteMissionButton", "wait 3");
+        Assert.Equal("MissionsCompleted", Application.loadedLevelName);
+    }
+
+    [Fact]
+    public void CompletionPaysTheRewardOnceAndSavesIt()
+    {
+        ToBuilder("MissionsOverview");
+        Attach("Connector_L_Wing", "Pirate_L_Wing");
+        Attach("Connector_R_Wing", "Pirate_R_Wing");
+        Act("wait 0.5", "click CompleteMissionButton", "wait 3", "click Part1Background", "click Part1ContinueButton", "wait 6");
+
+        Assert.Contains("[text] BadgeForce: 1000", Output.Lines);
+        Assert.Contains("[text] BadgeTitle: !!!MISSIONBAY/NEWENGINE", Output.Lines);
+        Act("click Part2ContinueButton", "wait 3");
+        Assert.Equal("Hangar", Application.loadedLevelName);
+
+        Restart("Builder");
+        Assert.Equal(1000, ForcePointsManager.Instance.totalForcePoints());
+        Assert.True(MissionsManager.Instance.missionForMissionNumber(34).completed);
+        var root = Object.FindObjectOfType<BlueprintPicker>().m_rootSegment;
+        Assert.Contains("Pirate_Engine_02", root.ListPrefabs(ModelSegmentType.Engine, true, false, null, null));
+    }
+
+    [Fact]
+    public void PlanetMissionEndsWithThePlanetOrWheelChoice()
+    {
+        ToBuilder("Hoth_MissionsOverview");
+        Assert.Equal(Location.Hoth, Current.location);
+        Object.FindObjectOfType<MissionsBuilderController>().completeMissionSelected();
+        Act("wait 3", "click Part1Background", "click Part1ContinueButton", "wait 8", "click Part2ContinueButton", "wait 2");
+
+        Assert.Contains("[text] PlanetLabel: !!!PLANETS/HOTH", Output.Lines);
+        Act("tap HothModel", "wait 4");
+        Assert.Equal("Hoth_MissionsOverview", Application.loadedLevelName);
+    }
+
+    [Fact]
+    public void LogListsThePilotsMissionsAndAReplayPays50()
+    {
+        Start("MissionsLog");
+        Played34();
+        Restart("MissionsLog", 2);
+
+        Act("click LogFilter", "click Item 2: Hoth", "wait 1");
+        Assert.Null(GameObject.Find("Pilot_LeiaOld"));
+        Act("click LogFilter", "click Item 1: Wheel", "wait 1", "click Pilot_LeiaOld", "wait 1");
+        var cells = Object.FindObjectsOfType<MissionsLogCharacterMissionItem>();
+        Assert.Equal(9, cells.Length);
+        Assert.Equal("frame_done", GameObject.Find("MissionCell2").GetComponent<Image>().sprite.name);   // 32, 34, 79
+        Assert.Equal("frame_open", GameObject.Find("MissionCell1").GetComponent<Image>().sprite.name);
+
+        Act("click MissionCell2", "wait 3", "click BriefingBackground", "click ReplayButton", "wait 3", "click BriefingContinueButton", "wait 1");
+        Assert.True(Current.replaying);
+        Attach("Connector_L_Wing", "Pirate_L_Wing");
+        Attach("Connector_R_Wing", "Pirate_R_Wing");
+        Act("wait 0.5", "click CompleteMissionButton", "wait 3", "click Part1Background", "click Part1ContinueButton", "wait 6");
+
+        Assert.Contains("[text] BadgeForce: 50", Output.Lines);
+        Assert.Equal(1050, ForcePointsManager.Instance.totalForcePoints());
+    }
+}

@@ -1,0 +1,73 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+// J4 settings: opened from the droid menu the way a player gets there; sound, language and reset progress.
+public class SettingsTests : GameTest, IDisposable
+{
+    readonly string content = Path.Combine(Path.GetTempPath(), "settings-content-" + Guid.NewGuid().ToString("N"));
+    StubServer.ContentServer server;
+
+    /// <summary>First run: the help bubble, the droid assembled by holding, the hangar bubble closed.</summary>
+    public static readonly string[] AssembleDroid = { "click InfoCloseButton", "hold 960,700 6", "wait 2", "click InfoCloseButton", "wait 3" };
+
+    void Until(Func<bool> done)
+    {
+        for (int i = 0; i < 300 && !done(); i++)
+        {
+            Player.Program.Step(Output);
+            Thread.Sleep(3);
+        }
+    }
+
+    /// <summary>A config server whose German config names a language CSV with the sign-in term.</summary>
+    void Serve()
+    {
+        string dir = Path.Combine(content, "config.example", "de-de", "go", "222", "ios");
+        Directory.CreateDirectory(dir);
+        File.WriteAllText(Path.Combine(dir, "1"), @"{ ""configuration"": { ""customvalues"": { ""csv_update_date"": ""1600000000"" },
+            ""assets"": { ""languagecsv"": ""https://config.example/language.csv"" } } }");
+        File.WriteAllText(Path.Combine(content, "config.example", "language.csv"), "Key;Type;Desc;English [en-US];German [de]\nSETTINGS/LOGIN;Text;;Log in;Anmelden\n");
+        server = StubServer.ContentServer.Start(content, 0, 60);
+    }
+
+    [Fact]
+    public void SoundOffIsRememberedLanguageSwitchesAndResetStartsAfresh()
+    {
+        Serve();
+        Start(offline: false, server: "127.0.0.1:" + server.Port);
+        Act(AssembleDroid);
+        Act("tap DroidBody", "wait 1", "click SettingsButton");
+        Assert.Contains("[text] VersionText: 1.1.1.32", Output.Lines);
+
+        Act("click SoundSwitch");
+        Assert.Equal(0f, AudioListener.volume);
+        Assert.Contains("[text] SoundText: !!!SETTINGS/SOUND : !!!SETTINGS/OFF", Output.Lines);
+
+        // The German row: the language switches and its CSV is fetched, so the sign-in label shows its term.
+        Act("click LanguageButton");
+        var german = UnityEngine.Object.FindObjectsOfType<LanguageSelectButton>().Single(b => b.languageKey == "de");
+        var p = Player.Actions.ScreenPoint(german.gameObject);
+        Act("tap " + p.x + "," + p.y);
+        Until(() => Output.Lines.Contains("[text] LegoIDText: ANMELDEN"));
+        Assert.Contains("[text] LegoIDText: ANMELDEN", Output.Lines);
+
+        Restart();
+        Assert.Equal(0f, AudioListener.volume);
+        Act("wait 3", "tap DroidBody", "wait 1", "click SettingsButton", "click ResetProgressButton", "wait 2");
+
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<DroidAssembly>());
+        Assert.Equal(0, ForcePointsManager.Instance.totalForcePoints());
+        Assert.False(PlayerPrefs.HasKey("key_sound"));
+    }
+
+    public new void Dispose()
+    {
+        server?.Stop();
+        base.Dispose();
+        try { Directory.Delete(content, true); } catch (IOException) { }
+    }
+}
