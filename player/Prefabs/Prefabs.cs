@@ -19,6 +19,7 @@ namespace Player
             foreach (var location in new[] { "Wheel", "Hoth", "Jakku", "Lothal" })
                 Engine.RegisterResource("Locations/Models/" + location, () => Kit.Model(location, null));
             SettingsPrefab.Register();
+            ButtonSounds.Register();
             Models.Register();
             MissionPrefabs.Register();
             Minifigs.Register();

@@ -44,10 +44,11 @@ namespace Player
             return canvas.gameObject;
         }
 
-        /// <summary>A button whose click calls the settings method, copied with the prefab as an editor-set entry is.</summary>
+        /// <summary>A button with its click sound whose click calls the settings method, copied with the prefab as an editor-set entry is.</summary>
         static Button Button(Settings settings, string name, Transform parent, string method, float x, float y, float w = 160, float h = 80)
         {
             var button = Kit.Button(name, parent, null, x, y, w, h);
+            button.gameObject.AddComponent<ButtonSound>();
             var click = button.gameObject.AddComponent<PrefabClick>();
             click.target = settings;
             click.method = method;

@@ -60,7 +60,7 @@ namespace Player
             var scroll = scrollGo.AddComponent<ScrollRect>();
             scroll.vertical = false;
             scroll.movementType = ScrollRect.MovementType.Unrestricted;
-            var contentGo = Kit.Ui("PlanetScrollContent", scrollGo.transform);
+            var contentGo = Kit.Ui("PlanetScrollContent", scrollGo.transform, 0, 0, 35, 112);
             contentGo.AddComponent<Image>().color = new Color(1, 1, 1, 0);
             scroll.content = (RectTransform)contentGo.transform;
             var content = contentGo.AddComponent<PlanetScrollContent>();

@@ -51,15 +51,20 @@ public class BuilderTests : GameTest
         Assert.Equal("XW_Core_Connectors,EscapePod_L_Wing_02", Parts(Ships.currentShip));
     }
 
+    // drags the scheme list so that scheme i comes to the centre
+    static string Centre(PaintingColorPicker picker, int i)
+    {
+        var p = Player.Actions.ScreenPoint(picker.m_schemeList.ItemContainer.GetChild(i).gameObject);
+        return "drag " + p.x + ",160 960,160 0.5";
+    }
+
     [Fact]
     public void PaintsSlotsAddsAndDeletesSchemesKeptOnShipAndRestart()
     {
         NewShipInBuilder();
-        Act("click AcceptCoreButton", "wait 3", "hold Connector_Engine 0.2", "wait 2");
-        var r0 = GameObject.Find("Core").GetComponent<ModelSegment>();
-        foreach (var c in r0.GetConnectorsInTree(false)) System.Console.WriteLine("CONN " + c.name + " " + Camera.main.WorldToScreenPoint(c.position));
-        System.Console.WriteLine("SEL " + r0.SelectedConnector.Value + " " + Object.FindObjectOfType<CoreSelectionTransition>().BuilderActive.Value);
-        Act("hold Connector_Engine 3", "wait 1", "click PaintButton", "wait 2");
+        Act("click AcceptCoreButton", "wait 3");
+        var engine = Player.Actions.ScreenPoint(GameObject.Find("Connector_Engine 2"));
+        Act("hold " + engine.x + "," + engine.y + " 0.2", "wait 2", "hold " + engine.x + "," + engine.y + " 3", "wait 1", "click PaintButton", "wait 2");
         var picker = Object.FindObjectOfType<PaintingModeController>().m_colorPicker;
         Assert.Contains("[analytics] LogEvent builder-color-menu {current-section=builder}", Output.Lines);
         int builtIn = picker.Schemes.Value.Count;
@@ -81,12 +86,14 @@ public class BuilderTests : GameTest
         Act("hold DeleteSchemeButton 3", "wait 3");
         Assert.Contains("[analytics] LogEvent builder-color-delete {current-section=builder}", Output.Lines);
         Assert.Equal(builtIn + 1, picker.Schemes.Value.Count);
-        picker.m_schemeList.Snap(1, true);
-        Act("wait 1", "hold DeleteSchemeButton 3", "wait 3");
+        Act(Centre(picker, 1), "wait 2");
+        Assert.Equal(1, picker.CurrentSchemeIndex.Value);
+        Act("hold DeleteSchemeButton 3", "wait 3");
         Assert.Equal(builtIn + 1, picker.Schemes.Value.Count);
+        Act(Centre(picker, builtIn), "wait 2");
+        Assert.Equal(painted, root.ActivePalette.Take(3).Select(x => x.BrickColor));
 
         Act("click BuildButton", "wait 1", "click BackButton", "wait 5");
-        foreach (var l in Output.Lines.Skip(Output.Lines.Count - 40)) System.Console.WriteLine(l);
         var saved = Ships.currentShip.Core.ToPalette().Take(3).Select(x => x.BrickColor);
         Assert.Equal(painted, saved);
 

@@ -54,13 +54,16 @@ public class MapTests : GameTest
     }
 
     [Fact]
-    public void ClosingWithoutChoosingStaysHomeAndRemembersZoomAndPlanet()
+    public void SwipesAndClosingWithoutChoosingStaysHomeAndRemembersZoomAndPlanet()
     {
         Hangar(true);
 
-        Act("click MapButton", "wait 2", "click ZoomInButton", "wait 1", "click RightArrow", "wait 2", "click MapCloseButton", "wait 2");
-        Assert.Contains("[text] PlanetText: WHEEL", After("click MapButton"));
-        Assert.Contains("[text] PlanetText: JAKKU", After("click RightArrow"));
+        Act("click MapButton", "wait 2", "drag 1300,540 1000,540 0.3", "wait 2", "click ZoomInButton", "wait 1");
+        Assert.Equal("[text] PlanetText: WHEEL", After("click MapButton").First(l => l.StartsWith("[text] PlanetText")));
+        Assert.Contains("[text] PlanetText: JAKKU", After("drag 1300,540 1000,540 0.3"));
+        string chosen = GameObject.Find("PlanetText").GetComponent<UnityEngine.UI.Text>().text;
+
+        Act("click MapCloseButton", "wait 2");
         var close = After("click MapCloseButton");
         Assert.Contains(close, l => l.StartsWith("[analytics] LogEvent galaxy-map-close"));
         Assert.DoesNotContain(close, l => l.StartsWith("[scene]") || l.Contains("galaxy-map-select"));
@@ -70,6 +73,6 @@ public class MapTests : GameTest
 
         Act("click MapButton", "wait 2");
         Assert.True(GameObject.Find("ZoomOutButton").activeInHierarchy);
-        Assert.Equal("JAKKU", GameObject.Find("PlanetText").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.Equal(chosen, GameObject.Find("PlanetText").GetComponent<UnityEngine.UI.Text>().text);
     }
 }
