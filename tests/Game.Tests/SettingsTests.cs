@@ -49,6 +49,7 @@ public class SettingsTests : GameTest, IDisposable
 
         // The German row: the language switches and its CSV is fetched, so the sign-in label shows its term.
         Act("click LanguageButton");
+        Assert.Contains("[sound] play sw_general_click_ok", Output.Lines);
         var german = UnityEngine.Object.FindObjectsOfType<LanguageSelectButton>().Single(b => b.languageKey == "de");
         var p = Player.Actions.ScreenPoint(german.gameObject);
         Act("tap " + p.x + "," + p.y);
@@ -62,6 +63,23 @@ public class SettingsTests : GameTest, IDisposable
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<DroidAssembly>());
         Assert.Equal(0, ForcePointsManager.Instance.totalForcePoints());
         Assert.False(PlayerPrefs.HasKey("key_sound"));
+    }
+
+    [Fact]
+    public void VibrationSwitchIsKeptAndItsRowShowsOnlyWithAVibrator()
+    {
+        Start(seconds: 0.1f);
+        Settings Open() { var go = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Settings")); Act("wait 0.1"); return go.GetComponent<Settings>(); }
+
+        var settings = Open();
+        Act("click VibrationSwitch");
+        Assert.Equal(0, PlayerPrefs.GetInt("key_vibration"));
+        settings.Close();
+
+        SystemInfo.supportsVibration = false;
+        settings = Open();
+        Assert.False(settings.vibrateButton.gameObject.activeSelf);
+        Assert.Equal(16f, settings.languageButton.anchoredPosition.y);
     }
 
     public new void Dispose()

@@ -12,13 +12,18 @@ public class SoundTests : GameTest
         Assert.Contains("[sound] play GENERAL_AMBIENT", Output.Lines);
         Assert.Contains("[sound] volume 0 -> 1 GENERAL_AMBIENT", Output.Lines);
         var hangarSounds = SoundManager.instance;
+        var ambient = hangarSounds.getAudioSource(SoundEvent.GENERAL_AMBIENT);
 
-        Output.Lines.Clear();
-        Act("click Hatch", "wait 5");
-        Assert.Equal(new[] { "[sound] volume 1 -> 0 GENERAL_AMBIENT", "[sound] stop GENERAL_AMBIENT" },
-            Output.Lines.Where(l => l.EndsWith(" GENERAL_AMBIENT")).Take(2));
+        // The hangar's manager outlives the load, fades its sounds out, then goes.
+        Act("click Hatch", "wait 3");
+        Assert.Equal("Garage", Application.loadedLevelName);
+        Assert.Equal("SoundManager (Transition from old scene)", hangarSounds.name);
+        Assert.False(ambient.isPlaying);
+        Assert.Contains("[sound] volume 1 -> 0 GENERAL_AMBIENT", Output.Lines);
+        Act("wait 2.5");
         Assert.True(hangarSounds == null);
-        Assert.Single(Object.FindObjectsOfType<SoundManager>());
+        Assert.Same(SoundManager.instance, Object.FindObjectsOfType<SoundManager>().Single());
+        Assert.True(SoundManager.instance.isPlaying(SoundEvent.GENERAL_AMBIENT));
     }
 
     [Fact]
