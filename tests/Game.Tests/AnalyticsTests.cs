@@ -13,25 +13,29 @@ public class AnalyticsTests : GameTest
     [Fact]
     public void ScenesOfARunAreTimedEventsWithThePreviousSection()
     {
-        Start();
-        Act("click Hatch", "wait 4", "click AddButton", "wait 4", "click AcceptCoreButton", "wait 2", "click DoneButton", "wait 4",
-            "click BackButton", "wait 4");
-        // The mission bay button is hidden until the tunnel test; its handler is what a tap on it calls.
-        Object.FindObjectOfType<Hangar>().MissionBayClicked();
-        Act("wait 4", "tap SpawnPoint1", "wait 2", "click BriefingBackground", "click OkButton", "wait 3");
+        // as earlier runs would have left it: a ship built and the tunnel test visited, so once the hangar's two bubbles
+        // are closed the mission bay button shows; the builder is left from its core picker, unsaved
+        Start("Empty", seconds: 0.1f);
+        HangarTests.SaveShips(1);
+        GameStateManager.instance.setVisitTunnelTest(true);
+        Restart();
+        Act("click InfoCloseButton", "wait 0.5", "click InfoCloseButton", "click GarageButton", "wait 4", "click AddButton", "wait 4",
+            "click PickerBackButton", "wait 4", "click BackButton", "wait 4", "click MissionBayButton", "wait 4",
+            "tap SpawnPoint1", "wait 2", "click BriefingBackground", "click OkButton", "wait 3");
 
         Assert.Equal(new[] { "StartSession session {apiKey=YOUR_IOS_API_KEY}", "LogEvent start-application", "BeginLogEvent hangar" }, Analytics.Take(3));
-        const string mission = "current-mission-id=34, current-mission-type=CharactersWithShip_FixShip";
+        const string ship = "hangar-ship-core=OB1_Core";  // the global parameter of the current ship
+        const string mission = "current-mission-id=34, current-mission-type=CharactersWithShip_FixShip, " + ship;
         Assert.Equal(new[] {
             "BeginLogEvent hangar", "EndLogEvent hangar",
-            "BeginLogEvent garage {previous-section=hangar}", "EndLogEvent garage",
-            "BeginLogEvent builder {previous-section=garage}", "EndLogEvent builder",
-            "BeginLogEvent garage {previous-section=builder}", "EndLogEvent garage",
-            "BeginLogEvent hangar {previous-section=garage}", "EndLogEvent hangar",
-            "BeginLogEvent missions-bay {previous-section=hangar}", "EndLogEvent missions-bay",
+            "BeginLogEvent garage {" + ship + ", previous-section=hangar}", "EndLogEvent garage",
+            "BeginLogEvent builder {" + ship + ", previous-section=garage}", "EndLogEvent builder",
+            "BeginLogEvent garage {" + ship + ", previous-section=builder}", "EndLogEvent garage",
+            "BeginLogEvent hangar {" + ship + ", previous-section=garage}", "EndLogEvent hangar",
+            "BeginLogEvent missions-bay {" + ship + ", previous-section=hangar}", "EndLogEvent missions-bay",
             "BeginLogEvent missionsbriefing {" + mission + ", previous-section=missions-bay}", "EndLogEvent missionsbriefing",
             "BeginLogEvent builder {" + mission + ", previous-section=missionsbriefing}" }, Timed);
-        Assert.Contains("LogEvent garage-add-ship {current-section=garage, number-of-ships=1}", Analytics);
+        Assert.Contains("LogEvent garage-add-ship {current-section=garage, " + ship + ", number-of-ships=2}", Analytics);
         Assert.Contains("LogEvent wheel-mission-builder {current-section=missionsbriefing, " + mission + ", mission-id=34}", Analytics);
     }
 

@@ -41,6 +41,12 @@ public class BuilderTests : GameTest
         Act("click BackButton", "wait 5");
         Assert.Equal("Hangar", Application.loadedLevelName);
         Assert.Equal("XW_Core_Connectors,EscapePod_Engine_02,EscapePod_L_Wing_02", Parts(Ships.currentShip));
+        // the garage lists it with its stats: speed 1 (engine), steering 1 (wing), no firepower, each of 20
+        Act("click Hatch", "wait 2", "click ShipGarageButton", "wait 4");
+        var hud = Object.FindObjectOfType<GarageHUD>();
+        Assert.Equal(1, hud._shipContainer.transform.childCount);
+        Assert.Equal(new[] { 1f / 20, 1f / 20, 0 }, new[] { hud._speedBar.power, hud._maneuverBar.power, hud._firePowerBar.power });
+        Act("click BackButton", "wait 4");
 
         // reopened from the hangar: the engine held off is left out on back
         Act("click Hatch", "wait 2", "click BuilderButton", "wait 5", "hold Connector_Engine 0.2", "wait 1", "hold Connector_Engine 3", "wait 2", "click BackButton", "wait 5");

@@ -1,5 +1,4 @@
 using System.Linq;
-using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -8,11 +7,10 @@ using Xunit;
 // build (J13), completion and rewards (J14), the missions log and its replay (J15).
 public class MissionsTests : GameTest
 {
-    // The builder's force attaches a part the same way: a connector's prefab loaded attached.
-    static void Attach(string connector, string part)
+    // A short hold selects a connector (a one-frame tap is too short), a long one holds the force on the centred part.
+    void Attach(params string[] connectors)
     {
-        var ship = Object.FindObjectOfType<MissionsBuilderController>().Ship;
-        ship.ToggleConnectorPrefabAsync(GameObject.Find(connector).transform, part, true, false).Subscribe();
+        foreach (var c in connectors) Act("hold " + c + " 0.2", "wait 2", "hold " + c + " 3", "wait 1");
     }
 
     static Mission Current { get { return GameStateManager.instance.currentMission; } }
@@ -70,7 +68,7 @@ public class MissionsTests : GameTest
         var bars = ui.GetComponentsInChildren<PowerBar>();
         Assert.Equal(new[] { "!!!GARAGE/STEERING" }, bars.Select(b => b.title.text));  // mission 34: steering 2 of 10
 
-        Attach("Connector_L_Wing", "Pirate_L_Wing");
+        Attach("Connector_L_Wing");  // the picker centres the first free wing, EscapePod_L_Wing_02: steering 1
         Act("wait 0.5", "click CompleteMissionButton");
         Assert.Contains("[action] no active object named CompleteMissionButton", Output.Lines);
         Assert.Equal(0.1f, bars[0].power, 3);
@@ -80,7 +78,7 @@ public class MissionsTests : GameTest
         Act("click CancelButton", "wait 1");
         Assert.Equal("Builder", Application.loadedLevelName);
 
-        Attach("Connector_R_Wing", "Pirate_R_Wing");
+        Attach("Connector_R_Wing");
         Act("wait 0.5", "click CompleteMissionButton", "wait 3");
         Assert.Equal("MissionsCompleted", Application.loadedLevelName);
     }
@@ -89,8 +87,7 @@ public class MissionsTests : GameTest
     public void CompletionPaysTheRewardOnceAndSavesIt()
     {
         ToBuilder("MissionsOverview");
-        Attach("Connector_L_Wing", "Pirate_L_Wing");
-        Attach("Connector_R_Wing", "Pirate_R_Wing");
+        Attach("Connector_L_Wing", "Connector_R_Wing");
         Act("wait 0.5", "click CompleteMissionButton", "wait 3", "click Part1Background", "click Part1ContinueButton", "wait 6");
 
         Assert.Contains("[text] BadgeForce: 1000", Output.Lines);
@@ -99,7 +96,7 @@ public class MissionsTests : GameTest
         Assert.Equal("Hangar", Application.loadedLevelName);
 
         Restart("Builder");
-        Assert.Equal(1000, ForcePointsManager.Instance.totalForcePoints());
+        Assert.Equal(1000 + 20, ForcePointsManager.Instance.totalForcePoints());  // and 10 for each wing held on by force
         Assert.True(MissionsManager.Instance.missionForMissionNumber(34).completed);
         var root = Object.FindObjectOfType<BlueprintPicker>().m_rootSegment;
         Assert.Contains("Pirate_Engine_02", root.ListPrefabs(ModelSegmentType.Engine, true, false, null, null));
@@ -135,11 +132,10 @@ public class MissionsTests : GameTest
 
         Act("click MissionCell2", "wait 3", "click BriefingBackground", "click ReplayButton", "wait 3", "click BriefingContinueButton", "wait 1");
         Assert.True(Current.replaying);
-        Attach("Connector_L_Wing", "Pirate_L_Wing");
-        Attach("Connector_R_Wing", "Pirate_R_Wing");
+        Attach("Connector_L_Wing", "Connector_R_Wing");
         Act("wait 0.5", "click CompleteMissionButton", "wait 3", "click Part1Background", "click Part1ContinueButton", "wait 6");
 
         Assert.Contains("[text] BadgeForce: 50", Output.Lines);
-        Assert.Equal(1050, ForcePointsManager.Instance.totalForcePoints());
+        Assert.Equal(1000 + 20 + 50, ForcePointsManager.Instance.totalForcePoints());
     }
 }
