@@ -42,13 +42,15 @@ public class AnalyticsTests : GameTest
     [Fact]
     public void PhotoBoothIsTrackedAndEmptyIsNot()
     {
-        Start();
-        GameStateManager.instance.loadScene(Scene.PHOTOBOOTH);
-        Act("wait 3");
+        Start("Empty", seconds: 0.1f);
+        HangarTests.SaveShips(1);
+        Restart();
+        Act("click Hatch", "wait 2", "click PhotoBoothButton", "wait 4");
+        // the photo booth scene holds no scripts to leave it by
         GameStateManager.instance.loadScene(Scene.HANGAR);
         Act("wait 3");
 
-        Assert.Equal(new[] { "BeginLogEvent hangar", "EndLogEvent hangar", "BeginLogEvent photobooth {previous-section=hangar}",
-            "EndLogEvent photobooth", "BeginLogEvent hangar {previous-section=photobooth}" }, Timed);
+        Assert.Equal(new[] { "BeginLogEvent hangar", "EndLogEvent hangar", "BeginLogEvent photobooth {hangar-ship-core=OB1_Core, previous-section=hangar}",
+            "EndLogEvent photobooth", "BeginLogEvent hangar {hangar-ship-core=OB1_Core, previous-section=photobooth}" }, Timed);
     }
 }
