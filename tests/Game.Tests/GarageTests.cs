@@ -49,6 +49,26 @@ public class GarageTests : GameTest
     }
 
     [Fact]
+    public void ExplodingShipPlaysAtMost35BrickSoundsAFrame()
+    {
+        Start("Empty", seconds: 0.1f);
+        HangarTests.SaveShips(2);
+        Restart("Garage", 1.5f);
+        Act("hold DeleteButton 3");
+
+        var floor = new GameObject("Floor").AddComponent<BoxCollider>();
+        var bricks = Object.FindObjectsOfType<ConstantForce>();
+        int plays = 0;
+        System.Action<AudioSource, string> count = (source, what) => { if (what == "play" && source.name.StartsWith("BRICK_COLLISION")) plays++; };
+        AudioSource.OnPlayStateChanged += count;
+        for (int i = 0; i < 40; i++)
+            bricks[i % bricks.Length].SendMessage("OnCollisionEnter", new Collision(floor, Vector3.right, new ContactPoint(Vector3.zero, Vector3.up, null, floor)));
+        AudioSource.OnPlayStateChanged -= count;
+        Assert.NotEmpty(bricks);
+        Assert.Equal(35, plays);
+    }
+
+    [Fact]
     public void AddLoadsBuilderAndEmptyGarageBringsDroidTip()
     {
         Start("Garage", seconds: 5);
