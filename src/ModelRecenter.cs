@@ -10,8 +10,6 @@ public static class ModelRecenter
 {
     public enum CenterMode
     {
-        /// <summary>Centre of the pieces' combined bounds.</summary>
-        Bounds,
         /// <summary>Centre of the bounds of the pieces nearest to the start piece.</summary>
         SphericalBounds,
         /// <summary>Centre of the bounds across, their lowest point vertically, so the model rests on the origin.</summary>

@@ -22,8 +22,6 @@ public class RequirementLabel : MonoBehaviour
     /// </summary>
     public GameObject celebration;
 
-    public LabelStates state { get; private set; }
-
     public static RequirementLabel InstantiateLabel(string text, Transform parent)
     {
         GameObject prefab = Resources.Load<GameObject>(PREFAB);
@@ -39,7 +37,6 @@ public class RequirementLabel : MonoBehaviour
 
     public void setState(LabelStates newState)
     {
-        state = newState;
         if (label != null)
             label.color = newState == LabelStates.CELEBRATION ? celebrationColor : standardColor;
         if (celebration != null)

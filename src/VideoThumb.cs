@@ -14,7 +14,6 @@ public class VideoThumb : MonoBehaviour
     [System.NonSerialized] public Videos videos;
     [System.NonSerialized] public string videoId;
     [System.NonSerialized] public string category = "";
-    [System.NonSerialized] public string title;
     [System.NonSerialized] public string thumbnailUrl;
     [System.NonSerialized] public string videoUrl;
     [System.NonSerialized] public int likes;
@@ -44,7 +43,6 @@ public class VideoThumb : MonoBehaviour
     {
         this.videos = videos;
         this.videoId = videoId;
-        this.title = title;
         this.category = category ?? "";
         this.thumbnailUrl = thumbnailUrl;
         this.videoUrl = videoUrl;

@@ -7,7 +7,6 @@ namespace FullSerializer
 
         public string FormattedMessages { get; private set; }
         public bool Failed => FormattedMessages != null;
-        public bool Succeeded => !Failed;
 
         public static fsResult Fail(string message) => new fsResult { FormattedMessages = message ?? "failed" };
     }

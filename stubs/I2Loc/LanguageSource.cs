@@ -17,8 +17,6 @@ namespace I2.Loc
     public class TermData
     {
         public string Term;
-        public string Type;
-        public string Description;
         public List<string> Languages = new List<string>();
     }
 
@@ -67,8 +65,6 @@ namespace I2.Loc
                 TermData data = GetTermData(term);
                 if (data == null)
                     mTerms.Add(data = new TermData { Term = term });
-                if (row.Count > 1) data.Type = row[1];
-                if (row.Count > 2) data.Description = row[2];
                 for (int c = 0; c < columns.Count && c + 3 < row.Count; c++)
                 {
                     while (data.Languages.Count <= columns[c]) data.Languages.Add(null);

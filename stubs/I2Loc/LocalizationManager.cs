@@ -75,12 +75,6 @@ namespace I2.Loc
                 Sources.Add(shipped);
         }
 
-        public static string CurrentLanguage
-        {
-            get { InitializeIfNeeded(); return currentLanguage; }
-            set { SetLanguage(Find(value)); }
-        }
-
         /// <summary>Setting a code (any case) no source has is ignored.</summary>
         public static string CurrentLanguageCode
         {

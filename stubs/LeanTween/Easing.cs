@@ -4,7 +4,6 @@ using System;
 
 internal static class Easing
 {
-    public static float Linear(float t) => t;
     public static float OutQuad(float t) => 1f - (1f - t) * (1f - t);
     public static float InOutQuad(float t) => t < 0.5f ? 2f * t * t : 1f - (float)Math.Pow(-2f * t + 2f, 2) / 2f;
     public static float OutCubic(float t) => 1f - (float)Math.Pow(1f - t, 3);

@@ -72,11 +72,6 @@ public class LeanTween
         tweens.RemoveAll(x => x.hasTarget && ReferenceEquals(x.target, gameObject));
     }
 
-    public static bool isTweening(GameObject gameObject)
-    {
-        return tweens.Exists(x => x.hasTarget && ReferenceEquals(x.target, gameObject));
-    }
-
     static LTDescr Add(GameObject target, float time, Vector3 from, Vector3 to, Func<Vector3> getStart, Action<Vector3> apply)
     {
         if (driver == null)

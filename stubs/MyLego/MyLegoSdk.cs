@@ -10,8 +10,6 @@ namespace MyLego
 
     public static class LegoIdSdk
     {
-        public static string Experience { get; private set; }
-        public static string ConfigurationUrl { get; private set; }
 
         public static bool IsSignedIn => false;
 
@@ -20,8 +18,6 @@ namespace MyLego
 
         public static void Configure(string experience, string configurationUrl)
         {
-            Experience = experience;
-            ConfigurationUrl = configurationUrl;
             Debug.Log("[MyLego] configured: experience '" + experience + "', configuration " + configurationUrl);
         }
 

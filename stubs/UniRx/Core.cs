@@ -29,10 +29,7 @@ namespace UniRx
     /// <summary>UniRx.Tuple.Create: builds System.Tuple values (reference types with Item1..).</summary>
     public static class Tuple
     {
-        public static System.Tuple<T1> Create<T1>(T1 item1) { return System.Tuple.Create(item1); }
         public static System.Tuple<T1, T2> Create<T1, T2>(T1 item1, T2 item2) { return System.Tuple.Create(item1, item2); }
-        public static System.Tuple<T1, T2, T3> Create<T1, T2, T3>(T1 item1, T2 item2, T3 item3) { return System.Tuple.Create(item1, item2, item3); }
-        public static System.Tuple<T1, T2, T3, T4> Create<T1, T2, T3, T4>(T1 item1, T2 item2, T3 item3, T4 item4) { return System.Tuple.Create(item1, item2, item3, item4); }
     }
 
     /// <summary>Observer from delegates; ignores calls after the first OnError/OnCompleted.</summary>
@@ -124,5 +121,4 @@ public static class Tuple
     public static System.Tuple<T1> Create<T1>(T1 item1) { return System.Tuple.Create(item1); }
     public static System.Tuple<T1, T2> Create<T1, T2>(T1 item1, T2 item2) { return System.Tuple.Create(item1, item2); }
     public static System.Tuple<T1, T2, T3> Create<T1, T2, T3>(T1 item1, T2 item2, T3 item3) { return System.Tuple.Create(item1, item2, item3); }
-    public static System.Tuple<T1, T2, T3, T4> Create<T1, T2, T3, T4>(T1 item1, T2 item2, T3 item3, T4 item4) { return System.Tuple.Create(item1, item2, item3, item4); }
 }

@@ -343,11 +343,6 @@ namespace UniRx
             return Subscribe(source, onNext, AnonymousObserver<T>.Throw, () => { });
         }
 
-        public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext, Action<Exception> onError)
-        {
-            return Subscribe(source, onNext, onError, () => { });
-        }
-
         public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext, Action onCompleted)
         {
             return Subscribe(source, onNext, AnonymousObserver<T>.Throw, onCompleted);

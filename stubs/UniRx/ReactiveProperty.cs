@@ -61,7 +61,7 @@ namespace UniRx
     [Serializable] public class BoolReactiveProperty : ReactiveProperty<bool> { public BoolReactiveProperty() { } public BoolReactiveProperty(bool initialValue) : base(initialValue) { } }
     [Serializable] public class IntReactiveProperty : ReactiveProperty<int> { public IntReactiveProperty() { } public IntReactiveProperty(int initialValue) : base(initialValue) { } }
     [Serializable] public class FloatReactiveProperty : ReactiveProperty<float> { public FloatReactiveProperty() { } public FloatReactiveProperty(float initialValue) : base(initialValue) { } }
-    [Serializable] public class StringReactiveProperty : ReactiveProperty<string> { public StringReactiveProperty() { } public StringReactiveProperty(string initialValue) : base(initialValue) { } }
+    [Serializable] public class StringReactiveProperty : ReactiveProperty<string> { public StringReactiveProperty() { } }
     [Serializable] public class Vector2ReactiveProperty : ReactiveProperty<Vector2> { public Vector2ReactiveProperty() { } public Vector2ReactiveProperty(Vector2 initialValue) : base(initialValue) { } }
     [Serializable] public class Vector3ReactiveProperty : ReactiveProperty<Vector3> { public Vector3ReactiveProperty() { } public Vector3ReactiveProperty(Vector3 initialValue) : base(initialValue) { } }
     [Serializable] public class QuaternionReactiveProperty : ReactiveProperty<Quaternion> { public QuaternionReactiveProperty() { } public QuaternionReactiveProperty(Quaternion initialValue) : base(initialValue) { } }
@@ -127,21 +127,13 @@ namespace UniRx
 
     public struct CollectionMoveEvent<T>
     {
-        public int OldIndex { get; private set; }
-        public int NewIndex { get; private set; }
-        public T Value { get; private set; }
-        public CollectionMoveEvent(int oldIndex, int newIndex, T value) : this() { OldIndex = oldIndex; NewIndex = newIndex; Value = value; }
     }
 
     public struct CollectionReplaceEvent<T>
     {
-        public int Index { get; private set; }
-        public T OldValue { get; private set; }
-        public T NewValue { get; private set; }
-        public CollectionReplaceEvent(int index, T oldValue, T newValue) : this() { Index = index; OldValue = oldValue; NewValue = newValue; }
     }
 
-    /// <summary>A list that publishes count changes (add, remove, clear), moves and replacements.</summary>
+    /// <summary>A list that publishes count changes (add, remove, clear) and replacements (nothing here moves items).</summary>
     [Serializable]
     public class ReactiveCollection<T> : Collection<T>, IDisposable
     {
@@ -172,17 +164,8 @@ namespace UniRx
 
         protected override void SetItem(int index, T item)
         {
-            var old = this[index];
             base.SetItem(index, item);
-            if (collectionReplace != null) collectionReplace.OnNext(new CollectionReplaceEvent<T>(index, old, item));
-        }
-
-        public void Move(int oldIndex, int newIndex)
-        {
-            var item = this[oldIndex];
-            base.RemoveItem(oldIndex);
-            base.InsertItem(newIndex, item);
-            if (collectionMove != null) collectionMove.OnNext(new CollectionMoveEvent<T>(oldIndex, newIndex, item));
+            if (collectionReplace != null) collectionReplace.OnNext(new CollectionReplaceEvent<T>());
         }
 
         public IObservable<int> ObserveCountChanged() { return countChanged ?? (countChanged = new Subject<int>()); }

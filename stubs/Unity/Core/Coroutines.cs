@@ -11,15 +11,13 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour m_Owner;
-        internal readonly IEnumerator m_Root;
         internal readonly List<IEnumerator> m_Stack = new List<IEnumerator>();   // nested IEnumerators run inside
-        internal string m_MethodName;
         internal object m_Wait;
         internal int m_YieldFrame, m_FixedMark;
         internal float m_Until;
         internal bool m_Done;
 
-        internal Coroutine(MonoBehaviour owner, IEnumerator root) { m_Owner = owner; m_Root = root; m_Stack.Add(root); }
+        internal Coroutine(MonoBehaviour owner, IEnumerator root) { m_Owner = owner; m_Stack.Add(root); }
     }
 
     /// <summary>Waits in scaled time (Time.timeScale).</summary>
@@ -45,21 +43,18 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         internal bool m_IsDone;
-        internal float m_Progress;
         internal int m_StartFrame = Time.frameCount;
 
         public AsyncOperation() { }
-        internal AsyncOperation(bool done) { m_IsDone = done; m_Progress = done ? 1f : 0f; }
+        internal AsyncOperation(bool done) { m_IsDone = done; }
 
         public bool isDone => m_IsDone;
-        public float progress => m_Progress;
-        public int priority { get; set; }
         public bool allowSceneActivation { get; set; } = true;
         public event Action<AsyncOperation> completed;
 
         internal void Complete()
         {
-            m_IsDone = true; m_Progress = 1f;
+            m_IsDone = true;
             completed?.Invoke(this);
         }
     }

@@ -353,11 +353,6 @@ namespace UnityEngine
         {
             foreach (var e in s_Invokes) if (ReferenceEquals(e.Owner, mb) && (name == null || e.Name == name)) e.Dead = true;
         }
-        internal static bool IsInvoking(MonoBehaviour mb, string name)
-        {
-            foreach (var e in s_Invokes) if (!e.Dead && ReferenceEquals(e.Owner, mb) && (name == null || e.Name == name)) return true;
-            return false;
-        }
 
         static void RunInvokes()
         {
@@ -378,7 +373,6 @@ namespace UnityEngine
         }
 
         // ---- scenes
-        internal static int s_LoadedLevel = -1;
         internal static string s_LoadedLevelName = "";
         internal static float s_LevelLoadTime;
         static readonly List<KeyValuePair<int, AsyncOperation>> s_PendingLoads = new List<KeyValuePair<int, AsyncOperation>>();
@@ -421,7 +415,6 @@ namespace UnityEngine
             {
                 var p = s_AsyncLoads[i];
                 if (Time.frameCount <= p.Value.m_StartFrame) continue;
-                p.Value.m_Progress = 0.9f;
                 if (!p.Value.allowSceneActivation) continue;
                 s_PendingLoads.Add(p);
                 s_AsyncLoads.RemoveAt(i--);
@@ -433,7 +426,6 @@ namespace UnityEngine
             string name = SceneNames[index];
             foreach (var go in SceneObjects().ToArray())
                 if (!go.m_Destroyed && go.m_Transform.m_Parent == null && !go.m_DontDestroyOnLoad) DestroyNow(go);
-            s_LoadedLevel = index;
             s_LoadedLevelName = name;
             BeginDefer();
             try { s_Scenes[name](); }
@@ -442,20 +434,6 @@ namespace UnityEngine
             s_LevelLoadTime = Time.time;
             Broadcast("OnLevelWasLoaded", index);
             SceneLoaded?.Invoke(name);
-        }
-
-        // ---- application messages
-        public static void Pause(bool paused)
-        {
-            Broadcast("OnApplicationPause", paused);
-            if (paused) PlayerPrefs.Save();
-        }
-        public static void Focus(bool focused) => Broadcast("OnApplicationFocus", focused);
-        internal static void Quit()
-        {
-            Broadcast("OnApplicationQuit", null);
-            PlayerPrefs.Save();
-            QuitRequested = true;
         }
 
         // ---- the frame
@@ -505,13 +483,6 @@ namespace UnityEngine
             finally { s_InStep = false; }
         }
 
-        /// <summary>Runs frames of frameSeconds until the given time has passed.</summary>
-        public static void Run(float seconds, float frameSeconds = 1f / 60f)
-        {
-            int n = Math.Max(1, (int)Math.Ceiling(seconds / frameSeconds - 1e-4));
-            for (int i = 0; i < n; i++) Step(frameSeconds);
-        }
-
         /// <summary>Destroys everything, clears registrations, puts time back to 0 and settings (except PersistentDataPath) to defaults.</summary>
         public static void Reset()
         {
@@ -522,7 +493,7 @@ namespace UnityEngine
             s_Updates.Clear(); s_LateUpdates.Clear(); s_FixedUpdates.Clear(); s_PendingStart.Clear();
             s_Coroutines.Clear(); s_Invokes.Clear(); s_PendingDestroy.Clear(); s_PendingLoads.Clear(); s_AsyncLoads.Clear();
             s_Scenes.Clear(); SceneNames.Clear(); s_Resources.Clear(); Resources.ClearCache();
-            s_LoadedLevel = -1; s_LoadedLevelName = ""; s_LevelLoadTime = 0; s_FixedSteps = 0;
+            s_LoadedLevelName = ""; s_LevelLoadTime = 0; s_FixedSteps = 0;
             Online = true; Platform = RuntimePlatform.IPhonePlayer; QuitRequested = false;
             Time.Reset(); Input.Reset(); Screen.Reset(); PlayerPrefs.Drop(); Application.ResetSettings();
             AfterReset?.Invoke();

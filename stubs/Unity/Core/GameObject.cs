@@ -5,7 +5,7 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
+    public enum SendMessageOptions { RequireReceiver = 0 }
 
     public sealed partial class GameObject : Object
     {
@@ -38,7 +38,6 @@ namespace UnityEngine
         public Transform transform => m_Transform;
         public int layer { get; set; }
         public string tag { get { return m_Tag; } set { m_Tag = value ?? "Untagged"; } }
-        public bool CompareTag(string t) => m_Tag == t;
 
         public bool activeSelf => m_ActiveSelf;
         public bool activeInHierarchy
@@ -114,17 +113,6 @@ namespace UnityEngine
             foreach (var c in m_Components) if (c is T t && !c.m_Destroyed) return t;
             return default(T);
         }
-        public Component GetComponent(string type)
-        {
-            foreach (var c in m_Components) if (!c.m_Destroyed && (c.GetType().Name == type || c.GetType().FullName == type)) return c;
-            return null;
-        }
-        public Component[] GetComponents(Type type)
-        {
-            var r = new List<Component>();
-            foreach (var c in m_Components) if (type.IsInstanceOfType(c) && !c.m_Destroyed) r.Add(c);
-            return r.ToArray();
-        }
         public T[] GetComponents<T>() { var r = new List<T>(); GetComponents(r); return r.ToArray(); }
         public void GetComponents<T>(List<T> results)
         {
@@ -138,28 +126,11 @@ namespace UnityEngine
             foreach (var t in GetComponentsInChildren<T>(includeInactive)) return t;
             return default(T);
         }
-        public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
-        public Component GetComponentInChildren(Type type, bool includeInactive)
-        {
-            var r = GetComponentsInChildren(type, includeInactive);
-            return r.Length > 0 ? r[0] : null;
-        }
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             var r = new List<T>();
             CollectChildren(m_Transform, includeInactive, c => { if (c is T t) r.Add(t); });
-            return r.ToArray();
-        }
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
-        {
-            results.Clear();
-            CollectChildren(m_Transform, includeInactive, c => { if (c is T t) results.Add(t); });
-        }
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-        {
-            var r = new List<Component>();
-            CollectChildren(m_Transform, includeInactive, c => { if (type.IsInstanceOfType(c)) r.Add(c); });
             return r.ToArray();
         }
         static void CollectChildren(Transform t, bool includeInactive, Action<Component> add)
@@ -187,29 +158,12 @@ namespace UnityEngine
                 if (t.m_GameObject.ActiveChain) { var c = t.m_GameObject.GetComponent<T>(); if (c != null) return c; }
             return default(T);
         }
-        public Component GetComponentInParent(Type type)
-        {
-            for (var t = m_Transform; t != null; t = t.m_Parent)
-                if (t.m_GameObject.ActiveChain) { var c = t.m_GameObject.GetComponent(type); if (c != null) return c; }
-            return null;
-        }
         // ---- messages by name (to every component declaring the method; inactive objects get none, as in Unity)
-        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
         public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             if (!Deliver(methodName, value) && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-        public void BroadcastMessage(string methodName) => BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        public void BroadcastMessage(string methodName, object parameter) => BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver);
-        public void BroadcastMessage(string methodName, SendMessageOptions options) => BroadcastMessage(methodName, null, options);
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-        {
-            bool any = false;
-            foreach (var go in Engine.Subtree(this)) any |= go.Deliver(methodName, parameter);
-            if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
         }
         internal bool Deliver(string methodName, object value)
         {

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Input and Touch. Nothing is pressed unless fed: the start program or tests call
-// Input.SetMouse / SetTouches / SetKey; the player loop works out the Down/Up edges per frame.
+// Input.SetTouches; the player loop works out the Down/Up edges per frame.
 // Touches stay until changed: after each frame Began/Moved become Stationary, Ended/Canceled ones are removed.
 // As on a phone, the first touch also drives the mouse (button 0 and mousePosition).
 using System.Collections.Generic;
@@ -24,18 +24,11 @@ namespace UnityEngine
         static readonly bool[] s_Held = new bool[3], s_Prev = new bool[3], s_Down = new bool[3], s_Up = new bool[3];
         static Vector3 s_MousePos;
         static Touch[] s_Touches = new Touch[0];
-        static readonly HashSet<string> s_Keys = new HashSet<string>(), s_PrevKeys = new HashSet<string>(), s_KeysDown = new HashSet<string>(), s_KeysUp = new HashSet<string>();
+        static readonly HashSet<string> s_Keys = new HashSet<string>();
 
-        public static bool multiTouchEnabled { get; set; } = true;
-        public static bool touchSupported => true;
         public static bool simulateMouseWithTouches { get; set; } = true;
 
         // ---- feeding
-        public static void SetMouse(Vector3 position, bool held, int button = 0)
-        {
-            s_MousePos = position;
-            s_Held[button] = held;
-        }
         public static void SetTouches(params Touch[] touches)
         {
             s_Touches = touches ?? new Touch[0];
@@ -46,15 +39,10 @@ namespace UnityEngine
                 s_Held[0] = t.phase != TouchPhase.Ended && t.phase != TouchPhase.Canceled;
             }
         }
-        public static void SetKey(string name, bool held) { if (held) s_Keys.Add(name); else s_Keys.Remove(name); }
 
         internal static void BeginFrame()
         {
             for (int i = 0; i < 3; i++) { s_Down[i] = s_Held[i] && !s_Prev[i]; s_Up[i] = !s_Held[i] && s_Prev[i]; s_Prev[i] = s_Held[i]; }
-            s_KeysDown.Clear(); s_KeysUp.Clear();
-            foreach (var k in s_Keys) if (!s_PrevKeys.Contains(k)) s_KeysDown.Add(k);
-            foreach (var k in s_PrevKeys) if (!s_Keys.Contains(k)) s_KeysUp.Add(k);
-            s_PrevKeys.Clear(); s_PrevKeys.UnionWith(s_Keys);
         }
 
         internal static void EndFrame()
@@ -73,8 +61,8 @@ namespace UnityEngine
         {
             for (int i = 0; i < 3; i++) s_Held[i] = s_Prev[i] = s_Down[i] = s_Up[i] = false;
             s_MousePos = Vector3.zero; s_Touches = new Touch[0];
-            s_Keys.Clear(); s_PrevKeys.Clear(); s_KeysDown.Clear(); s_KeysUp.Clear();
-            multiTouchEnabled = true; simulateMouseWithTouches = true;
+            s_Keys.Clear();
+            simulateMouseWithTouches = true;
         }
 
         // ---- reading
@@ -86,7 +74,5 @@ namespace UnityEngine
         public static Touch[] touches => (Touch[])s_Touches.Clone();
         public static Touch GetTouch(int index) => s_Touches[index];
         public static bool GetKey(string name) => s_Keys.Contains(name);
-        public static bool GetKeyDown(string name) => s_KeysDown.Contains(name);
-        public static bool GetKeyUp(string name) => s_KeysUp.Contains(name);
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.PlayerPrefs: int/float/string values kept in memory, loaded on first use from and saved
-// (Save, Application.Quit, pause) to "PlayerPrefs.txt" (JSON) in Engine.PersistentDataPath.
+// (Save) to "PlayerPrefs.txt" (JSON) in Engine.PersistentDataPath.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -38,12 +38,9 @@ namespace UnityEngine
         internal static void Drop() { s_Values = null; }
 
         public static void SetInt(string key, int value) { Values[key] = value; }
-        public static void SetFloat(string key, float value) { Values[key] = value; }
         public static void SetString(string key, string value) { Values[key] = value ?? ""; }
         public static int GetInt(string key) => GetInt(key, 0);
         public static int GetInt(string key, int defaultValue) { object v; return Values.TryGetValue(key, out v) && v is int i ? i : defaultValue; }
-        public static float GetFloat(string key) => GetFloat(key, 0f);
-        public static float GetFloat(string key, float defaultValue) { object v; return Values.TryGetValue(key, out v) && v is float f ? f : defaultValue; }
         public static string GetString(string key) => GetString(key, "");
         public static string GetString(string key, string defaultValue) { object v; return Values.TryGetValue(key, out v) && v is string s ? s : defaultValue; }
         public static bool HasKey(string key) => Values.ContainsKey(key);

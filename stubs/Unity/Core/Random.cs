@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Random (one shared generator; InitState makes runs repeatable).
+// Stand-in for UnityEngine.Random (one shared generator).
 using System;
 
 namespace UnityEngine
@@ -6,10 +6,6 @@ namespace UnityEngine
     public static class Random
     {
         static System.Random s_Rng = new System.Random();
-        static int s_Seed;
-
-        public static void InitState(int seed) { s_Seed = seed; s_Rng = new System.Random(seed); }
-        public static int seed { get { return s_Seed; } set { InitState(value); } }
 
         /// <summary>0..1 inclusive.</summary>
         public static float value => (float)(s_Rng.Next(0, 16777217) / 16777216.0);
@@ -26,9 +22,5 @@ namespace UnityEngine
             }
         }
         public static Vector3 insideUnitSphere => onUnitSphere * (float)Math.Pow(value, 1.0 / 3.0);
-        public static Vector2 insideUnitCircle
-        {
-            get { float a = Range(0f, 2f * Mathf.PI), r = (float)Math.Sqrt(value); return new Vector2(r * (float)Math.Cos(a), r * (float)Math.Sin(a)); }
-        }
     }
 }

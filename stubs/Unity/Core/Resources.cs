@@ -83,12 +83,6 @@ namespace UnityEngine
         }
 
         public static Object[] FindObjectsOfTypeAll(Type type) => Engine.FindAll(type, true).ToArray();
-        public static T[] FindObjectsOfTypeAll<T>() where T : Object
-        {
-            var r = new List<T>();
-            foreach (var o in Engine.FindAll(typeof(T), true)) r.Add((T)o);
-            return r.ToArray();
-        }
 
         /// <summary>The stand-in holds no native memory; the operation is done at once.</summary>
         public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation(true);

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Time. Time is simulated: Engine.Step advances it; realtimeSinceStartup is the unscaled sum.
+// Stand-in for UnityEngine.Time. Time is simulated: Engine.Step advances it; unscaledTime is the unscaled sum.
 namespace UnityEngine
 {
     public static class Time
@@ -10,15 +10,12 @@ namespace UnityEngine
         public static float time => s_InFixed ? s_FixedTime : s_Time;
         /// <summary>Inside FixedUpdate this is fixedDeltaTime, as in Unity.</summary>
         public static float deltaTime => s_InFixed ? s_FixedDelta : s_DeltaTime;
-        public static float smoothDeltaTime => s_DeltaTime;
         public static float unscaledTime => s_UnscaledTime;
         public static float unscaledDeltaTime => s_UnscaledDeltaTime;
-        public static float fixedTime => s_FixedTime;
         public static float fixedDeltaTime { get { return s_FixedDelta; } set { s_FixedDelta = value; } }
         public static float timeScale { get { return s_TimeScale; } set { s_TimeScale = value < 0 ? 0 : value; } }
         public static int frameCount { get; private set; }
         public static float timeSinceLevelLoad => s_Time - Engine.s_LevelLoadTime;
-        public static float realtimeSinceStartup => s_UnscaledTime;
 
         internal static void BeginFrame(float seconds)
         {

@@ -5,8 +5,8 @@
 // its own controller). Rules:
 // - each layer has a current state; the first state added to a layer is its default, entered on the
 //   animator's first update;
-// - Play/CrossFade(name[, layer, normalizedTime]) enter a state on the next update (CrossFade does not
-//   blend); an unknown name becomes a 1 s state of its own;
+// - Play(name[, layer, normalizedTime]) enters a state on the next update; an unknown name becomes a
+//   1 s state of its own;
 // - normalizedTime = time in state / length, advancing by Time.deltaTime * speed; it goes past 1
 //   (a looping state counts loops, as Unity does);
 // - a transition fires when its parameter is a set trigger (consumed) or a bool equal to its value,
@@ -34,7 +34,6 @@ namespace UnityEngine
             public string name;
             public int layer;
             public float length = 1f;
-            public string tag = "";
             public List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
         }
 
@@ -98,33 +97,21 @@ namespace UnityEngine
 
     public struct AnimatorStateInfo
     {
-        private readonly int m_FullPath, m_Name, m_Tag;
-        private readonly float m_Time, m_Length, m_Speed;
+        private readonly int m_FullPath, m_Name;
 
-        internal AnimatorStateInfo(RuntimeAnimatorController.State state, float time, float speed)
+        internal AnimatorStateInfo(RuntimeAnimatorController.State state)
         {
             m_FullPath = Animator.StringToHash(Animator.LayerName(state.layer) + "." + state.name);
             m_Name = Animator.StringToHash(state.name);
-            m_Tag = Animator.StringToHash(state.tag);
-            m_Length = state.length;
-            m_Time = state.length > 0f ? time / state.length : 1f;
-            m_Speed = speed;
         }
 
         public int fullPathHash { get { return m_FullPath; } }
-        public int shortNameHash { get { return m_Name; } }
-        public int tagHash { get { return m_Tag; } }
-        public float normalizedTime { get { return m_Time; } }
-        public float length { get { return m_Length; } }
-        public float speed { get { return m_Speed; } }
 
         public bool IsName(string name)
         {
             int h = Animator.StringToHash(name);
             return m_FullPath != 0 && (h == m_FullPath || h == m_Name);
         }
-
-        public bool IsTag(string tag) { return m_FullPath != 0 && Animator.StringToHash(tag) == m_Tag; }
     }
 
     public class Animator : Behaviour
@@ -137,7 +124,6 @@ namespace UnityEngine
 
         [SerializeField] private RuntimeAnimatorController m_Controller;
         public float speed = 1f;
-        public bool applyRootMotion;
 
         [NonSerialized] private List<Layer> layers = new List<Layer>();
         [NonSerialized] private Dictionary<string, bool> bools = new Dictionary<string, bool>();
@@ -172,13 +158,8 @@ namespace UnityEngine
         }
 
         public void SetTrigger(string name) { triggers.Add(name); }
-        public void ResetTrigger(string name) { triggers.Remove(name); }
         public void SetBool(string name, bool value) { bools[name] = value; }
         public bool GetBool(string name) { bool v; return bools.TryGetValue(name, out v) && v; }
-        public void SetFloat(string name, float value) { floats[name] = value; }
-        public float GetFloat(string name) { float v; floats.TryGetValue(name, out v); return v; }
-        public void SetInteger(string name, int value) { ints[name] = value; }
-        public int GetInteger(string name) { int v; ints.TryGetValue(name, out v); return v; }
 
         /// <summary>normalizedTime negative infinity: restart unless the state is already current.</summary>
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
@@ -189,26 +170,12 @@ namespace UnityEngine
             l.pendingTime = float.IsNegativeInfinity(normalizedTime) ? (l.state == state ? l.time : 0f) : normalizedTime * state.length;
         }
 
-        public void CrossFade(string stateName, float transitionDuration, int layer = -1, float normalizedTime = float.NegativeInfinity)
-        {
-            Play(stateName, layer, normalizedTime);
-        }
-
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             var l = layerIndex < layers.Count ? layers[layerIndex] : null;
-            if (l != null && l.state != null) return new AnimatorStateInfo(l.state, l.time, speed);
+            if (l != null && l.state != null) return new AnimatorStateInfo(l.state);
             var d = m_Controller != null ? m_Controller.Default(layerIndex) : null;
-            return d != null ? new AnimatorStateInfo(d, 0f, speed) : default(AnimatorStateInfo);
-        }
-
-        public T GetBehaviour<T>() where T : StateMachineBehaviour
-        {
-            if (m_Controller != null)
-                foreach (var s in m_Controller.states)
-                    foreach (var b in s.behaviours)
-                        if (b is T) return (T)b;
-            return null;
+            return d != null ? new AnimatorStateInfo(d) : default(AnimatorStateInfo);
         }
 
         void OnDisable() { ResetState(); }
@@ -258,7 +225,7 @@ namespace UnityEngine
         private void Call(RuntimeAnimatorController.State state, int layer, Action<StateMachineBehaviour, AnimatorStateInfo> call)
         {
             if (state.behaviours.Count == 0) return;
-            var info = new AnimatorStateInfo(state, GetLayer(layer).state == state ? GetLayer(layer).time : 0f, speed);
+            var info = new AnimatorStateInfo(state);
             foreach (var b in state.behaviours.ToArray()) call(b, info);
         }
 

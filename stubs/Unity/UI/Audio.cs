@@ -1,8 +1,8 @@
-// Stand-in for Unity's audio: AudioClip, AudioSource, AudioListener (UnityEngine) and AudioMixer,
-// AudioMixerGroup (UnityEngine.Audio). There is no audio device: a source only keeps its play
+// Stand-in for Unity's audio: AudioClip, AudioSource, AudioListener (UnityEngine) and AudioMixer
+// (UnityEngine.Audio). There is no audio device: a source only keeps its play
 // position, which advances in real time (Time.unscaledDeltaTime) times |pitch|, so isPlaying ends
 // when a non-looping clip of nonzero length has played through. OnPlayStateChanged reports
-// "play", "stop", "pause", "unpause", "oneshot", "end" (clip played through) and "volume A -> B" (a fade: a
+// "play", "stop", "end" (clip played through) and "volume A -> B" (a fade: a
 // run of volume changes in one direction over several frames on a source that was playing, once it settles) so a host can print them.
 using System;
 using System.Collections.Generic;
@@ -38,10 +38,7 @@ namespace UnityEngine
 
         public AudioClip clip;
         public bool loop;
-        public bool mute;
         public bool playOnAwake = true;
-        public float spatialBlend;
-        public AudioMixerGroup outputAudioMixerGroup;
         [SerializeField] private float m_Volume = 1f;
         [SerializeField] private float m_Pitch = 1f;
 
@@ -77,13 +74,6 @@ namespace UnityEngine
         }
         public float pitch { get { return m_Pitch; } set { m_Pitch = Mathf.Clamp(value, -3f, 3f); } }
 
-        /// <summary>Play position in seconds within the clip.</summary>
-        public float time
-        {
-            get { return position; }
-            set { position = clip != null ? Mathf.Clamp(value, 0f, clip.length) : 0f; }
-        }
-
         /// <summary>True from Play (or PlayDelayed, during the delay too) until Stop or the end of a non-looping
         /// clip; false while paused.</summary>
         public bool isPlaying { get { return playing && !paused; } }
@@ -100,12 +90,6 @@ namespace UnityEngine
             Report("play");
         }
 
-        /// <summary>Fire-and-forget: reported, but does not change clip, time or isPlaying.</summary>
-        public void PlayOneShot(AudioClip clip, float volumeScale = 1f)
-        {
-            if (clip != null) Report("oneshot");
-        }
-
         public void Stop()
         {
             if (!playing) return;
@@ -113,20 +97,6 @@ namespace UnityEngine
             paused = false;
             position = 0f;
             Report("stop");
-        }
-
-        public void Pause()
-        {
-            if (!playing || paused) return;
-            paused = true;
-            Report("pause");
-        }
-
-        public void UnPause()
-        {
-            if (!paused) return;
-            paused = false;
-            Report("unpause");
         }
 
         void OnEnable()
@@ -186,10 +156,5 @@ namespace UnityEngine.Audio
         {
             return exposed.TryGetValue(name, out value);
         }
-    }
-
-    public class AudioMixerGroup : Object
-    {
-        public AudioMixer audioMixer;
     }
 }

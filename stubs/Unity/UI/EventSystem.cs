@@ -31,7 +31,6 @@ namespace UnityEngine.EventSystems
     public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
     public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
     public interface IDropHandler : IEventSystemHandler { void OnDrop(PointerEventData eventData); }
-    public interface IScrollHandler : IEventSystemHandler { void OnScroll(PointerEventData eventData); }
     public interface ISelectHandler : IEventSystemHandler { void OnSelect(BaseEventData eventData); }
     public interface IDeselectHandler : IEventSystemHandler { void OnDeselect(BaseEventData eventData); }
 
@@ -40,25 +39,18 @@ namespace UnityEngine.EventSystems
         protected EventSystem m_EventSystem;
 
         public BaseEventData(EventSystem eventSystem) { m_EventSystem = eventSystem; }
-
-        public bool used { get; private set; }
-        public void Use() { used = true; }
-        public void Reset() { used = false; }
-        public GameObject selectedObject { get { return m_EventSystem != null ? m_EventSystem.currentSelectedGameObject : null; } }
     }
 
     public class PointerEventData : BaseEventData
     {
-        public enum InputButton { Left = 0, Right = 1, Middle = 2 }
+        public enum InputButton { Left = 0 }
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
-        public int pointerId;
         public InputButton button;
         public Vector2 position;
         public Vector2 delta;
         public Vector2 pressPosition;
-        public Vector2 scrollDelta;
         public int clickCount;
         public float clickTime;
         public bool eligibleForClick;
@@ -66,10 +58,8 @@ namespace UnityEngine.EventSystems
         public bool useDragThreshold = true;
         public GameObject pointerEnter;
         public GameObject pointerPress;
-        public GameObject rawPointerPress;
         public GameObject pointerDrag;
         public RaycastResult pointerCurrentRaycast;
-        public RaycastResult pointerPressRaycast;
 
         public bool IsPointerMoving() { return delta.sqrMagnitude > 0f; }
     }
@@ -77,15 +67,6 @@ namespace UnityEngine.EventSystems
     public struct RaycastResult
     {
         public GameObject gameObject;
-        public float distance;
-        public int index;
-        public int depth;
-        public int sortingOrder;
-        public Vector3 worldPosition;
-        public Vector2 screenPosition;
-
-        public bool isValid { get { return gameObject != null; } }
-        public void Clear() { this = default(RaycastResult); }
     }
 
     /// <summary>Unity's way to send an event to the handlers on one GameObject; a host may use it to click.</summary>
@@ -103,7 +84,6 @@ namespace UnityEngine.EventSystems
         public static readonly EventFunction<IDragHandler> dragHandler = (h, d) => h.OnDrag((PointerEventData)d);
         public static readonly EventFunction<IEndDragHandler> endDragHandler = (h, d) => h.OnEndDrag((PointerEventData)d);
         public static readonly EventFunction<IDropHandler> dropHandler = (h, d) => h.OnDrop((PointerEventData)d);
-        public static readonly EventFunction<IScrollHandler> scrollHandler = (h, d) => h.OnScroll((PointerEventData)d);
         public static readonly EventFunction<ISelectHandler> selectHandler = (h, d) => h.OnSelect(d);
         public static readonly EventFunction<IDeselectHandler> deselectHandler = (h, d) => h.OnDeselect(d);
 
@@ -169,30 +149,12 @@ namespace UnityEngine.EventSystems
 
         public GameObject currentSelectedGameObject { get { return selected; } }
 
-        public void SetSelectedGameObject(GameObject selected) { SetSelectedGameObject(selected, new BaseEventData(this)); }
-
         public void SetSelectedGameObject(GameObject selected, BaseEventData pointer)
         {
             if (selected == this.selected) return;
             ExecuteEvents.Execute(this.selected, pointer, ExecuteEvents.deselectHandler);
             this.selected = selected;
             ExecuteEvents.Execute(selected, pointer, ExecuteEvents.selectHandler);
-        }
-
-        /// <summary>Is the mouse (or, with touches, the first touch) over a raycast target?</summary>
-        public bool IsPointerOverGameObject() { return IsPointerOverGameObject(-1); }
-
-        public bool IsPointerOverGameObject(int pointerId)
-        {
-            Vector2 pos = Input.mousePosition;
-            for (int i = 0; i < Input.touchCount; i++)
-            {
-                var t = Input.GetTouch(i);
-                if (pointerId < 0 || t.fingerId == pointerId) { pos = t.position; break; }
-            }
-            var e = new PointerEventData(this) { position = pos };
-            RaycastAll(e, hits);
-            return hits.Count > 0;
         }
 
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
@@ -208,8 +170,7 @@ namespace UnityEngine.EventSystems
             for (int i = 0; i < found.Count; i++)
                 raycastResults.Add(new RaycastResult
                 {
-                    gameObject = found[i].Key.gameObject, index = i, depth = found.Count - i, sortingOrder = found[i].Value[0],
-                    screenPosition = eventData.position, worldPosition = new Vector3(eventData.position.x, eventData.position.y, 0f)
+                    gameObject = found[i].Key.gameObject
                 });
         }
 
@@ -267,8 +228,7 @@ namespace UnityEngine.EventSystems
         private void ProcessPointer(int id, Vector2 pos, bool pressed, bool released)
         {
             PointerEventData p;
-            if (!pointers.TryGetValue(id, out p)) pointers[id] = p = new PointerEventData(this) { pointerId = id, position = pos };
-            p.Reset();
+            if (!pointers.TryGetValue(id, out p)) pointers[id] = p = new PointerEventData(this) { position = pos };
             p.delta = pressed ? Vector2.zero : pos - p.position;
             p.position = pos;
             RaycastAll(p, hits);
@@ -281,14 +241,12 @@ namespace UnityEngine.EventSystems
                 p.eligibleForClick = true;
                 p.dragging = false;
                 p.pressPosition = pos;
-                p.pointerPressRaycast = p.pointerCurrentRaycast;
                 if (ExecuteEvents.GetEventHandler<ISelectHandler>(over) != selected) SetSelectedGameObject(null, p);
                 var press = ExecuteEvents.ExecuteHierarchy(over, p, ExecuteEvents.pointerDownHandler) ?? ExecuteEvents.GetEventHandler<IPointerClickHandler>(over);
                 float now = Time.unscaledTime;
                 p.clickCount = press == p.pointerPress && now - p.clickTime < 0.3f ? p.clickCount + 1 : 1;
                 p.clickTime = now;
                 p.pointerPress = press;
-                p.rawPointerPress = over;
                 p.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(over);
                 if (p.pointerDrag != null) ExecuteEvents.Execute(p.pointerDrag, p, ExecuteEvents.initializePotentialDrag);
             }
@@ -300,7 +258,6 @@ namespace UnityEngine.EventSystems
                 else if (p.pointerDrag != null && p.dragging) ExecuteEvents.ExecuteHierarchy(over, p, ExecuteEvents.dropHandler);
                 p.eligibleForClick = false;
                 p.pointerPress = null;
-                p.rawPointerPress = null;
                 if (p.pointerDrag != null && p.dragging) ExecuteEvents.Execute(p.pointerDrag, p, ExecuteEvents.endDragHandler);
                 p.dragging = false;
                 p.pointerDrag = null;
@@ -320,7 +277,6 @@ namespace UnityEngine.EventSystems
                     ExecuteEvents.Execute(p.pointerPress, p, ExecuteEvents.pointerUpHandler);
                     p.eligibleForClick = false;
                     p.pointerPress = null;
-                    p.rawPointerPress = null;
                 }
                 ExecuteEvents.Execute(p.pointerDrag, p, ExecuteEvents.dragHandler);
             }

@@ -9,7 +9,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
-    public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
+    public enum RenderMode { ScreenSpaceOverlay = 0, WorldSpace = 2 }
 
     public class Canvas : Behaviour
     {
@@ -18,8 +18,6 @@ namespace UnityEngine
         public int sortingOrder;
         public bool overrideSorting;
         public float scaleFactor = 1f;
-
-        public bool isRootCanvas { get { return transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null; } }
 
         public Canvas rootCanvas
         {
@@ -67,7 +65,6 @@ namespace UnityEngine
         public void SetColor(Color color) { m_Color = color; }
         public Color GetColor() { return m_Color; }
         public void SetAlpha(float alpha) { m_Color.a = alpha; }
-        public float GetAlpha() { return m_Color.a; }
     }
 
     public static class RectTransformUtility
@@ -137,9 +134,6 @@ namespace UnityEngine.UI
                 return r != null ? r : gameObject.AddComponent<CanvasRenderer>();
             }
         }
-
-        /// <summary>Nothing is drawn, so there is nothing to rebuild.</summary>
-        public virtual void SetAllDirty() { }
 
         public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale)
         {
@@ -216,40 +210,19 @@ namespace UnityEngine.UI
 
     public abstract class MaskableGraphic : Graphic
     {
-        public bool maskable = true;
     }
 
     public class Text : MaskableGraphic
     {
         [SerializeField] private string m_Text = "";
-        public int fontSize = 14;
-        public float lineSpacing = 1f;
 
         public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
-
-        /// <summary>Estimate: half the font size per character of the longest line.</summary>
-        public float preferredWidth
-        {
-            get
-            {
-                int longest = 0;
-                foreach (var line in m_Text.Split('\n')) longest = Math.Max(longest, line.Length);
-                return longest * fontSize * 0.5f;
-            }
-        }
-
-        public float preferredHeight { get { return m_Text.Split('\n').Length * fontSize * lineSpacing; } }
     }
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
-
         [SerializeField] private Sprite m_Sprite;
         [NonSerialized] private Sprite m_OverrideSprite;
-        [SerializeField] private float m_FillAmount = 1f;
-        public Type type;
-        public bool preserveAspect;
 
         public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
 
@@ -259,8 +232,6 @@ namespace UnityEngine.UI
             get { return m_OverrideSprite != null ? m_OverrideSprite : m_Sprite; }
             set { m_OverrideSprite = value; }
         }
-
-        public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
 
         /// <summary>Sizes the rectangle to the shown sprite's pixel size.</summary>
         public void SetNativeSize()
@@ -275,13 +246,11 @@ namespace UnityEngine.UI
     public class RawImage : MaskableGraphic
     {
         public Texture texture;
-        public Rect uvRect = new Rect(0f, 0f, 1f, 1f);
     }
 
     /// <summary>Clips raycasts to its rectangle (see Graphic.Hit).</summary>
     public class Mask : UIBehaviour
     {
-        public bool showMaskGraphic = true;
     }
 
     public class RectMask2D : UIBehaviour { }

@@ -46,8 +46,6 @@ namespace UnityEngine.UI
 
         public float verticalNormalizedPosition { get { return GetNormalized(1); } set { SetNormalized(value, 1); } }
 
-        public void StopMovement() { m_Velocity = Vector2.zero; }
-
         private RectTransform viewRect { get { return viewport != null ? viewport : (RectTransform)transform; } }
 
         private static void Bounds(RectTransform rt, out Vector2 min, out Vector2 max)

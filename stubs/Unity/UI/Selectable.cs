@@ -14,9 +14,7 @@ namespace UnityEngine.UI
     [Serializable]
     public struct SpriteState
     {
-        public Sprite highlightedSprite;
         public Sprite pressedSprite;
-        public Sprite disabledSprite;
     }
 
     public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, ISelectHandler, IDeselectHandler
@@ -56,11 +54,6 @@ namespace UnityEngine.UI
                 if (group.ignoreParentGroups) break;
             }
             return true;
-        }
-
-        public virtual void Select()
-        {
-            if (EventSystem.current != null) EventSystem.current.SetSelectedGameObject(gameObject);
         }
 
         public virtual void OnPointerDown(PointerEventData eventData)
@@ -155,13 +148,6 @@ namespace UnityEngine.UI
             foreach (var t in Toggles()) if (t.isOn) n++;
             return n;
         }
-
-        public bool AnyTogglesOn() { return ActiveCount() > 0; }
-
-        public void SetAllTogglesOff()
-        {
-            foreach (var t in Toggles()) t.isOn = false;
-        }
     }
 
     public class Slider : Selectable, IDragHandler, IInitializePotentialDragHandler
@@ -175,7 +161,6 @@ namespace UnityEngine.UI
         public bool wholeNumbers;
         public SliderEvent onValueChanged = new SliderEvent();
 
-        public float minValue { get { return m_MinValue; } set { m_MinValue = value; Set(m_Value, true); } }
         public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; Set(m_Value, true); } }
         public float value { get { return m_Value; } set { Set(value, true); } }
 
@@ -184,9 +169,6 @@ namespace UnityEngine.UI
             get { return Mathf.Approximately(m_MinValue, m_MaxValue) ? 0f : Mathf.InverseLerp(m_MinValue, m_MaxValue, m_Value); }
             set { this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value); }
         }
-
-        /// <summary>Sets the value without sending onValueChanged.</summary>
-        public void SetValueWithoutNotify(float input) { Set(input, false); }
 
         private void Set(float input, bool notify)
         {
@@ -222,31 +204,6 @@ namespace UnityEngine.UI
 
     public class InputField : Selectable
     {
-        [Serializable]
-        public class OnChangeEvent : UnityEvent<string> { }
-
-        [Serializable]
-        public class SubmitEvent : UnityEvent<string> { }
-
-        [SerializeField] private string m_Text = "";
-        public Text textComponent;
-        public int characterLimit;
-        public OnChangeEvent onValueChanged = new OnChangeEvent();
-        public SubmitEvent onEndEdit = new SubmitEvent();
-
-        public string text
-        {
-            get { return m_Text; }
-            set
-            {
-                var v = value ?? "";
-                if (characterLimit > 0 && v.Length > characterLimit) v = v.Substring(0, characterLimit);
-                if (v == m_Text) return;
-                m_Text = v;
-                if (textComponent != null) textComponent.text = v;
-                onValueChanged.Invoke(v);
-            }
-        }
     }
 
     public class Dropdown : Selectable, IPointerClickHandler
@@ -258,8 +215,6 @@ namespace UnityEngine.UI
             public Sprite image;
 
             public OptionData() { }
-            public OptionData(string text) { this.text = text; }
-            public OptionData(Sprite image) { this.image = image; }
             public OptionData(string text, Sprite image) { this.text = text; this.image = image; }
         }
 
@@ -297,22 +252,6 @@ namespace UnityEngine.UI
             var data = m_Value >= 0 && m_Value < m_Options.Count ? m_Options[m_Value] : new OptionData();
             if (captionText != null) captionText.text = data.text ?? "";
             if (captionImage != null) { captionImage.sprite = data.image; captionImage.enabled = data.image != null; }
-        }
-
-        public void ClearOptions() { m_Options.Clear(); m_Value = 0; RefreshShownValue(); }
-
-        public void AddOptions(List<OptionData> options) { m_Options.AddRange(options); RefreshShownValue(); }
-
-        public void AddOptions(List<string> options)
-        {
-            foreach (var s in options) m_Options.Add(new OptionData(s));
-            RefreshShownValue();
-        }
-
-        public void AddOptions(List<Sprite> options)
-        {
-            foreach (var s in options) m_Options.Add(new OptionData(s));
-            RefreshShownValue();
         }
 
         public virtual void OnPointerClick(PointerEventData eventData)

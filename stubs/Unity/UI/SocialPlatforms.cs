@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.SocialPlatforms: src only imports the namespace (nothing of it is used),
-// so it holds one of Unity's plain types to exist.
+// so it holds one empty type to exist.
 namespace UnityEngine.SocialPlatforms
 {
-    public enum UserState { Online, OnlineAndAway, OnlineAndBusy, Offline, Playing }
+    internal static class Namespace { }
 }

@@ -2,7 +2,7 @@
 // perspective/orthographic projection maths from their transform; nothing is drawn.
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
+    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3 }
 
     public class Camera : Behaviour
     {
@@ -13,9 +13,7 @@ namespace UnityEngine
         public float farClipPlane = 1000f;
         public Rect rect = new Rect(0f, 0f, 1f, 1f);
         public float depth;
-        public int cullingMask = -1;
         public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
-        public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
         public RenderTexture targetTexture;
         float m_Aspect = -1f;
 
@@ -47,8 +45,6 @@ namespace UnityEngine
             get { return m_Aspect > 0f ? m_Aspect : (float)pixelWidth / pixelHeight; }
             set { m_Aspect = value; }
         }
-
-        public void ResetAspect() { m_Aspect = -1f; }
 
         public void Render() { }
 
@@ -86,8 +82,6 @@ namespace UnityEngine
         }
 
         public Vector3 WorldToScreenPoint(Vector3 position) { return ViewportToScreenPoint(WorldToViewportPoint(position)); }
-
-        public Vector3 ScreenToWorldPoint(Vector3 position) { return ViewportToWorldPoint(ScreenToViewportPoint(position)); }
 
         /// <summary>A ray starting on the near plane through the viewport point.</summary>
         public Ray ViewportPointToRay(Vector3 position)

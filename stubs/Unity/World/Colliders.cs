@@ -5,9 +5,6 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled = true;
-        public bool isTrigger;
-
-        public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
 
         public Bounds bounds { get { return WorldShape.ToWorld(transform, LocalBounds); } }
 
@@ -106,7 +103,6 @@ namespace UnityEngine
     {
         [SerializeField] Mesh m_Mesh;
         [SerializeField] bool m_Fitted;
-        public bool convex;
 
         public Mesh sharedMesh
         {

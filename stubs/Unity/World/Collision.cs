@@ -32,7 +32,5 @@ namespace UnityEngine
         public Vector3 relativeVelocity { get; }
         public ContactPoint[] contacts { get; }
         public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
-        public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
     }
 }

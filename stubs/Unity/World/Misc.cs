@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Gizmos (editor drawing: nothing to draw here), Handheld (vibration is counted and
-// logged) and the UnityEngine.Networking namespace (URL escaping).
+// logged) and the UnityEngine.Networking namespace (imported only).
 namespace UnityEngine
 {
     public static class Gizmos
@@ -23,9 +23,5 @@ namespace UnityEngine
 
 namespace UnityEngine.Networking
 {
-    public class UnityWebRequest
-    {
-        public static string EscapeURL(string s) { return System.Uri.EscapeDataString(s); }
-        public static string UnEscapeURL(string s) { return System.Uri.UnescapeDataString(s); }
-    }
+    internal static class Namespace { }   // src only imports the namespace
 }

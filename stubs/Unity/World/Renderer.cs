@@ -64,17 +64,6 @@ namespace UnityEngine
         public Bounds bounds { get { return WorldShape.ToWorld(transform, LocalBounds); } }
 
         internal virtual Bounds LocalBounds { get { return Collider.MeshBounds(this); } }
-
-        public bool isVisible
-        {
-            get
-            {
-                if (!enabled || !gameObject.activeInHierarchy) return false;
-                foreach (var cam in FindObjectsOfType<Camera>())
-                    if (cam.enabled && GeometryUtility.TestPlanesAABB(GeometryUtility.CalculateFrustumPlanes(cam), bounds)) return true;
-                return false;
-            }
-        }
     }
 
     public class MeshRenderer : Renderer { }
@@ -117,8 +106,6 @@ namespace UnityEngine
             get { return (Vector3[])m_Vertices.Clone(); }
             set { m_Vertices = value != null ? (Vector3[])value.Clone() : new Vector3[0]; RecalculateBounds(); }
         }
-
-        public int vertexCount { get { return m_Vertices.Length; } }
 
         public void RecalculateBounds()
         {

@@ -4,15 +4,14 @@ using System;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
+    public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1 }
 
     [Flags]
     public enum RigidbodyConstraints
     {
         None = 0,
-        FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezePosition = 14,
-        FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezeRotation = 112,
-        FreezeAll = 126
+        FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8,
+        FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezeRotation = 112
     }
 
     public class Rigidbody : Component
@@ -33,16 +32,6 @@ namespace UnityEngine
             get { return (constraints & RigidbodyConstraints.FreezeRotation) == RigidbodyConstraints.FreezeRotation; }
             set { constraints = value ? constraints | RigidbodyConstraints.FreezeRotation : constraints & ~RigidbodyConstraints.FreezeRotation; }
         }
-
-        public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-        public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
-
-        public void MovePosition(Vector3 position) { transform.position = position; }
-        public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
-
-        public void Sleep() { m_Sleeping = true; velocity = angularVelocity = Vector3.zero; }
-        public void WakeUp() { m_Sleeping = false; }
-        public bool IsSleeping() { return m_Sleeping; }
 
         // Force and Acceleration act over the next step; Impulse and VelocityChange change the velocity at once.
         static Vector3 Apply(ref Vector3 accumulated, Vector3 value, ForceMode mode, float mass)
@@ -66,12 +55,6 @@ namespace UnityEngine
         {
             m_Sleeping = false;
             angularVelocity += Apply(ref m_Torque, torque, mode, mass);
-        }
-
-        public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force)
-        {
-            AddForce(force, mode);
-            AddTorque(Vector3.Cross(position - transform.position, force), mode);
         }
 
         /// <summary>Pushes the body away from the explosion (moved down by upwardsModifier), fading linearly to

@@ -2,7 +2,7 @@
 // (LoadImage reads it from the PNG or JPEG header), sprites their texture and rectangle. No pixels are kept.
 namespace UnityEngine
 {
-    public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, DXT1 = 10, DXT5 = 12, BGRA32 = 14 }
+    public enum TextureFormat { RGB24 = 3, RGBA32 = 4 }
 
     public class Texture : Object
     {
@@ -12,29 +12,21 @@ namespace UnityEngine
 
     public class RenderTexture : Texture
     {
-        public int depth;
-
         public RenderTexture(int width, int height, int depth)
         {
             this.width = width;
             this.height = height;
-            this.depth = depth;
         }
     }
 
     public class Texture2D : Texture
     {
-        public TextureFormat format { get; private set; }
-        public int mipmapCount { get; private set; }
-
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
 
         public Texture2D(int width, int height, TextureFormat format, bool mipmap)
         {
             this.width = width;
             this.height = height;
-            this.format = format;
-            mipmapCount = mipmap ? 1 + (int)Mathf.Log(Mathf.Max(width, height), 2) : 1;
         }
 
         /// <summary>Takes the size of a PNG or JPEG image. Other data fails and leaves the 8x8 error texture, as Unity does.</summary>
@@ -86,7 +78,6 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
         /// <summary>Pivot in pixels from the bottom-left of the rectangle.</summary>
         public Vector2 pivot { get; private set; }
@@ -108,7 +99,6 @@ namespace UnityEngine
         {
             return new Sprite
             {
-                texture = texture,
                 rect = rect,
                 pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height),
                 pixelsPerUnit = pixelsPerUnit,

@@ -15,7 +15,6 @@ namespace UnityEngine
         readonly List<string> m_Fields = new List<string>();
 
         public void AddField(string fieldName, string value) { m_Fields.Add(Uri.EscapeDataString(fieldName) + "=" + Uri.EscapeDataString(value ?? "")); }
-        public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
 
         /// <summary>The url-encoded form body.</summary>
         public byte[] data { get { return Encoding.UTF8.GetBytes(string.Join("&", m_Fields)); } }
@@ -37,15 +36,12 @@ namespace UnityEngine
         readonly CancellationTokenSource m_Cancel = new CancellationTokenSource();
         volatile bool m_Done;
         readonly ManualResetEventSlim m_Finished = new ManualResetEventSlim();
-        float m_Progress;
         byte[] m_Bytes = new byte[0];
         string m_Charset;
 
         public WWW(string url) : this(url, null, null) { }
 
         public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
-
-        public WWW(string url, byte[] postData) : this(url, postData, null) { }
 
         /// <summary>GET without post data, POST with it.</summary>
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
@@ -106,19 +102,15 @@ namespace UnityEngine
         void Finish(string err)
         {
             error = err;
-            m_Progress = 1f;
             m_Done = true;
             m_Finished.Set();
         }
 
         public string url { get; private set; }
-        public bool isDone { get { return m_Done; } }
-        public float progress { get { return m_Progress; } }
         public string error { get; private set; }
         /// <summary>Response headers with upper-case names, plus "STATUS" holding the status line.</summary>
         public Dictionary<string, string> responseHeaders { get; private set; }
         public byte[] bytes { get { return m_Bytes; } }
-        public int bytesDownloaded { get { return m_Bytes.Length; } }
 
         /// <summary>The body decoded by the response charset (UTF-8 when none is given; a byte order mark wins).</summary>
         public string text
@@ -129,16 +121,6 @@ namespace UnityEngine
                 try { if (!string.IsNullOrEmpty(m_Charset)) enc = Encoding.GetEncoding(m_Charset.Trim('"')); }
                 catch (ArgumentException) { }
                 using (var reader = new StreamReader(new MemoryStream(m_Bytes), enc, true)) return reader.ReadToEnd();
-            }
-        }
-
-        public Texture2D texture
-        {
-            get
-            {
-                var tex = new Texture2D(2, 2);
-                tex.LoadImage(m_Bytes);
-                return tex;
             }
         }
 
