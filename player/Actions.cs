@@ -6,7 +6,8 @@
 //   hold NAME|X,Y SECONDS   press, keep it down for SECONDS, release
 //   drag X1,Y1 X2,Y2 SECONDS   one finger from the first point to the second
 //   pinch X,Y D1 D2 SECONDS    two fingers around X,Y whose distance goes from D1 to D2
-//   wait SECONDS            run frames;  quit  stops
+//   wait SECONDS            run frames;  quit  stops (OnApplicationQuit to every active object)
+//   pause, resume           the app sent to the background and brought back (OnApplicationFocus, OnApplicationPause)
 // An object's screen point: a UI element's centre (its world corners are screen pixels), else
 // Camera.main.WorldToScreenPoint of its position.
 using System;
@@ -67,7 +68,9 @@ namespace Player
                 case "drag": Drag(Point(a[1]), Point(a[2]), Number(a[3])); break;
                 case "pinch": Pinch(Point(a[1]), Number(a[2]), Number(a[3]), Number(a[4])); break;
                 case "wait": Wait(Number(a[1])); break;
-                case "quit": return false;
+                case "pause": Engine.Pause(true); break;
+                case "resume": Engine.Pause(false); break;
+                case "quit": Engine.Quit(); return false;
                 default: throw new ArgumentException("unknown action " + a[0]);
             }
             return true;

@@ -81,6 +81,7 @@ namespace Player
                 var actions = options.Actions != null ? Actions.Load(options.Actions) : null;
                 if (actions != null) actions.Run(output);
                 else Run(options.Seconds, output);
+                if (!Engine.QuitRequested) Engine.Quit();
                 output.Finish(options.Save);
             }
             finally
@@ -164,9 +165,9 @@ namespace Player
                 case "Videos": return MediaScenes.Videos;
                 case "Gallery": return MediaScenes.Gallery;
                 case "HyperSpace": return OtherScenes.HyperSpace;
-                case "Empty":
                 case "Tunnel":
-                case "PhotoBooth":
+                case "PhotoBooth": return OtherScenes.Back;
+                case "Empty":
                 case "Planet1_Tunnel": return OtherScenes.Empty;
                 default: return OtherScenes.Minimal;
             }

@@ -116,6 +116,8 @@ namespace Player
             menu.flicker = Flicker("DroidMenuBackground", menuPanel.transform);
             Kit.Button("SettingsButton", menuPanel.transform, menu.showSettings, 0, 0, 300, 100);
             Kit.Button("MissionsLogButton", menuPanel.transform, () => GameStateManager.instance.loadSceneDelayed(Scene.MISSIONSLOG), 0, -150, 300, 100);
+            Kit.Button("VideosButton", menuPanel.transform, () => GameStateManager.instance.loadSceneDelayed(Scene.VIDEOS), 0, -300, 300, 100);
+            Kit.Button("GalleryButton", menuPanel.transform, () => GameStateManager.instance.loadSceneDelayed(Scene.GALLERY), 0, -450, 300, 100);
             var close = Kit.Button("DroidMenuCloseButton", menuPanel.transform, menu.closeDroidMenu, 800, 420);
             menu.closeButton = close.transform;
             menuPanel.SetActive(false);

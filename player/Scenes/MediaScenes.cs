@@ -62,6 +62,7 @@ namespace Player
 
             videos.videoLoading = Kit.Panel("VideoLoading", canvas);
             Kit.Text("LoadingText", videos.videoLoading.transform, "LOADING", 0, 0, 400, 80);
+            Kit.Button("BackButton", canvas, () => GameStateManager.instance.back(), 860, 480, 120, 80);
         }
 
         public static void Gallery()
@@ -92,6 +93,7 @@ namespace Player
             gallery.detailTitle = Kit.Text("DetailTitle", gallery.detailPanel.transform, "", 0, -320, 1000, 60);
             gallery.detailDescription = Kit.Text("DetailDescription", gallery.detailPanel.transform, "", 0, -400, 1000, 80);
             Kit.Button("CloseDetail", gallery.detailPanel.transform, gallery.closeDetail, 860, 480, 120, 80);
+            Kit.Button("BackButton", canvas, () => GameStateManager.instance.back(), -860, 480, 120, 80);
         }
 
         /// <summary>Adds the billboard to a missions overview scene that MissionsScenes.Overview made.</summary>

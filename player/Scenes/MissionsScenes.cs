@@ -40,6 +40,7 @@ namespace Player
             for (int i = 0; i < 3; i++) overview.spawnPoints[i] = Kit.Go("SpawnPoint" + (i + 1), null, new Vector3(-3 + 3 * i, 0, 0));
             overview.shipContainer = Ship("MissionShip", null, new Vector3(0, 3.5f, 6), 30);
             overview.shipContainer.gameObject.AddComponent<BoxCollider>().size = new Vector3(60, 40, 60);
+            overview.shipContainer.gameObject.AddComponent<Rigidbody>().isKinematic = true;
             overview.era1Mission = Kit.Text("Era1Missions", canvas, "", -800, -380);
             overview.era1Completed = Kit.Text("Era1Completed", canvas, "", -700, -380);
             overview.era2Mission = Kit.Text("Era2Missions", canvas, "", -800, -420);
@@ -51,6 +52,9 @@ namespace Player
             overview.currentMission2 = Kit.Text("CurrentMission2", canvas, "", 800, -420);
             overview.currentMission3 = Kit.Text("CurrentMission3", canvas, "", 900, -420);
             Kit.Button("BackButton", canvas, overview.backButtonSelected, -860, 460);
+            var forceMeter = HangarScene.ForceMeterUI(canvas);
+            forceMeter.cameraSwipeController = swipe;
+            forceMeter.missionOverviewController = overview;
         }
 
         public static void Briefing()

@@ -1,6 +1,6 @@
-// The remaining scene files GameState's tables name. HyperSpace plays what its animation events did; Empty,
-// Tunnel and PhotoBooth hold no scripts of src/; the others get a minimal scene (camera, event system, sounds)
-// until later work builds their scripts in.
+// The remaining scene files GameState's tables name. HyperSpace plays what its animation events did; Empty holds
+// no scripts of src/; Tunnel and PhotoBooth hold none either, only a way back; the others get a minimal scene
+// (camera, event system, sounds) until later work builds their scripts in.
 using System.Collections;
 using UnityEngine;
 
@@ -15,6 +15,12 @@ namespace Player
             Kit.Camera("Main Camera", new Vector3(0, 0, -10), Quaternion.identity);
             Kit.EventSystem();
             Boot.Sounds();
+        }
+
+        public static void Back()
+        {
+            Minimal();
+            Kit.Button("BackButton", Kit.Canvas("BackCanvas").transform, () => GameStateManager.instance.back(), -860, 460);
         }
 
         public static void HyperSpace()

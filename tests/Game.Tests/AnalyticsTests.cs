@@ -45,12 +45,18 @@ public class AnalyticsTests : GameTest
         Start("Empty", seconds: 0.1f);
         HangarTests.SaveShips(1);
         Restart();
-        Act("click Hatch", "wait 2", "click PhotoBoothButton", "wait 4");
-        // the photo booth scene holds no scripts to leave it by
-        GameStateManager.instance.loadScene(Scene.HANGAR);
-        Act("wait 3");
+        Act("click Hatch", "wait 2", "click PhotoBoothButton", "wait 4", "click BackButton", "wait 3");
 
         Assert.Equal(new[] { "BeginLogEvent hangar", "EndLogEvent hangar", "BeginLogEvent photobooth {hangar-ship-core=OB1_Core, previous-section=hangar}",
             "EndLogEvent photobooth", "BeginLogEvent hangar {hangar-ship-core=OB1_Core, previous-section=photobooth}" }, Timed);
+    }
+
+    [Fact]
+    public void PauseEndsTheSceneEventResumeBeginsItAgainAndQuitEndsIt()
+    {
+        Start();
+        Act("pause", "resume", "quit");
+        Assert.Equal(new[] { "BeginLogEvent hangar", "EndLogEvent hangar", "BeginLogEvent hangar", "EndLogEvent hangar" }, Timed);
+        Assert.Contains("[log] App quit", Output.Lines);
     }
 }

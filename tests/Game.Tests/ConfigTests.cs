@@ -91,6 +91,22 @@ public class ConfigTests : GameTest, IDisposable
         Assert.Equal(4, server.Server.Requests);
     }
 
+    [Fact]
+    public void ResumePastTheCacheTimeFetchesTheConfigAgain()
+    {
+        using (var uncached = new ConfigServer(0))
+        {
+            uncached.Write();
+            Start(offline: false, server: uncached.Host, seconds: 0.1f);
+            Until(() => PlayerPrefs.HasKey("KEY_LAST_CSV_UPDATE_1.1.1.32"));
+            Assert.Equal(2, uncached.Server.Requests);
+
+            Act("pause", "resume");
+            Until(() => uncached.Server.Requests > 2);
+            Assert.Equal(3, uncached.Server.Requests);
+        }
+    }
+
     public new void Dispose()
     {
         server.Dispose();
@@ -105,10 +121,10 @@ public sealed class ConfigServer : IDisposable
     public readonly StubServer.ContentServer Server;
     public string Host => "127.0.0.1:" + Server.Port;
 
-    public ConfigServer()
+    public ConfigServer(int maxAge = 60)
     {
         Directory.CreateDirectory(folder);
-        Server = StubServer.ContentServer.Start(folder, 0, 60);
+        Server = StubServer.ContentServer.Start(folder, 0, maxAge);
     }
 
     public void Write(string killswitch = "0", string minimumVersion = "1.0.5", bool endpoints = true)

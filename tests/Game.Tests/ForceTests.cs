@@ -38,6 +38,26 @@ public class ForceTests : GameTest
     }
 
     [Fact]
+    public void MissionBayMeterCountsUpThePointsAndItsInfoHoldsTheTaps()
+    {
+        Start("MissionsOverview", seconds: 2);
+        Assert.Contains("[text] ForceNumber: 0", Output.Lines);
+
+        // As a planet mission's end comes back to the bay with its reward.
+        ForcePointsManager.Instance.addForcePoints(6000);
+        GameStateManager.instance.loadScene(Scene.MISSIONSOVERVIEW);
+        Act("wait 5");
+        Assert.Contains("[text] ForceNumber: 6000", Output.Lines);
+        Assert.True(Output.Lines.Count(l => l.StartsWith("[text] ForceNumber: ")) > 3);
+
+        var overview = Object.FindObjectOfType<MissionsOverviewController>();
+        Act("click ForceInfoButton");
+        Assert.True(overview.menuUp);
+        Act("click ForceInfoCloseButton");
+        Assert.False(overview.menuUp);
+    }
+
+    [Fact]
     public void LevelAndReplicaMissionsFollowTheSavedPoints()
     {
         Start(seconds: 0.1f);

@@ -72,7 +72,7 @@ public class HangarTests : GameTest
     }
 
     [Fact]
-    public void HatchShowsShipOptionsAndPilotStartsTunnel()
+    public void HatchShowsShipOptionsAndPilotFliesTheTunnelAndBack()
     {
         StartWithShip();
         Act("click InfoCloseButton", "click Hatch", "wait 1");
@@ -83,6 +83,12 @@ public class HangarTests : GameTest
         Assert.Equal("Tunnel", Application.loadedLevelName);
         Assert.Equal(LegoCharacterID.R2D2, GameStateManager.instance.tunnelCharacter.characterID);
         Assert.True(GameStateManager.instance.hasVisitTunnelTest());
+
+        // Back in the hangar the ship flies in from the tunnel; the tutorial moves on to the missions.
+        Act("click BackButton", "wait 6");
+        Assert.Equal("Hangar", Application.loadedLevelName);
+        Assert.Contains("[sound] play HANGAR_FROM_TUNNEL", Output.Lines);
+        Assert.Contains("[dialog] info: !!!TUTORIALNEW/BUILDMISSIONS [InfoCloseButton]", Output.Lines);
     }
 
     [Fact]

@@ -93,6 +93,21 @@ public class MediaTests : GameTest, IDisposable
     }
 
     [Fact]
+    public void DroidMenuOpensVideosAndGalleryAndEachComesBack()
+    {
+        Start(seconds: 0.1f);
+        GameStateManager.instance.setDroidAssebled(true);
+        Restart();
+        foreach (var scene in new[] { "Videos", "Gallery" })
+        {
+            Act("tap DroidBody", "wait 1", "click " + scene + "Button", "wait 3");
+            Assert.Equal(scene, Application.loadedLevelName);
+            Act("click BackButton", "wait 3");
+            Assert.Equal("Hangar", Application.loadedLevelName);
+        }
+    }
+
+    [Fact]
     public void BillboardOpensFromTheOverviewAndPagesThroughThreePages()
     {
         StartOnline("MissionsOverview");

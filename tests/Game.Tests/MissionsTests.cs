@@ -48,6 +48,18 @@ public class MissionsTests : GameTest
     }
 
     [Fact]
+    public void TappingTheOfferedShipOnOneOfItsPartsOpensTheBriefing()
+    {
+        Start("MissionsOverview", seconds: 0.1f);
+        MissionsManager.Instance.allMissions().Where(m => m.missionNumber != 11).ToList().ForEach(m => MissionsManager.Instance.completedMission(m));
+        Restart("MissionsOverview", 2);
+
+        Act("tap MissionShip", "wait 2");  // the ray meets one of the OB1 ship's parts first
+        Assert.Equal("MissionsBriefing", Application.loadedLevelName);
+        Assert.Equal(11, Current.missionNumber);
+    }
+
+    [Fact]
     public void OverviewOffersStartPlanetOnFirstJakkuVisitAndSaysAllCompleteWhenNothingIsLeft()
     {
         Start("Jakku_MissionsOverview", seconds: 2);

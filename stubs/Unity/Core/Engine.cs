@@ -175,6 +175,21 @@ namespace UnityEngine
             foreach (var go in SceneObjects().ToArray()) Notify(go, message, arg);
         }
 
+        /// <summary>The app sent to the background (true) or brought back (false): OnApplicationFocus and
+        /// OnApplicationPause to every active object, in the order a phone's player sends them.</summary>
+        public static void Pause(bool paused)
+        {
+            if (paused) { Broadcast("OnApplicationFocus", false); Broadcast("OnApplicationPause", true); }
+            else { Broadcast("OnApplicationPause", false); Broadcast("OnApplicationFocus", true); }
+        }
+
+        /// <summary>OnApplicationQuit to every active object; no frame runs after it.</summary>
+        public static void Quit()
+        {
+            Broadcast("OnApplicationQuit", null);
+            QuitRequested = true;
+        }
+
         static void FlushStarts()
         {
             while (s_PendingStart.Count > 0)

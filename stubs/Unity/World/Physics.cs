@@ -10,7 +10,16 @@ namespace UnityEngine
         public Vector3 normal;
         public float distance;
         public Collider collider;
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
+        /// <summary>The transform of the Rigidbody the collider is attached to (on it or a parent), else the collider's.</summary>
+        public Transform transform
+        {
+            get
+            {
+                if (collider == null) return null;
+                var body = collider.GetComponentInParent<Rigidbody>();
+                return body != null ? body.transform : collider.transform;
+            }
+        }
     }
 
     public static class Physics
