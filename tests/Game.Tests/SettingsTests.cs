@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -13,15 +12,6 @@ public class SettingsTests : GameTest, IDisposable
 
     /// <summary>First run: the help bubble, the droid assembled by holding, the hangar bubble closed.</summary>
     public static readonly string[] AssembleDroid = { "click InfoCloseButton", "hold 960,700 6", "wait 2", "click InfoCloseButton", "wait 3" };
-
-    void Until(Func<bool> done)
-    {
-        for (int i = 0; i < 300 && !done(); i++)
-        {
-            Player.Program.Step(Output);
-            Thread.Sleep(3);
-        }
-    }
 
     /// <summary>A config server whose German config names a language CSV with the sign-in term.</summary>
     void Serve()
@@ -47,13 +37,12 @@ public class SettingsTests : GameTest, IDisposable
         Assert.Equal(0f, AudioListener.volume);
         Assert.Contains("[text] SoundText: !!!SETTINGS/SOUND : !!!SETTINGS/OFF", Output.Lines);
 
-        // The German row: the language switches and its CSV is fetched, so the sign-in label shows its term.
+        // The German row: the language switches and its CSV is fetched, so the reopened settings show the sign-in term.
         Act("click LanguageButton");
         Assert.Contains("[sound] play sw_general_click_ok", Output.Lines);
         var german = UnityEngine.Object.FindObjectsOfType<LanguageSelectButton>().Single(b => b.languageKey == "de");
         var p = Player.Actions.ScreenPoint(german.gameObject);
-        Act("tap " + p.x + "," + p.y);
-        Until(() => Output.Lines.Contains("[text] LegoIDText: ANMELDEN"));
+        Act("tap " + p.x + "," + p.y, "wait 1", "click SettingsCloseButton", "click SettingsButton");
         Assert.Contains("[text] LegoIDText: ANMELDEN", Output.Lines);
 
         Restart();

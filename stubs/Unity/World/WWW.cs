@@ -36,6 +36,7 @@ namespace UnityEngine
         readonly CancellationTokenSource m_Cancel = new CancellationTokenSource();
         volatile bool m_Done;
         readonly ManualResetEventSlim m_Finished = new ManualResetEventSlim();
+        readonly int m_StartFrame = Time.frameCount;
         byte[] m_Bytes = new byte[0];
         string m_Charset;
 
@@ -126,9 +127,10 @@ namespace UnityEngine
 
         public void LoadImageIntoTexture(Texture2D tex) { tex.LoadImage(m_Bytes); }
 
-        /// <summary>Frames run faster than real time here, so a yielded request holds the frame until it finishes (at most
-        /// WaitMs): a coroutine resumes on the first frame after its yield, whatever the network's speed.</summary>
-        public override bool keepWaiting { get { if (!m_Done) m_Finished.Wait(WaitMs); return !m_Done; } }
+        /// <summary>As in Unity, a request is not done in the frame it was made. Frames run faster than real time here, so
+        /// on a later frame a yielded request holds the frame until it finishes (at most WaitMs): a coroutine resumes on
+        /// the first frame after its yield, whatever the network's speed.</summary>
+        public override bool keepWaiting { get { if (Time.frameCount == m_StartFrame) return true; if (!m_Done) m_Finished.Wait(WaitMs); return !m_Done; } }
 
         public static int WaitMs = 5000;
 
