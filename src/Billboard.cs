@@ -4,13 +4,13 @@ using FullSerializer;
 using UnityEngine;
 
 /// <summary>
-/// The billboard in the mission bay. It fetches the billboard pages from the content feed, hands
-/// them to billboardUI and puts the first page's image on the billboard's screen; a tap on the
-/// billboard opens billboardUI through the overview controller.
+/// The billboard in the mission bay. It fetches the billboard pages from the content feed and puts
+/// the first page's image on the billboard's screen; a tap on the billboard opens billboardUI through
+/// the overview controller and, the first time, hands it the pages.
 ///
 /// Feed (GET ConfigManager.getVideoListUrl(), the content-promotion feed that also lists the
 /// videos), one object per page in display order, all values strings:
-///   { "billboard": { "&lt;pageId&gt;": { "image": "&lt;image url&gt;" } } }
+///   { "billboard": { "&lt;pageId&gt;": { "image": "&lt;image url&gt;", "title": "...", "text": "..." } } }
 /// </summary>
 public class Billboard : MonoBehaviour
 {
@@ -18,6 +18,7 @@ public class Billboard : MonoBehaviour
     public BillboardUI billboardUI;
 
     private readonly List<BillboardDataItem> dataItems = new List<BillboardDataItem>();
+    private bool pagesHandedOver;
 
     void Start()
     {
@@ -37,36 +38,33 @@ public class Billboard : MonoBehaviour
 
         foreach (string id in pages.Keys)
         {
-            string image = LegoApi.Field(LegoApi.Child(pages, id), "image");
+            Dictionary<string, fsData> page = LegoApi.Child(pages, id);
+            string image = LegoApi.Field(page, "image");
             if (!string.IsNullOrEmpty(image))
-                dataItems.Add(new BillboardDataItem(dataItems.Count, image));
+                dataItems.Add(new BillboardDataItem(dataItems.Count, image, LegoApi.Field(page, "title"), LegoApi.Field(page, "text")));
         }
         if (dataItems.Count == 0)
             yield break;
 
-        billboardUI.setUpForDataItems(dataItems);
         yield return StartCoroutine(showOnScreen(dataItems[0]));
     }
 
     /// <summary>
-    /// Puts the page's image on the billboard's screen, downloading it first if needed.
+    /// Puts the page's image on the billboard's screen, in a texture of the screen's own: billboardUI
+    /// frees the pages' textures as it pages.
     /// </summary>
     private IEnumerator showOnScreen(BillboardDataItem item)
     {
-        if (item.itemTexture == null)
+        WWW www = new WWW(item.imageURL);
+        yield return www;
+        LegoApi.Log(www);
+        if (string.IsNullOrEmpty(www.error) && billboardUI.billboardImageRenderer != null)
         {
-            WWW www = new WWW(item.imageURL);
-            yield return www;
-            LegoApi.Log(www);
-            if (string.IsNullOrEmpty(www.error))
-            {
-                item.itemTexture = new Texture2D(1, 1, TextureFormat.RGB24, false);
-                www.LoadImageIntoTexture(item.itemTexture);
-            }
-            www.Dispose();
+            Texture2D texture = new Texture2D(1, 1, TextureFormat.RGB24, false);
+            www.LoadImageIntoTexture(texture);
+            billboardUI.billboardImageRenderer.material.mainTexture = texture;
         }
-        if (item.itemTexture != null && billboardUI.billboardImageRenderer != null)
-            billboardUI.billboardImageRenderer.material.mainTexture = item.itemTexture;
+        www.Dispose();
     }
 
     void Update()
@@ -81,6 +79,12 @@ public class Billboard : MonoBehaviour
             && hit.transform != null && (hit.transform == transform || hit.transform.IsChildOf(transform)))
         {
             missionsOverviewController.billBoardSelected();
+            // Only now is the slider shown, so the pages made in it can start their downloads.
+            if (!pagesHandedOver)
+            {
+                pagesHandedOver = true;
+                billboardUI.setUpForDataItems(dataItems);
+            }
         }
     }
 }

@@ -46,6 +46,10 @@ public class BillboardItem : MonoBehaviour
 		// so change both together.
 		GetComponent<RectTransform>().sizeDelta = new Vector2(2560f,0);
 
+		this.topTitle.text = this.bottomTitle.text = dataItem.title;
+		
+		this.text.text = dataItem.text;
+		
 		this.darkenImage.gameObject.SetActive(false);
 		
 		this.text.gameObject.SetActive(false);

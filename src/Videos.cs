@@ -24,6 +24,7 @@ public class Videos : MonoBehaviour {
 	bool 	isDraggingSlider = false;
 	bool 	moviePlayComplete = false;
 	float 	videoControlsAlphaTarget = 1;
+	VideoThumb playingThumb;
 
 	void Start () {
 		videoUI.SetActive(false);
@@ -58,6 +59,12 @@ public class Videos : MonoBehaviour {
 	}
 
 	public void playMovie(VideoThumb videoThumb) {
+		// The shared like button's count, liked here or answered by the server, goes back to the
+		// thumb it was showing, so that video shows it when played again.
+		if(playingThumb != null) {
+			playingThumb.likes = likeButton.likes;
+		}
+		playingThumb = videoThumb;
 		likeButton.likes = videoThumb.getLikes();
 		likeButton.itemId = videoThumb.videoId;
 
@@ -171,9 +178,9 @@ public class Videos : MonoBehaviour {
 
 	public void stopSliderDrag() {
 		isDraggingSlider = false;
-		// Uses the raw 0..100 slider value, not the 5..95 display mapping, e.g. value 50 on a
-		// 120000 duration seeks to 60000.
-		int value = Mathf.RoundToInt(slider.value / 100 * mediaPlayer.GetDuration());
+		// The inverse of Update's 5..95 display mapping, so the video goes to where the handle
+		// was dropped, e.g. value 50 on a 120000 duration seeks to 60000, value 5 to 0.
+		int value = Mathf.RoundToInt((slider.value - 5) / 90 * mediaPlayer.GetDuration());
 		mediaPlayer.SeekTo(value);
 	}
 

@@ -165,7 +165,7 @@ namespace Player
     }
 
     /// <summary>Shows what the billboard screen shows: open or closed, the page the pager rests on (once its move has
-    /// ended) and the arrows.</summary>
+    /// ended), the arrows and the sizes of that page's picture and of the 3D screen's picture.</summary>
     public class BillboardStatus : MonoBehaviour
     {
         public BillboardUI ui;
@@ -175,7 +175,11 @@ namespace Player
             var content = ui.scrollRect.content;
             int pages = content.childCount, page = Mathf.RoundToInt(-content.anchoredPosition.x / 2560f) + 1;
             GetComponent<Text>().text = (ui.GetComponent<Canvas>().enabled ? "open" : "closed") + ", page " + page + "/" + pages
-                + (ui.leftButton.image.enabled ? " <" : "") + (ui.rightButton.image.enabled ? " >" : "");
+                + (ui.leftButton.image.enabled ? " <" : "") + (ui.rightButton.image.enabled ? " >" : "")
+                + ", picture " + (page <= pages ? Size(content.GetChild(page - 1).GetComponent<BillboardItem>().image.texture) : "-")
+                + ", screen " + Size(ui.billboardImageRenderer.material.mainTexture);
         }
+
+        static string Size(Texture t) { return t != null ? t.width + "x" + t.height : "blank"; }
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for the maker's sign-in SDK (namespaces MyLego, MyLego.Model, MyLego.OpenGL). There is no
-// account service here: the SDK keeps the configuration it is given, a sign-in attempt fails and reports
-// so, and the player is never signed in. Legal documents are addressed by kind and language.
+// account service here: the SDK keeps the configuration it is given, any sign-in attempt succeeds and a
+// sign-out signs out, for this run of the program. Legal documents are addressed by kind and language.
 using System;
 using UnityEngine;
 
@@ -10,8 +10,9 @@ namespace MyLego
 
     public static class LegoIdSdk
     {
+        static LegoIdSdk() { Engine.AfterReset += () => IsSignedIn = false; }
 
-        public static bool IsSignedIn => false;
+        public static bool IsSignedIn { get; private set; }
 
         /// <summary>Fired after every sign-in attempt or sign-out with the new signed-in state.</summary>
         public static event Action<bool> OnStatusChanged;
@@ -23,12 +24,14 @@ namespace MyLego
 
         public static void SignIn()
         {
-            Debug.Log("[MyLego] sign-in is not available here; still signed out");
-            if (OnStatusChanged != null) OnStatusChanged(false);
+            IsSignedIn = true;
+            Debug.Log("[MyLego] signed in");
+            if (OnStatusChanged != null) OnStatusChanged(true);
         }
 
         public static void SignOut()
         {
+            IsSignedIn = false;
             if (OnStatusChanged != null) OnStatusChanged(false);
         }
 

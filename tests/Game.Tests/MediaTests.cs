@@ -52,9 +52,9 @@ public class MediaTests : GameTest, IDisposable
         Assert.Equal(MEDIAPLAYER_STATE.PAUSED, player.GetCurrentState());
         Assert.InRange(player.GetSeekPosition(), 1500, 2500);
 
-        // Played on, then the slider dragged to 62 of 100 seeks to 62 % of the 30 s.
+        // Played on, then the slider dragged to 62 of 100 seeks to where the handle shows: (62 - 5) / 90 of the 30 s.
         Act("click PlayButton", "drag 400,100 1140,100 0.3");
-        Assert.InRange(player.GetSeekPosition(), 18500, 19000);
+        Assert.InRange(player.GetSeekPosition(), 19000, 19500);
 
         Act("wait 12");
         Assert.True(player.isEnded());
@@ -65,6 +65,10 @@ public class MediaTests : GameTest, IDisposable
 
         Act("click CloseButton");
         Assert.False(videos.videoUI.activeSelf);
+
+        // A like is kept when the video is played again.
+        Act("click Video falcon", "click LikeButton", "wait 0.2", "click CloseButton", "click Video falcon");
+        Assert.Equal("13", videos.likeButton.likesText.text);
     }
 
     [Fact]
@@ -77,7 +81,7 @@ public class MediaTests : GameTest, IDisposable
         Assert.True(shown.thumbNail.enabled);
         Assert.Equal(12, shown.thumbNail.texture.width);
         Assert.True(shown.likeButton.gameObject.activeSelf);
-        // Private: never signed in here, so it keeps the placeholder.
+        // Private: not signed in here, so it keeps the placeholder.
         Assert.False(Tile("g2").thumbNail.enabled);
         Assert.Contains("[log] LegoApi: not signed in, private image not loaded: http://gallery.example/private/g2.png", Output.Lines);
         Assert.True(Tile("g3").pendingDisplay.activeSelf);
@@ -93,27 +97,43 @@ public class MediaTests : GameTest, IDisposable
     }
 
     [Fact]
-    public void BillboardOpensFromTheOverviewAndPagesThroughThreePages()
+    public void SigningInFromTheSettingsLoadsTheGallerysPrivatePictures()
+    {
+        Start("Hangar", false, "127.0.0.1:" + server.Port);
+        Act(SettingsTests.AssembleDroid);
+        Act("tap DroidBody", "wait 1", "click SettingsButton", "click LegoIDButton", "click LegoIDButton", "click LegoIDButton");
+        Assert.Equal(new[] { "LOG IN", "LOG OUT", "LOG IN", "LOG OUT" }, Output.Lines.Where(l => l.StartsWith("[text] LegoIDText: ")).Select(l => l.Substring(19)));
+
+        // Then the gallery, loaded from the hangar as its droid-menu button (another issue) loads it.
+        GameStateManager.instance.loadSceneDelayed(Scene.GALLERY);
+        Act("wait 3");
+        var tile = GameObject.Find("GalleryThumb g2").GetComponent<GalleryThumb>();
+        Assert.True(tile.thumbNail.enabled);
+        Assert.Equal(16, tile.thumbNail.texture.width);
+    }
+
+    [Fact]
+    public void BillboardOpensFromTheOverviewAndPagesThroughFourPages()
     {
         StartOnline("MissionsOverview");
         var ui = UnityEngine.Object.FindObjectOfType<BillboardUI>();
         var content = ui.scrollRect.content;
-        Assert.Equal(3, content.childCount);
-        Assert.Equal(32, ui.billboardImageRenderer.material.mainTexture.width);
-        Assert.False(ui.GetComponent<Canvas>().enabled);
+        Assert.Contains("[text] BillboardStatus: closed, page 1/0 < >, picture -, screen 32x16", Output.Lines);
 
-        Act("tap Billboard");
-        Assert.True(ui.GetComponent<Canvas>().enabled);
-        Assert.False(ui.leftButton.image.enabled);
-        Act("click BillboardRight", "wait 1", "click BillboardRight", "wait 1", "click BillboardRight", "wait 1");
-        Assert.Equal(-5120f, content.anchoredPosition.x, 1);
+        Act("tap Billboard", "wait 1");
+        Assert.Contains("[text] BillboardStatus: open, page 1/4 >, picture 32x16, screen 32x16", Output.Lines);
+        Act("click BillboardInfo");
+        Assert.Equal(new[] { "[text] InfoText: Fresh wings and engines wait in the builder.", "[text] TopTitle: New Parts" }, Output.Lines.TakeLast(2));
+        Act("click BillboardBack", "click BillboardRight", "wait 1", "click BillboardRight", "wait 1", "click BillboardRight", "wait 1");
+        Assert.Equal(-7680f, content.anchoredPosition.x, 1);
         Assert.False(ui.rightButton.image.enabled);
         Act("click BillboardLeft", "wait 1");
-        Assert.Equal(-2560f, content.anchoredPosition.x, 1);
-        Assert.Equal(3, server.RequestLog.Count(r => r.Contains("/images/page")));
+        Assert.Equal(-5120f, content.anchoredPosition.x, 1);
+        Assert.Equal(6, server.RequestLog.Count(r => r.Contains("/images/page")));
 
+        // The 3D screen keeps its own picture when the pager frees page 1's.
         Act("click BillboardClose");
-        Assert.False(ui.GetComponent<Canvas>().enabled);
+        Assert.Equal("[text] BillboardStatus: closed, page 3/4 < >, picture 64x16, screen 32x16", Output.Lines.Last());
         Assert.True(UnityEngine.Object.FindObjectOfType<MissionsOverviewController>().enabled);
     }
 
