@@ -79,6 +79,7 @@ namespace Player
             click.target = thumb;
             click.method = "clickThumb";
             thumb.thumbNail = Kit.Ui("ThumbNail", tile.transform, 0, 40, 380, 300).AddComponent<RawImage>();
+            Kit.Text("Picture", tile.transform, "", 0, 150, 300, 50).gameObject.AddComponent<PictureStatus>().image = thumb.thumbNail;
             thumb.textTitle = Kit.Text("Title", tile.transform, "", 0, -150, 300, 50);
             thumb.likeButton = Kit.Button("LikeButton", tile.transform, null, 150, -150, 100, 60).gameObject.AddComponent<LikeButton>();
             thumb.likeButton.likesText = Kit.Text("Likes", thumb.likeButton.transform, "", 0, 0, 90, 50);
@@ -164,6 +165,17 @@ namespace Player
         }
 
         static string Name(Sprite s) { return s != null ? s.name : "-"; }
+    }
+
+    /// <summary>Shows what a gallery tile's picture shows: the size of its picture, or the placeholder.</summary>
+    public class PictureStatus : MonoBehaviour
+    {
+        public RawImage image;
+
+        void Update()
+        {
+            GetComponent<Text>().text = image.enabled && image.texture != null ? "picture " + image.texture.width + "x" + image.texture.height : "placeholder";
+        }
     }
 
     /// <summary>Shows what the billboard screen shows: open or closed, the page the pager rests on (once its move has
