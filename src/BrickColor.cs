@@ -8,8 +8,8 @@ public enum BrickColor
 	Color016Hex0X050605,
 	Color020Hex0Xa1030C,
 	Color992Hex0X535353,
-	// The painting's built-in schemes name these by hex only; their numbers (9xx) are this
-	// project's own, not catalogue numbers.
+	// The painting's built-in schemes name these by hex only, and missions ask for a green; their
+	// numbers (9xx) are this project's own, not catalogue numbers.
 	Color901Hex0XCBCBC8,
 	Color902Hex0XFFFFFF,
 	Color903Hex0X00056C,
@@ -18,5 +18,6 @@ public enum BrickColor
 	Color906Hex0XFFE330,
 	Color907Hex0XC06718,
 	Color908Hex0XBBAD92,
-	Color909Hex0XF90B00
+	Color909Hex0XF90B00,
+	Color910Hex0X00852B
 }

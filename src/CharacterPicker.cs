@@ -90,7 +90,10 @@ public class CharacterPicker : MonoBehaviour {
 		
 		// frame size
 		GetComponent<RectTransform>().sizeDelta = new Vector2((currentPage + 1) * itemXSpacing + sideMargins * 2, 0);
+	}
 
+	private void OnEnable()
+	{
 		if (usedInMissionsLog) {
 			missionsLog.dropDown.onValueChanged.AddListener(OnFilterUpdated);
 		}
@@ -99,10 +102,9 @@ public class CharacterPicker : MonoBehaviour {
 	private void OnDisable()
 	{
 		if (usedInMissionsLog) { 
-			// Listener removed and items dropped on disable; Start adds the listener again only
-			// when the object starts anew.
+			// Listener removed while hidden (a pilot's missions are shown) and added again by
+			// OnEnable; the items stay.
 			missionsLog.dropDown.onValueChanged.RemoveListener(OnFilterUpdated);
-			pickerItems.Clear();
 		}
 	}
 

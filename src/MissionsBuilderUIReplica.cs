@@ -22,6 +22,9 @@ public class MissionsBuilderUIReplica : MonoBehaviour
 
     private readonly BoolReactiveProperty previewShowing = new BoolReactiveProperty(false);
     private Mission mission;
+    // taken when the mission is shown: MissionsBuilderController empties the start specification's
+    // connectors while it loads the core
+    private Dictionary<string, Part> target;
 
     public IReadOnlyReactiveProperty<bool> replicaPreviewShowing
     {
@@ -31,6 +34,7 @@ public class MissionsBuilderUIReplica : MonoBehaviour
     public void displayReplicaMission(Mission mission, ModelSegment ship)
     {
         this.mission = mission;
+        target = targetParts();
         replicaCompleted = false;
         gameObject.SetActive(true);
         if (previewShip != null)
@@ -38,7 +42,7 @@ public class MissionsBuilderUIReplica : MonoBehaviour
             previewShip.LoadSpecification(mission.startSpecification);
             previewShip.gameObject.SetActive(false);
         }
-        setProgress(0, targetParts().Count);
+        setProgress(0, target.Count);
     }
 
     /// <summary>
@@ -53,7 +57,6 @@ public class MissionsBuilderUIReplica : MonoBehaviour
 
     public IEnumerator updateMissionStateForShip(ModelSpecification shipSpecification)
     {
-        Dictionary<string, Part> target = targetParts();
         Dictionary<string, Part> built = shipSpecification != null && shipSpecification.Core != null
             ? shipSpecification.allPartsDictionary()
             : new Dictionary<string, Part>();

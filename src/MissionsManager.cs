@@ -179,12 +179,13 @@ public class MissionsManager {
 
     /// <summary>
     /// Order matters: IsLastMission is checked before completedMissionWithShip, so its count of 1
-    /// still includes this mission. The final unlock runs only after the save.
+    /// still includes this mission; a replayed mission, already completed, is not the last one.
+    /// The final unlock runs only after the save.
     /// </summary>
     public void completedMission(Mission mission, ModelSpecification shipSpecification = null) {
         GameStateManager.instance.setVisitMissionBay(true);
 
-        if (IsLastMission) {
+        if (IsLastMission && !mission.completed) {
             PartsManager.Instance.flagUnlockAllParts();
         }
 
@@ -208,7 +209,7 @@ public class MissionsManager {
     public IEnumerator completedMissionAsync(MonoBehaviour receiver, Mission mission, ModelSpecification shipSpecification) {
         GameStateManager.instance.setVisitMissionBay(true);
 
-        if (IsLastMission) {
+        if (IsLastMission && !mission.completed) {
             PartsManager.Instance.flagUnlockAllParts();
         }
 

@@ -54,7 +54,7 @@ public class ModelSegment : MonoBehaviour
 	public IReadOnlyReactiveProperty<Transform> SelectedConnector { get { return Root._selectedConnector; } }
 	public IReadOnlyReactiveProperty<ConnectorContainer> SelectedContainer { get { return Root._selectedContainer; } }
 
-	// any load, unload, attach or detach anywhere below
+	// any load, unload, attach or detach anywhere below, and (on the root) any change of the paint
 	public IObservable<Unit> OnChanged { get { return _onChanged; } }
 	public IObservable<Tuple<ModelSegment, GameObject>> OnModelLoaded { get { return _onModelLoaded; } }
 	// a model that is part of the ship (not a blueprint) is about to go
@@ -167,7 +167,9 @@ public class ModelSegment : MonoBehaviour
 			return;
 		}
 		LoadInstance(prefab, true);
-		_colorScheme = new ModelSegmentColorScheme(transform, PaletteOf(_model.Value));
+		_colorScheme = new ModelSegmentColorScheme(transform, PaletteOf(_model.Value), _onChanged);
+		// raised again now that the paint is set: the load raised it before
+		_onChanged.OnNext(Unit.Default);
 	}
 
 	/// <summary>
@@ -184,7 +186,7 @@ public class ModelSegment : MonoBehaviour
 			return null;
 		}
 		var palette = spec.Core.ToPalette();
-		_colorScheme = new ModelSegmentColorScheme(transform, palette.Length > 0 ? palette : PaletteOf(_model.Value));
+		_colorScheme = new ModelSegmentColorScheme(transform, palette.Length > 0 ? palette : PaletteOf(_model.Value), _onChanged);
 		_colorScheme.Apply();
 		return _model.Value.transform;
 	}

@@ -7,7 +7,7 @@ using UnityEngine;
 /// <summary>
 /// The paint of a model: which brick colour each named material of its renderers wears. The
 /// palette is saved with the specification; UpdatePalette repaints the renderers, fading from
-/// their current colours.
+/// their current colours, and tells the ship that its paint changed.
 /// </summary>
 public class ModelSegmentColorScheme
 {
@@ -22,6 +22,7 @@ public class ModelSegmentColorScheme
 	}
 
 	private readonly Transform _root;
+	private readonly IObserver<Unit> _changed;
 	private IDisposable _fade = null;
 
 	public PaletteEntry[] Palette { get; private set; }
@@ -37,10 +38,11 @@ public class ModelSegmentColorScheme
 		}
 	}
 
-	public ModelSegmentColorScheme(Transform root, PaletteEntry[] palette)
+	public ModelSegmentColorScheme(Transform root, PaletteEntry[] palette, IObserver<Unit> changed)
 	{
 		_root = root;
 		Palette = palette ?? new PaletteEntry[0];
+		_changed = changed;
 	}
 
 	/// <summary>
@@ -54,6 +56,7 @@ public class ModelSegmentColorScheme
 		{
 			Palette[i].BrickColor = colors[i];
 		}
+		_changed.OnNext(Unit.Default);
 
 		if (_fade != null)
 		{

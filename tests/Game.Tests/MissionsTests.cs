@@ -22,6 +22,12 @@ public class MissionsTests : GameTest
         Act("tap SpawnPoint1", "wait 2", "click BriefingBackground", "click OkButton", "wait 3", "click BriefingContinueButton", "wait 1");
     }
 
+    // The log's pilot -> a mission cell -> briefing -> OK -> builder, briefing overlay closed.
+    void FromLog(string pilot, string cell)
+    {
+        Act("click " + pilot, "wait 1", "click " + cell, "wait 3", "click BriefingBackground", "click OkButton", "wait 3", "click BriefingContinueButton", "wait 1");
+    }
+
     // As an earlier run would have left it: mission 34 played and paid, its pilot met.
     static void Played34()
     {
@@ -84,6 +90,44 @@ public class MissionsTests : GameTest
     }
 
     [Fact]
+    public void ReplicaCompletesOnlyOnceItsPartsArePlaced()
+    {
+        Start("MissionsLog");
+        Played34();
+        Restart("MissionsLog", 2);
+        FromLog("Pilot_LeiaOld", "MissionCell1");
+        Assert.Equal(32, Current.missionNumber);
+        Act("wait 0.5", "click CompleteMissionButton");
+        Assert.Contains("[action] no active object named CompleteMissionButton", Output.Lines);
+        Assert.Equal("[text] ReplicaProgress: 1 / 4", Output.Lines.Last(l => l.StartsWith("[text] ReplicaProgress")));
+
+        // the picker's items are 200 apart: a drag centres Pirate_L_Wing (25th) and Pirate_Gun (16th); the right wing follows the left
+        Act("hold Connector_L_Wing 0.2", "wait 2", "drag 1740,40 1740,4940 4", "wait 2", "hold Connector_L_Wing 3", "wait 1");
+        Attach("Connector_R_Wing");
+        Act("hold Connector_Gun 0.2", "wait 2", "drag 1740,40 1740,3140 4", "wait 2", "hold Connector_Gun 3", "wait 1", "click CompleteMissionButton", "wait 3");
+        Assert.Equal("MissionsCompleted", Application.loadedLevelName);
+    }
+
+    [Fact]
+    public void ColourLabelsAreMetByTheCoresOwnColourAndByPaint()
+    {
+        Start("MissionsLog");
+        CharactersManager.Instance.unlockCharacter(CharactersManager.Instance.characterForID(LegoCharacterID.Jawa));
+        CharactersManager.Instance.unlockCharacter(CharactersManager.Instance.characterForID(LegoCharacterID.BobaFett));
+        Restart("MissionsLog", 2);
+        FromLog("Pilot_Jawa", "MissionCell1");  // mission 21: Brown, as the default core is
+        Act("click AcceptCoreButton", "wait 3");
+        Assert.NotNull(GameObject.Find("CompleteMissionButton"));
+
+        Restart("MissionsLog", 2);
+        FromLog("Pilot_BobaFett", "MissionCell2");  // mission 17: Green
+        Act("click AcceptCoreButton", "wait 3", "click PaintButton", "wait 2", "tap 1000,200", "wait 2");
+        Assert.Null(GameObject.Find("CompleteMissionButton"));
+        Act("click Color910Hex0X00852B", "wait 1", "click AcceptSchemeButton", "wait 2", "click BuildButton", "wait 1");
+        Assert.NotNull(GameObject.Find("CompleteMissionButton"));
+    }
+
+    [Fact]
     public void CompletionPaysTheRewardOnceAndSavesIt()
     {
         ToBuilder("MissionsOverview");
@@ -122,7 +166,8 @@ public class MissionsTests : GameTest
         Played34();
         Restart("MissionsLog", 2);
 
-        Act("click LogFilter", "click Item 2: Hoth", "wait 1");
+        // the filter still filters after a pilot's missions were shown
+        Act("click Pilot_LeiaOld", "wait 1", "click DetailsBackButton", "wait 1", "click LogFilter", "click Item 2: Hoth", "wait 1");
         Assert.Null(GameObject.Find("Pilot_LeiaOld"));
         Act("click LogFilter", "click Item 1: Wheel", "wait 1", "click Pilot_LeiaOld", "wait 1");
         var cells = Object.FindObjectsOfType<MissionsLogCharacterMissionItem>();
@@ -130,6 +175,8 @@ public class MissionsTests : GameTest
         Assert.Equal("frame_done", GameObject.Find("MissionCell2").GetComponent<Image>().sprite.name);   // 32, 34, 79
         Assert.Equal("frame_open", GameObject.Find("MissionCell1").GetComponent<Image>().sprite.name);
 
+        // a replay while one other mission (92) is still open is not the last mission: all parts stay locked
+        MissionsManager.Instance.allMissions().Where(m => m.missionNumber != 92).ToList().ForEach(m => MissionsManager.Instance.completedMission(m));
         Act("click MissionCell2", "wait 3", "click BriefingBackground", "click ReplayButton", "wait 3", "click BriefingContinueButton", "wait 1");
         Assert.True(Current.replaying);
         Attach("Connector_L_Wing", "Connector_R_Wing");
@@ -137,5 +184,7 @@ public class MissionsTests : GameTest
 
         Assert.Contains("[text] BadgeForce: 50", Output.Lines);
         Assert.Equal(1000 + 20 + 50, ForcePointsManager.Instance.totalForcePoints());
+        Restart();
+        Assert.True(PartsManager.Instance.isPartLocked("XW_Engine"));
     }
 }
