@@ -50,7 +50,7 @@ public class DropdownButton : MonoBehaviour
                 button.name = "Item " + i;
                 button.gameObject.SetActive(true);
                 button.GetComponent<RectTransform>().anchoredPosition = new Vector2(0f, -i * itemHeight);
-                Text text = button.GetComponentInChildren<Text>();
+                Text text = button.GetComponentInChildren<Text>(true);
                 if (text != null)
                     text.text = item;
                 button.onClick.AddListener(() => select(item));

@@ -37,6 +37,7 @@ public class MediaTests : GameTest, IDisposable
         var player = videos.mediaPlayer;
 
         Act("click Dropdown", "click Item 2");
+        Assert.Contains("[text] ItemText: Movies", Output.Lines);  // rows filled while the list was closed
         Assert.Equal("MOVIES", videos.dropdown.label.text);
         Assert.Null(GameObject.Find("Video falcon"));
         Assert.NotNull(GameObject.Find("Video walker"));
