@@ -242,6 +242,20 @@ namespace Player
             return bg;
         }
 
+        /// <summary>A pilot cell's frame and portrait, shared by the hangar's picker and the missions log.</summary>
+        internal static CharacterPickerItem PilotPicture(GameObject go, CharacterPicker picker)
+        {
+            var item = go.AddComponent<CharacterPickerItem>();
+            item.itemFrame = Kit.Image("Frame", go.transform, 0, 0, 378, 322);
+            item.itemPortrait = Kit.Image("Portrait", go.transform, 0, 0, 300, 260);
+            item.itemPortrait.raycastTarget = false;
+            item.emptyFrameSprite = Kit.Sprite("frame_empty");
+            item.normalFrameSprite = Kit.Sprite("frame_normal");
+            item.selectedFrameSprite = Kit.Sprite("frame_selected");
+            item.characterPicker = picker;
+            return item;
+        }
+
         static CharacterPickerItem PilotItem(CharacterPicker picker)
         {
             return Engine.Asset(() =>
@@ -249,14 +263,7 @@ namespace Player
                 var go = Kit.Ui("PilotItem", Kit.Canvas("PilotItemTemplate").transform, 0, 0, 378, 322);
                 var rt = (RectTransform)go.transform;
                 rt.anchorMin = rt.anchorMax = new Vector2(0, 1);
-                var item = go.AddComponent<CharacterPickerItem>();
-                item.itemFrame = Kit.Image("Frame", go.transform, 0, 0, 378, 322);
-                item.itemPortrait = Kit.Image("Portrait", go.transform, 0, 0, 300, 260);
-                item.itemPortrait.raycastTarget = false;
-                item.emptyFrameSprite = Kit.Sprite("frame_empty");
-                item.normalFrameSprite = Kit.Sprite("frame_normal");
-                item.selectedFrameSprite = Kit.Sprite("frame_selected");
-                item.characterPicker = picker;
+                var item = PilotPicture(go, picker);
                 go.AddComponent<ButtonSound>();
                 go.AddComponent<CharacterPickerItemDown>().characterPickerItem = item;
                 item.pickerButton = go;

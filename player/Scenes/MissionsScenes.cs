@@ -249,14 +249,7 @@ namespace Player
             return Engine.Asset(() =>
             {
                 var go = Kit.Ui("PilotCell", Kit.Canvas("PilotCellTemplate").transform, 0, 0, 378, 322);
-                var item = go.AddComponent<CharacterPickerItem>();
-                item.itemFrame = Kit.Image("Frame", go.transform, 0, 0, 378, 322);
-                item.itemPortrait = Kit.Image("Portrait", go.transform, 0, 0, 300, 260);
-                item.itemPortrait.raycastTarget = false;
-                item.emptyFrameSprite = Kit.Sprite("frame_empty");
-                item.normalFrameSprite = Kit.Sprite("frame_normal");
-                item.selectedFrameSprite = Kit.Sprite("frame_selected");
-                item.characterPicker = picker;
+                var item = HangarScene.PilotPicture(go, picker);
                 go.AddComponent<Button>();
                 var click = go.AddComponent<PrefabClick>();
                 click.target = item;
