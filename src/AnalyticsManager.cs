@@ -323,10 +323,12 @@ public class AnalyticsManager
             // it would throw.
             sceneName = sceneName.Remove(0,7);
             if(!string.IsNullOrEmpty(sceneName)) {                
-                // An unmapped scene gives the default key, and reading its location would throw.
+                // An unmapped scene gives the default null key; the event then goes without a prefix.
                 LocationScene location = GameState.LocationSceneMapping.FirstOrDefault(x => x.Value == sceneName).Key;
-                string locationPrefix = GameState.locationPrefix[location.location].ToLower();
-                eventName = string.Format("{0}-{1}", locationPrefix, eventName);
+                if(location != null) {
+                    string locationPrefix = GameState.locationPrefix[location.location].ToLower();
+                    eventName = string.Format("{0}-{1}", locationPrefix, eventName);
+                }
             }
         }
 
@@ -407,7 +409,7 @@ public class AnalyticsManager
 
     private void PrintLogEvent(string methodName, string eventName, IDictionary<string, string> parameters = null)
     {
-        Debug.Log(string.Format("ANALYTICS: {0} [ mode = {1}, eventName = \"{2}\", parameters = {3} ]", methodName, LogMode.Log, eventName, GetParametersString(parameters)));
+        Debug.Log(string.Format("ANALYTICS: {0} [ mode = {1}, eventName = \"{2}\", parameters = {3} ]", methodName, LOG_MODE, eventName, GetParametersString(parameters)));
     }
     
     private string RemapSceneName(string eventName) {

@@ -191,11 +191,19 @@ public class ConfigManager : MonoBehaviour
         LegoApi.Log(www);
         if (string.IsNullOrEmpty(www.error))
         {
-            parseResponseHeaders(www.responseHeaders);
-            parseJSON(www.text);
-            // The fetch time is stamped only on success, so a failed fetch is retried on the next
-            // load instead of waiting out the cache window.
-            updateTimestampToCurrent();
+            try
+            {
+                parseResponseHeaders(www.responseHeaders);
+                parseJSON(www.text);
+                // The fetch time is stamped only on success, so a failed fetch, or a body that is
+                // not the expected JSON, is retried on the next load instead of waiting out the
+                // cache window.
+                updateTimestampToCurrent();
+            }
+            catch (Exception e)
+            {
+                Debug.LogWarning("Config: could not read the config: " + e.Message);
+            }
         }
         else
         {
@@ -477,7 +485,7 @@ public class ConfigManager : MonoBehaviour
             {
                 fsData value_csvupdatedate;
                 customValuesData.TryGetValue("csv_update_date", out value_csvupdatedate);
-                if (value_csvupdatedate != null)
+                if (value_csvupdatedate != null && !value_csvupdatedate.IsNull)
                 {
                     string strCSVUpdateDate = value_csvupdatedate.AsString;
 

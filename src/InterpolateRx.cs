@@ -45,10 +45,10 @@ public static class InterpolateRx
 		// A null easing falls back to linear so callers may omit it.
 		if (interpolation == null) interpolation = LINEAR;
 
-		var composite = new CompositeDisposable();
-
 		var resultTrajectory = Observable.Create<T>(observer =>
 		{
+			// Each subscription has its own composite, so one ending leaves the others running.
+			var composite = new CompositeDisposable();
 			T value = null;
 			T prev = null;
 			// Pending targets with their start times, newest at index 0; they are walked oldest
@@ -120,9 +120,8 @@ public static class InterpolateRx
 			});
 		});
 
-		// The composite is shared by every subscription to this observable, so any one terminating
-		// disposes it.
-		return resultTrajectory.Finally(() => composite.Dispose());
+		// A subscription's composite is disposed when it terminates or is disposed.
+		return resultTrajectory;
 	}
 
 	// Generic Interpolation

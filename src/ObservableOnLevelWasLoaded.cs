@@ -21,17 +21,21 @@ public class ObservableOnLevelWasLoaded : ObservableOnLevelWasLoadedTrigger
 		}
 	}
 
+	// Subscriptions to this shared object's stream.
+	int subscriptions;
+
 	public static IObservable<int> Instance
 	{
 		get
 		{
 			ObservableOnLevelWasLoaded com = Component;
 
-			// When this stream terminates, the shared object is destroyed, so the next access
-			// builds a fresh one.
-			return com.OnLevelWasLoadedAsObservable().Finally(() =>
+			// When the last subscription to this stream ends, the shared object is destroyed, so
+			// the next access builds a fresh one.
+			return Observable.Defer(() => { com.subscriptions++; return com.OnLevelWasLoadedAsObservable(); }).Finally(() =>
 			{
-				Destroy(com.gameObject);
+				if (--com.subscriptions == 0)
+					Destroy(com.gameObject);
 			});
 		}
 	}

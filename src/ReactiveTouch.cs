@@ -132,9 +132,9 @@ public class ReactiveTouch : MonoBehaviour
 
 	protected virtual void AwakeReactive()
 	{
-		// Once a press that was marked to be skipped is released, the flag is cleared so the next
-		// click is delivered.
-		LeakTrackingRx.Track<bool>(AnyUp.CombineLatest(SkipCurrentClick, (up, skip) => up && skip).Where(x => x)).Subscribe(x => SkipCurrentClick.Value = false).AddTo(this);
+		// Once a press that was marked to be skipped is released, the flag is cleared a frame later,
+		// after the release's click was dropped, so the next click is delivered.
+		LeakTrackingRx.Track<bool>(AnyUp.CombineLatest(SkipCurrentClick, (up, skip) => up && skip).Where(x => x).DelayFrame(1)).Subscribe(x => SkipCurrentClick.Value = false).AddTo(this);
 	}
 
 	void Start()
@@ -255,14 +255,15 @@ public class ReactiveTouch : MonoBehaviour
 			// release, so dragging off a UI element stays ignored.
 			_ignoreMouse = IsOverUIElement(Input.mousePosition);
 		}
-		else if (Input.GetMouseButtonUp(0))
-		{
-			_ignoreMouse = false;
-		}
 
 		_mouseDown.Value = !_ignoreMouse && Input.GetMouseButtonDown(0);
 		_mouseUp.Value = !_ignoreMouse && Input.GetMouseButtonUp(0);
 		_mouseActive.Value = !_ignoreMouse && Input.GetMouseButton(0);
+		// The release of an ignored press is ignored too; the flag is cleared after it.
+		if (Input.GetMouseButtonUp(0) && !Input.GetMouseButtonDown(0))
+		{
+			_ignoreMouse = false;
+		}
 
 		// touch
 		var touchCountChanged = Input.touchCount != _touchCount.Value;

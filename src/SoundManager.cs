@@ -234,8 +234,9 @@ public class SoundManager : MonoBehaviour
 	{
 		foreach (var sound in ambients)
 		{
-			// Only sources set to play on awake are faded in, and each restarts from zero volume.
-			if (sound.audioSource.playOnAwake)
+			// Only sources set to play on awake are faded in, and each restarts from zero volume. A
+			// source without an audio component of its own, one of random child sounds, is skipped.
+			if (sound.audioSource != null && sound.audioSource.playOnAwake)
 			{
 				sound.fadeIn();
 			}

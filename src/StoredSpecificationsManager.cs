@@ -89,6 +89,8 @@ public class StoredSpecificationsManager {
 	
 	public void deleteAll() {
 		DataManager.deleteEntryAtPath(userModelSpecificationsKey);
+		_userModelSpecifications = null;
+		_currentShip = null;
 	}
 	
 	#region private

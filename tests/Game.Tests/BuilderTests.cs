@@ -1,4 +1,5 @@
 using System.Linq;
+using UniRx;
 using UnityEngine;
 using Xunit;
 
@@ -55,6 +56,22 @@ public class BuilderTests : GameTest
 
         Restart();
         Assert.Equal("XW_Core_Connectors,EscapePod_L_Wing_02", Parts(Ships.currentShip));
+    }
+
+    [Fact]
+    public void AClickMarkedToBeSkippedDuringItsPressIsDroppedAndTheNextOneSelects()
+    {
+        NewShipInBuilder();
+        Act("click CoreItem XW_Core_Connectors", "wait 1", "click AcceptCoreButton", "wait 3");
+        var selected = Object.FindObjectOfType<ConnectorSelection>().modelRoot.SelectedConnector;
+        // the press is marked as the force controller marks one under which a part attached
+        var touch = Object.FindObjectOfType<TouchGlobeRotation>();
+        touch.AnyDown.Where(x => x).Take(1).Subscribe(x => touch.SkipCurrentClick.Value = true);
+        Act("hold Connector_Engine 0.2", "wait 1");
+        Assert.Null(selected.Value);
+
+        Act("hold Connector_Engine 0.2", "wait 1");
+        Assert.NotNull(selected.Value);
     }
 
     // drags the scheme list so that scheme i comes to the centre

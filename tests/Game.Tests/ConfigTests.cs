@@ -107,6 +107,25 @@ public class ConfigTests : GameTest, IDisposable
         }
     }
 
+    [Fact]
+    public void ABodyThatIsNoObjectLeavesLaterLoadsFreeAndANullCsvDateStillLoadsTheCsv()
+    {
+        using (var uncached = new ConfigServer(0))
+        {
+            uncached.Write(body: "[]");
+            Start(offline: false, server: uncached.Host, seconds: 0.1f);
+            Until(() => Output.Lines.Any(l => l.StartsWith("[log] warning: Config: could not read the config")));
+            Assert.False(PlayerPrefs.HasKey(STAMP));
+
+            // the resume asks again, and a config whose csv_update_date is null is read whole
+            uncached.Write(csvDate: "null");
+            Act("pause", "resume");
+            Until(() => PlayerPrefs.HasKey("KEY_LAST_CSV_UPDATE_1.1.1.32"));
+            Assert.Equal("http://gallery.example/test", ConfigManager.instance.getGalleryUrl());
+            Assert.Equal("Tap the droid.", LocalizationManager.Instance.Translate("TUTORIALNEW/HELP"));
+        }
+    }
+
     public new void Dispose()
     {
         server.Dispose();
@@ -127,20 +146,20 @@ public sealed class ConfigServer : IDisposable
         Server = StubServer.ContentServer.Start(folder, 0, maxAge);
     }
 
-    public void Write(string killswitch = "0", string minimumVersion = "1.0.5", bool endpoints = true)
+    public void Write(string killswitch = "0", string minimumVersion = "1.0.5", bool endpoints = true, string csvDate = @"""1600000000""", string body = null)
     {
         string json = @"{ ""configuration"": { ""killswitch"": ""{K}"", ""experience"": ""Test Experience"", ""minimumversion"": ""{M}"",
             ""commonconfigurations"": { ""appdialogue"": { ""customvalues"": { ""warning"": ""Warning"",
                 ""killswitchtext"": ""No longer available."", ""minimumversiontext"": ""Update the app."" } } },
-            ""customvalues"": { ""system"": ""test-system"", ""csv_update_date"": ""1600000000"" },
+            ""customvalues"": { ""system"": ""test-system"", ""csv_update_date"": {C} },
             ""assets"": { ""languagecsv"": ""https://config.example/language.csv"" }{E} } }"
-            .Replace("{K}", killswitch).Replace("{M}", minimumVersion)
+            .Replace("{K}", killswitch).Replace("{M}", minimumVersion).Replace("{C}", csvDate)
             .Replace("{E}", endpoints ? @", ""endpoints"": { ""gallerybackend"": ""http://gallery.example/test"" }" : "");
         foreach (string iso in LocalizationManager.languageIsoCodes.Values)
         {
             string dir = Path.Combine(folder, "config.example", iso, "go", "222", "ios");
             Directory.CreateDirectory(dir);
-            File.WriteAllText(Path.Combine(dir, "1"), json);
+            File.WriteAllText(Path.Combine(dir, "1"), body ?? json);
         }
         File.WriteAllText(Path.Combine(folder, "config.example", "language.csv"),
             "Key;Type;Desc;English [en-US];German [de]\nTUTORIALNEW/HELP;Text;;Tap the droid.;Tippe auf den Droiden.\n");

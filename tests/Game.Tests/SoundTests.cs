@@ -27,6 +27,23 @@ public class SoundTests : GameTest
     }
 
     [Fact]
+    public void AnAmbientOfRandomChildSoundsLeavesTheSceneTransitionInPlace()
+    {
+        Start(seconds: 0.1f);
+        var root = new GameObject("CrowdSounds");
+        var crowd = Player.Kit.Go("Crowd", root.transform);
+        Player.Kit.Audio(Player.Kit.Go("Crowd_1", crowd.transform), "Crowd_1");
+        var ambient = crowd.AddComponent<SoundEventSource>();
+        ambient.isAmbient = true;
+        ambient.hasSoundEvent = false;
+        var sounds = root.AddComponent<SoundManager>();
+
+        Act("wait 2.5", "click Hatch", "wait 3");
+        Assert.Equal("Garage", Application.loadedLevelName);
+        Assert.Equal("SoundManager (Transition from old scene)", sounds.name);
+    }
+
+    [Fact]
     public void EventsPlayVariantsFadeWithTheirTimeAndHardImpactsSound()
     {
         Start();
