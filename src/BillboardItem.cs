@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
 using System;
+using System.Collections.Generic;
 
 /// <summary>
 /// A page of the billboard. Its texture lives on the shared BillboardDataItem, so loading and
@@ -29,6 +30,8 @@ public class BillboardItem : MonoBehaviour
 	BillboardDataItem dataItem;
 	
 	Vector2 size;
+
+	List<WWW> downloads = new List<WWW>();
 
 
 
@@ -87,8 +90,8 @@ public class BillboardItem : MonoBehaviour
 	
 	/// <summary>
 	/// The callback runs at once when the texture is cached, otherwise after the download, even a
-	/// failed one. StopAllCoroutines cancels a pending preload so the load restarts with this
-	/// callback.
+	/// failed one. StopAllCoroutines cancels a pending preload, whose request is disposed here, so
+	/// the load restarts with this callback.
 	/// </summary>
 	public void display(Action callback)
 	{
@@ -97,6 +100,10 @@ public class BillboardItem : MonoBehaviour
 		{
 			
 			StopAllCoroutines();
+			
+			downloads.ForEach(download => download.Dispose());
+			
+			downloads.Clear();
 
 			preloader.SetActive(true);
 			
@@ -150,6 +157,8 @@ public class BillboardItem : MonoBehaviour
 		
 		WWW www = new WWW(dataItem.imageURL);
 		
+		downloads.Add(www);
+		
 		yield return www;
 
 		LegoApi.Log(www);
@@ -157,7 +166,8 @@ public class BillboardItem : MonoBehaviour
 		if (string.IsNullOrEmpty(www.error)) 
 		{
 			
-			// On error itemTexture stays null, yet the image is still made visible below.
+			// On error itemTexture stays null and the image stays hidden, so the next display tries
+			// again.
 			dataItem.itemTexture = new Texture2D(1, 1, TextureFormat.RGB24, false);
 			
 			www.LoadImageIntoTexture(dataItem.itemTexture);
@@ -165,13 +175,15 @@ public class BillboardItem : MonoBehaviour
 			this.image.texture = dataItem.itemTexture;
 		}
 		
+		downloads.Remove(www);
+		
 		www.Dispose();
 		
 		www = null;
 		
 		this.preloader.SetActive(false);
 		
-		this.image.color = Color.white;
+		this.image.color = dataItem.itemTexture != null ? Color.white : Color.clear;
 		
 		if (callback != null) 
 		{

@@ -57,9 +57,12 @@ public class DataManager
 			bf.Serialize(file, output);
 			file.Close();
 			file = null;
-			DeleteFileIfExists (fullPath);
-
-			File.Move (temporaryFilePath, fullPath);
+			// Replace swaps the new file in without deleting the previous one first; it needs an
+			// existing target.
+			if (File.Exists (fullPath))
+				File.Replace (temporaryFilePath, fullPath, null);
+			else
+				File.Move (temporaryFilePath, fullPath);
 			DeleteFileIfExists (temporaryFilePath);
 		}
 		catch (Exception ex)
@@ -107,7 +110,10 @@ public class DataManager
 				string entityFileString = (string)bf.Deserialize(file);
 				
 				fsData resultfsData = fsJsonParser.Parse(entityFileString);
-				_serializer.TryDeserialize<T>(resultfsData, out result);
+				fsResult status = _serializer.TryDeserialize<T>(resultfsData, out result);
+				// A file whose JSON does not fit T is reported like a damaged one.
+				if (status.Failed)
+					throw new Exception(status.FormattedMessages);
 			}
 			catch (Exception ex)
 			{

@@ -11,11 +11,18 @@ public class FadeController : MonoBehaviour {
 	void Start () {
 		if(_material==null) {
 			MeshRenderer meshRenderer=GetComponent<MeshRenderer>();
-			_material=new Material(meshRenderer.material);
+			// The shared material is copied, as reading .material would make a copy of its own.
+			_material=new Material(meshRenderer.sharedMaterial);
 			meshRenderer.material=_material;
 		}
 		
 		UpdateFade();
+	}
+
+	void OnDestroy () {
+		if(_material!=null) {
+			DestroyImmediate(_material);
+		}
 	}
 
 	public void SetFade(float fade) {

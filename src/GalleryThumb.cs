@@ -39,6 +39,7 @@ public class GalleryThumb : MonoBehaviour {
     public bool isPublic;
 
     bool thumbLoaded;
+    WWW www;
 
     public GalleryItem galleryItem;
     public LikeButton likeButton;
@@ -107,7 +108,7 @@ public class GalleryThumb : MonoBehaviour {
     }
 
 	public IEnumerator loadThumbNailIntoImage () {
-		WWW www = new WWW (imgUrl);
+		www = new WWW (imgUrl);
 		yield return www;
 
 		// On error the tile stays hidden and thumbLoaded stays false, so the next OnEnable tries
@@ -138,8 +139,14 @@ public class GalleryThumb : MonoBehaviour {
     }
 
 	public void OnDisable(){		
-        // Stops a running download so it cannot fill a tile that is already disabled.
+        // Stops a running download or the wait for a private picture so neither can fill a tile
+        // that is already disabled. The next enable loads it again.
         StopAllCoroutines();
+        if(www != null){
+            www.Dispose();
+            www = null;
+        }
+        LegoApi.instance.OnLoadPrivateImage -= OnLoadPrivateImage;
 		if(thumbLoaded){
 			thumbLoaded = false;
 			// The tile owns this texture. Clearing thumbLoaded makes the next enable load it
