@@ -28,7 +28,7 @@ public class CharactersManager
         allCharacters = CharactersFactory.allCharacters();
 
         // The saved list only supplies unlock times. The factory list stays the roster, and stored
-        // entries are matched to it with Equals.
+        // entries are matched to it with Equals; one the roster no longer holds is skipped.
         List<LegoCharacter> storedCharacters = DataManager.loadEntityAtPath<List<LegoCharacter>>(allCharactersKey);
 
         if (storedCharacters != null) 
@@ -39,7 +39,7 @@ public class CharactersManager
                 // state.
                 if (storedCharacter.unlockedAt.HasValue)
                 {
-                    allCharacters.Find(x=>x.Equals(storedCharacter)).unlockCharacterAt((DateTime)storedCharacter.unlockedAt);
+                    allCharacters.Find(x=>x.Equals(storedCharacter))?.unlockCharacterAt((DateTime)storedCharacter.unlockedAt);
                 }
             }
         }

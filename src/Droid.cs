@@ -148,7 +148,7 @@ public class Droid : MonoBehaviour
 
             distance = Vector3.Distance(randomWaypoint.waypoint.transform.position, droidContainer.position);
             loops ++;
-        } while (distance < 5 && loops < 10 && _targetWaypoint == randomWaypoint.waypoint);  
+        } while ((distance < 5 || _targetWaypoint == randomWaypoint.waypoint) && loops < 10);  
 
         return randomWaypoint;
     }

@@ -50,6 +50,7 @@ public class DroidSpinner : MonoBehaviour {
 	}
 
 	public void stopRotating() {
+		_isRotating = false;
 		animator.enabled = true;
 		animator.SetBool( "outro", true );
 		animator.SetBool( "intro", false );

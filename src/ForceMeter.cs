@@ -82,9 +82,8 @@ public class ForceMeter : MonoBehaviour {
         ForceLevel nextLevel = ForcePointsManager.Instance.nextForceLevel(currentLevel); //If user is at max level points the same.
 
         // The fill is the share of the way from this level's threshold to the next; at max level
-        // both thresholds are equal, the division is by zero and the clamp holds the result at 0
-        // or 1, or passes NaN through.
-        float normalValue = (points - currentLevel.requiredPoints) / (float)(nextLevel.requiredPoints - currentLevel.requiredPoints);
+        // both thresholds are equal and the bar is full.
+        float normalValue = nextLevel == currentLevel ? 1 : (points - currentLevel.requiredPoints) / (float)(nextLevel.requiredPoints - currentLevel.requiredPoints);
         normalValue = Mathf.Clamp(normalValue, 0, 1);
 
         // The bar width runs from 30 to 900; halfway to the next level gives 0.5 * 870 + 30 = 465.

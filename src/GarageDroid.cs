@@ -50,8 +50,8 @@ public class GarageDroid : MonoBehaviour {
 	void Update () {
 
 		// Runs InitDroid again whenever the ship count changes, so deleting the last ship brings
-		// the droid back.
-		if(GameStateManager.instance.specificationsManager.userModelSpecifications.Count != lastKnownNumberOfShips){
+		// the droid back; once Start destroyed the droid there is none to bring back.
+		if(droid != null && GameStateManager.instance.specificationsManager.userModelSpecifications.Count != lastKnownNumberOfShips){
 			InitDroid();
 		}
 	}

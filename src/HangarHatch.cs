@@ -98,11 +98,11 @@ public class HangarHatch : MonoBehaviour
         // Close snaps the hatch and ship to fixed start positions before moving back, rather than
         // reversing Open's movement from wherever they are.
         Vector3 position = gameObject.transform.localPosition;
-        position.z = -3.5f;
+        position.y = -3.5f;
         gameObject.transform.localPosition = position;
 
         position = _ship.transform.localPosition;
-        position.y = -3.5f;
+        position.z = -3.5f;
         _ship.transform.localPosition = position;
 
         iTween.MoveBy(gameObject, iTween.Hash("y", 3.5, "islocal", true, "delay", 0.1f, "time", _animationProgress));

@@ -85,9 +85,9 @@ public class ShipContainer: MonoBehaviour {
 		foreach( var r in renderers)
 		{
 			var collider = r.gameObject.AddComponent<MeshCollider>();
-			// MeshFilter.mesh gives each collider its own mesh copy. A renderer without a
-			// MeshFilter throws here.
-			collider.sharedMesh = r.gameObject.GetComponent<MeshFilter>().mesh;
+			// The collider shares the filter's mesh, so no copy outlives the ship. A renderer
+			// without a MeshFilter throws here.
+			collider.sharedMesh = r.gameObject.GetComponent<MeshFilter>().sharedMesh;
 		}
 
 	}

@@ -29,7 +29,7 @@ namespace Player
             var hangarShip = shipGo.AddComponent<HangarShip>();
             hangarShip.segment = Kit.Go("ShipModel", shipGo.transform).AddComponent<ModelSegment>();
 
-            var hatchGo = Kit.Model("Hatch3D", set.transform, new Vector3(0, -1, 0));
+            var hatchGo = Kit.Model("Hatch3D", set.transform, Vector3.zero);
             var hatch = hatchGo.AddComponent<HangarHatch>();
             hatch._ship = shipContainer;
             hatch._hatchMask = Kit.Model("HatchMask", set.transform, new Vector3(0, -1.2f, 0));

@@ -37,6 +37,7 @@ public class GarageTests : GameTest
         Assert.DoesNotContain(deleted, specs);
         Assert.Equal(0, hud._snapScrollList.CurrentItemIndex.Value);
         Assert.Contains("[sound] play FORCE_DESTROY_START", Output.Lines);
+        Assert.DoesNotContain(Output.Lines, l => l.StartsWith("[log] exception"));
 
         Act("hold DeleteButton 3", "wait 2");
         Assert.Single(specs);
@@ -46,6 +47,9 @@ public class GarageTests : GameTest
         Act("click ShipSlot(Clone)", "wait 3");
         Assert.Equal("Hangar", Application.loadedLevelName);
         Assert.Same(last, GameStateManager.instance.specificationsManager.currentShip);
+        // the hatch closes behind the ship: hatch and ship back where the scene put them
+        Assert.True(GameObject.Find("ShipContainer").transform.localPosition.magnitude < 0.01f);
+        Assert.True(GameObject.Find("Hatch3D").transform.localPosition.magnitude < 0.01f);
     }
 
     [Fact]

@@ -97,6 +97,12 @@ public class HangarTests : GameTest
         StartWithShip();
         var luke = CharactersManager.Instance.characterForID(LegoCharacterID.LukeSkywalker);
         CharactersManager.Instance.unlockCharacter(luke);
+        // a saved pilot that the roster no longer holds is skipped
+        var saved = CharactersManager.Instance.allLegoCharacters().ToList();
+        var dropped = new LegoCharacter((LegoCharacterID)999, "", "", "", "");
+        dropped.unlockCharacter();
+        saved.Insert(0, dropped);
+        DataManager.saveEntityAtPath(saved, "/CharactersManagerAllCharacters");
         Restart();
         Act("click InfoCloseButton", "click Hatch", "wait 1", "click TunnelButton", "wait 1");
 

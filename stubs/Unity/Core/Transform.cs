@@ -1,4 +1,5 @@
 // Stand-in for UnityEngine.Transform: hierarchy (enumerable children), local/world position, rotation and scale.
+// Setting the position of a destroyed transform throws MissingReferenceException, as in Unity.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -28,7 +29,11 @@ namespace UnityEngine
         public Vector3 position
         {
             get { return m_Parent == null ? localPosition : m_Parent.localToWorldMatrix.MultiplyPoint3x4(localPosition); }
-            set { localPosition = m_Parent == null ? value : m_Parent.worldToLocalMatrix.MultiplyPoint3x4(value); }
+            set
+            {
+                if (m_Destroyed) throw new MissingReferenceException("The object of type 'Transform' has been destroyed but you are still trying to access it.");
+                localPosition = m_Parent == null ? value : m_Parent.worldToLocalMatrix.MultiplyPoint3x4(value);
+            }
         }
         public Quaternion rotation
         {
@@ -130,5 +135,10 @@ namespace UnityEngine
     {
         public UnityException() { }
         public UnityException(string message) : base(message) { }
+    }
+
+    public class MissingReferenceException : Exception
+    {
+        public MissingReferenceException(string message) : base(message) { }
     }
 }
