@@ -76,19 +76,19 @@ public class CompletedPart3Controller : MonoBehaviour
 		planetInstance.GetComponentInChildren<PlanetItem>().AnimateOut(0.7f);
 
 		// Waits 1.3s so the outro and the models' out-animations (the last starts at 0.7s) can
-		// play before the chosen event fires. The wheel is checked first, so if both flags are set
-		// only OnClickWheel is raised.
+		// play before the chosen event fires. Update ignores taps until then, so one event fires, and
+		// the flag is cleared with it.
 		LeanTween.delayedCall(1.3f, () => {
 			if (clickedWheel)
 			{
-				clickedWheel = true;
+				clickedWheel = false;
 				if (OnClickWheel != null)
 				{
 					OnClickWheel();
 				}
 			} else if (clickedPlanet)
 			{
-				clickedPlanet = true;
+				clickedPlanet = false;
 				if (OnClickPlanet != null)
 				{
 					OnClickPlanet();
@@ -125,7 +125,7 @@ public class CompletedPart3Controller : MonoBehaviour
 
 	void Update()
 	{
-		if (Input.GetMouseButtonDown(0))
+		if (Input.GetMouseButtonDown(0) && !clickedWheel && !clickedPlanet)
 		{
 			RaycastHit hit;
 			Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);

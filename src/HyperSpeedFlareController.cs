@@ -9,6 +9,7 @@ public class HyperSpeedFlareController : MonoBehaviour {
 	public float MaxAmount=5;
 	
 	float _Amount=5;
+	bool _shown;
 	
 	/// <summary>
 	/// Setting this pushes the value to the material at once. Before Start the value is only
@@ -33,8 +34,10 @@ public class HyperSpeedFlareController : MonoBehaviour {
 		
 		UpdateFlare();
 
-		// The object starts hidden; Ending shows it.
-		gameObject.SetActive(false);
+		// The object starts hidden; Ending shows it, also when it ran before this Start.
+		if(!_shown) {
+			gameObject.SetActive(false);
+		}
 	}
 
 	public void Beginning () {
@@ -42,6 +45,7 @@ public class HyperSpeedFlareController : MonoBehaviour {
 
 	public void Ending () {
 		FlareAmount=MaxAmount;
+		_shown=true;
 		gameObject.SetActive(true);
 		LeanTween.value(gameObject,0f,1f,0.3f).setOnUpdate((float progress)=>{
 			// Falls linearly from MaxAmount to 0 over 0.3 s. For example, MaxAmount 5 at progress

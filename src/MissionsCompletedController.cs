@@ -28,13 +28,15 @@ public class MissionsCompletedController : MonoBehaviour {
         mission = GameStateManager.instance.currentMission;
         part1.setUpForMission(mission);
         part2.setUpForMission(mission);
-        // Part3 is skipped at the Wheel. Its click events are hooked only here, and Destroy
-        // unhooks them under the same location check.
+        // Part3 is hidden and not set up at the Wheel. Its click events are hooked only here, and
+        // OnDestroy unhooks them under the same check.
         if (part3 != null && mission.location != Location.Wheel) {
             part3.setUpForMission(mission);
             part3.gameObject.SetActive(false);
             part3.OnClickWheel += part3WheelSelected;
             part3.OnClickPlanet += part3PlanetSelected;
+        } else if (part3 != null) {
+            part3.gameObject.SetActive(false);
         }
         part1.gameObject.SetActive(true);
         part2.gameObject.SetActive(false);
@@ -76,8 +78,8 @@ public class MissionsCompletedController : MonoBehaviour {
         }
     }
 
-    void Destroy() {
-        if (mission.location != Location.Wheel) {
+    void OnDestroy() {
+        if (part3 != null && mission.location != Location.Wheel) {
             part3.OnClickWheel -= part3WheelSelected;
             part3.OnClickPlanet -= part3PlanetSelected;
         }

@@ -2403,15 +2403,15 @@ public class MissionsFactory {
 			Location.Jakku
 		));
 
-		// This entry's id is 98, and its dialogue and reward keys use the same number. The keys
+		// This entry's id is 78, and its dialogue and reward keys use the same number. The keys
 		// are built from the id, so changing one means changing all three.
 		missions.Add(new Mission(
-			98,
+			78,
 			Mission.Eras.Era3,
 			Mission.MissionTypes.CharactersWithoutShip_ConstraintBased,
 			CharactersManager.Instance.characterForID(LegoCharacterID.BB8),
-			"MISSION/DIALOGUE98",
-			"MISSION/REWARD98",
+			"MISSION/DIALOGUE78",
+			"MISSION/REWARD78",
 			Mission.Difficulty.Medium,
 			2000,
 			null,

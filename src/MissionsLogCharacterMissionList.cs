@@ -22,17 +22,14 @@ public class MissionsLogCharacterMissionList : MonoBehaviour {
 
 		// fill in empty slots
 		int newCount = missions.Count > 9 ? 0 : 9 - missions.Count;
-		newCount += (missions.Count + newCount) % (3);
+		newCount += (3 - (missions.Count + newCount) % 3) % 3;
 
 		for (int j = 0; j < newCount; j++) {
 			CreateItem ();
 		}
 
-		// Any padding turns vertical scrolling off, and nothing here turns it back on.
-		if (newCount > 0) {			
-			// Disable Scrolling
-			_scrollRect.vertical = false;
-		}
+		// Scrolling is on only when the missions pass the nine cells a short list is padded to.
+		_scrollRect.vertical = missions.Count > 9;
 	}
 
 	public void clearAllMissions() {

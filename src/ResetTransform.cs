@@ -37,7 +37,7 @@ public class ResetTransform : MonoBehaviour
 		{
 			// Global scale is approximated by dividing out the parent scale measured along
 			// (1,1,1); with rotated parents this is not exact.
-			var scaleI = transform.InverseTransformVector(Vector3.one);
+			var scaleI = transform.parent != null ? transform.parent.InverseTransformVector(Vector3.one) : Vector3.one;
 			scaleI.Scale(scale);
 			transform.localScale = scaleI;
 		}

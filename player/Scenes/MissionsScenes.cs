@@ -8,7 +8,6 @@ namespace Player
 {
     public static class MissionsScenes
     {
-        static Location Here { get { return GameStateManager.instance.getCurrentLocationScene().location; } }
 
         static Camera Camera()
         {
@@ -108,10 +107,10 @@ namespace Player
 
             controller.part1 = part1;
             controller.part2 = part2;
-            if (Here != Location.Wheel) controller.part3 = Part3();
+            controller.part3 = Part3();
         }
 
-        /// <summary>The planet-or-Wheel choice after a planet mission.</summary>
+        /// <summary>The planet-or-Wheel choice after a planet mission; the Wheel's scene holds it too, unused.</summary>
         static CompletedPart3Controller Part3()
         {
             var part3 = Kit.Go("Part3").AddComponent<CompletedPart3Controller>();

@@ -29,6 +29,7 @@ namespace Player
             Boot.Sounds();
             var flare = Kit.Model("HyperSpeedFlare", null, new Vector3(0, 0, 5));
             var controller = flare.AddComponent<HyperSpeedFlareController>();
+            flare.SetActive(false);  // placed hidden: Ending shows it
             Kit.Go("HyperSpaceAnimation").AddComponent<HyperSpaceAnimation>().flare = controller;
         }
     }

@@ -43,6 +43,7 @@ public class MissionsTests : GameTest
     {
         Start("MissionsOverview", seconds: 2);
         Assert.Contains("[text] CurrentMission1: 34", Output.Lines);
+        Assert.Equal(Enumerable.Range(1, 92), MissionsManager.Instance.allMissions().Select(m => m.missionNumber));
 
         Act("tap SpawnPoint1", "wait 2");
 
@@ -144,7 +145,9 @@ public class MissionsTests : GameTest
     {
         ToBuilder("MissionsOverview");
         Attach("Connector_L_Wing", "Connector_R_Wing");
-        Act("wait 0.5", "click CompleteMissionButton", "wait 3", "click Part1Background", "click Part1ContinueButton", "wait 6");
+        Act("wait 0.5", "click CompleteMissionButton", "wait 3");
+        Assert.Null(GameObject.Find("Part3"));  // the planet-or-Wheel choice stays hidden at the Wheel
+        Act("click Part1Background", "click Part1ContinueButton", "wait 6");
 
         Assert.Contains("[text] BadgeForce: 1000", Output.Lines);
         Assert.Contains("[text] BadgeTitle: !!!MISSIONBAY/NEWENGINE", Output.Lines);
@@ -167,8 +170,9 @@ public class MissionsTests : GameTest
         Act("wait 3", "click Part1Background", "click Part1ContinueButton", "wait 8", "click Part2ContinueButton", "wait 2");
 
         Assert.Contains("[text] PlanetLabel: !!!PLANETS/HOTH", Output.Lines);
-        Act("tap HothModel", "wait 4");
+        Act("tap HothModel", "wait 0.5", "tap WheelModel", "wait 4");  // a second tap during the outro changes nothing
         Assert.Equal("Hoth_MissionsOverview", Application.loadedLevelName);
+        Assert.Single(Output.Lines, l => l.Contains("missionscompleted-"));
     }
 
     [Fact]

@@ -42,7 +42,9 @@ public class NavigationTests : GameTest
     {
         Start();
         Gsm.loadHyperSpaceScene(Location.Hoth, Scene.MISSIONSOVERVIEW);
-        Act("wait 8");
+        int flareFrames = 0;  // the flare is placed hidden; the animation's Ending shows it for its 0.3 s fade
+        for (int i = 0; i < 8 * 60; i++) { Player.Program.Step(Output); if (GameObject.Find("HyperSpeedFlare") != null) flareFrames++; }
+        Assert.InRange(flareFrames, 17, 19);
 
         Assert.Equal(new[] { "Hangar", "Empty", "HyperSpace", "Empty", "Hoth_MissionsOverview" }, Scenes);
         Assert.Equal(Location.Hoth, Gsm.getCurrentLocationScene().location);
