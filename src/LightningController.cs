@@ -22,10 +22,14 @@ public class LightningController : MonoBehaviour {
 	void Start () {
 		if(_material==null) {
 			// Works on a copy so the values set below change only this renderer.
-			_material=new Material(_meshRenderer.material);
+			_material=new Material(_meshRenderer.sharedMaterial);
 			_meshRenderer.material=_material;
 		}
 		StartReactive();
+	}
+
+	void OnDestroy() {
+		Destroy(_material);
 	}
 	
 	void StartReactive() {

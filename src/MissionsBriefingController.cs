@@ -111,6 +111,9 @@ public class MissionsBriefingController : MonoBehaviour {
     // this is called whenever the user touches the screen
     public void backgroundSelected() {
         // Skips the typing: shows the full dialogue at once and ends exactly as typeText does.
+        if (currentMission == null) {
+            return;
+        }
         StopCoroutine(typeTextCoroutine);
         briefingText.text = currentMission.missionDialogue;
         animateOkButton();

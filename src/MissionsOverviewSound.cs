@@ -39,6 +39,6 @@ public class MissionsOverviewSound : MonoBehaviour {
 			screenAudioVolume = (rot - SCREEN_AUDIO_ANGLE_OUT) / 20.0f;
 		}
 
-		screenAudio.volume = Mathf.Lerp (screenAudio.volume, screenAudioVolume, Time.time * 4.0f);
+		screenAudio.volume = Mathf.Lerp (screenAudio.volume, screenAudioVolume, Time.deltaTime * 4.0f);
 	}
 }

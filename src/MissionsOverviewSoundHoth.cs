@@ -39,6 +39,6 @@ public class MissionsOverviewSoundHoth : MonoBehaviour {
 			battleStationAudioVolume = -1 * ((rot - SCREEN_AUDIO_ANGLE_IN) / 32.0f);
 		}
 
-		battleStationAudio.volume = Mathf.Lerp (battleStationAudio.volume, battleStationAudioVolume, Time.time * 4.0f);
+		battleStationAudio.volume = Mathf.Lerp (battleStationAudio.volume, battleStationAudioVolume, Time.deltaTime * 4.0f);
 	}
 }

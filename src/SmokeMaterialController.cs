@@ -17,10 +17,14 @@ public class SmokeMaterialController : MonoBehaviour {
             var meshRenderer = GetComponent<MeshRenderer>();
             // Copies the material so these values only change this renderer, not others that share
             // it.
-            meshRenderer.material = new Material(meshRenderer.material);
-            _material = meshRenderer.material;
+            _material = new Material(meshRenderer.sharedMaterial);
+            meshRenderer.material = _material;
         }
 	}
+
+    void OnDestroy() {
+        Destroy(_material);
+    }
 	
 	// Update is called once per frame
 	void Update () {

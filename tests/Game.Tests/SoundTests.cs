@@ -65,7 +65,7 @@ public class SoundTests : GameTest
         var sound = go.AddComponent<MissionsOverviewSoundHoth>();
         sound.battleStationAudio = Player.Kit.Audio(go, "battle_station");
         sound.cameraSwipeController = swipe;
-        Act("wait 0.5");
+        Act("wait 2");  // the volume eases to its target frame by frame
 
         Assert.Equal(playing, sound.battleStationAudio.isPlaying);
         Assert.Equal(volume, sound.battleStationAudio.volume, 2);
