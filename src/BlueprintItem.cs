@@ -45,16 +45,22 @@ public class BlueprintItem : MonoBehaviour {
     public Image m_newIndicator;
     public Image m_lockedIndicator;
     public BlueprintPicker m_picker;
+    Material _material;
     // Start is called before the first frame update
     void Start() {
         StartReactive();
         //private material for each item's rotating glyph
-        m_image.material = new Material(m_image.material);
+        m_image.material = _material = new Material(m_image.material);
         // Spreads glyph animation phase across items; e.g. instance ID 57 gives 57 × 0.17333 ≈
         // 9.88.
         m_image.material.SetFloat("_TimeOffset", (GetInstanceID() % 100) * 0.17333f);
 
         m_text.enabled = m_editor != null && m_editor.activeSelf;
+    }
+
+    void OnDestroy() {
+        if (_material != null)
+            Destroy(_material);
     }
 
     protected virtual void StartReactive() {
@@ -63,9 +69,9 @@ public class BlueprintItem : MonoBehaviour {
             name = prefab;
             m_text.text = prefab;
             //NOTE! this doesnt change itself as the sub-string names did so we need to update it whenever the prefab changes (normally this is just on init)
-            m_newIndicator.gameObject.SetActive (m_picker.IsNew(prefab) && GameStateManager.instance.currentMission == null);
+            m_newIndicator.gameObject.SetActive (Picker.IsNew(prefab) && GameStateManager.instance.currentMission == null);
             //lock?
-            var locked = m_picker.IsLocked(prefab);
+            var locked = Picker.IsLocked(prefab);
             m_lockedIndicator.enabled = locked;
             m_image.color = new Color(1, 1, 1, locked ? .5f : 1);
         }).AddTo(this);
@@ -73,7 +79,7 @@ public class BlueprintItem : MonoBehaviour {
         GetComponent<Button>().OnClickAsObservable().Subscribe(x => {
             // Locked entries only get a sound here; clicks on unlocked ones are left to other
             // listeners.
-            if (m_picker.IsLocked(Prefab.Value)) {
+            if (Picker.IsLocked(Prefab.Value)) {
                 SoundManager.instance.playSound(SoundEvent.GENERIC_LOCKED);
             }
         }).AddTo(this);

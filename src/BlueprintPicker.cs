@@ -313,10 +313,10 @@ public class BlueprintPicker : MonoBehaviour
             .Subscribe(x => pressHint.anchorMin = pressHint.anchorMax = x)
             .AddTo(this);
 
-        // Fires once per rise to 1, because only values above 0.5 pass and repeats are dropped.
+        // Fires once per rise to 1, because repeats are dropped and then only values above 0.5 pass.
         HintTargetAlpha
-            .Where(x => x > 0.5f)
             .DistinctUntilChanged()
+            .Where(x => x > 0.5f)
             .Subscribe(x => SoundManager.instance.playSound(SoundEvent.BUILDER_SHOWHINT))
             .AddTo(this);
     }
@@ -415,11 +415,11 @@ public class BlueprintPicker : MonoBehaviour
                 string prefab;
                 var current = ModelSegment.GetCurrentPrefab(x);
 
-                // On the first detached connector the first listed prefab is used without checking
-                // whether it is locked, and the remembered choice is left unchanged. After that
+                // On the first detached connector the first listed prefab (none if the list is
+                // empty) is used without checking whether it is locked, and the remembered choice is left unchanged. After that
                 // the flag stays false, so later connectors go through GetTypePrefab.
                 if (ResetSelectedPrefab) {
-                    prefab = m_prefabs.Value[0];
+                    prefab = m_prefabs.Value.FirstOrDefault();
                     ResetSelectedPrefab = false;
 
                 } else {

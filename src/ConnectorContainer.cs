@@ -144,13 +144,14 @@ public class ConnectorContainer : MonoBehaviour {
   private IReadOnlyReactiveProperty<bool> _parentSelected;
   private IReadOnlyReactiveProperty<bool> _selectedInAncestry;
   int? _colorVisibleId;
+  Material _spriteMaterial;
 
   private void Start () {
     if (sprite != null) {
       var renderer = sprite.GetComponent<MeshRenderer>();
       // Give this renderer its own material instance so alpha and texture changes do not leak to
       // other connectors sharing the asset material; sharedMaterial now returns that instance.
-      renderer.material = new Material(renderer.sharedMaterial);
+      renderer.material = _spriteMaterial = new Material(renderer.sharedMaterial);
       // Capture the asset's authored alpha; all later alpha values are multiplied onto it rather
       // than onto the already-faded color.
       baseAlphaVisible = renderer.sharedMaterial.GetColor(ColorVisibleId).a;
@@ -273,5 +274,9 @@ public class ConnectorContainer : MonoBehaviour {
     // Completes subscribers of ParentSelected so children following this one stop receiving
     // values.
     _parentSelectedSubject.OnCompleted();
+    // The material instance made in Start is this connector's own.
+    if (_spriteMaterial != null) {
+      Destroy(_spriteMaterial);
+    }
   }
 }

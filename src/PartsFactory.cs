@@ -226,7 +226,7 @@ public class PartsFactory {
         allParts.Add(new Part("EF_L_Wing_04", ModelSegmentType.L_Wing, 0, 3, 3, 1, false));
         allParts.Add(new Part("EF_L_Wing", ModelSegmentType.L_Wing, 0, 3, 0, 2, false));
         allParts.Add(new Part("EF_R_Wing_02", ModelSegmentType.R_Wing, 0, 2, 3, 2, false));
-        allParts.Add(new Part("EF_R_Wing_03", ModelSegmentType.R_Wing, 0, 2, 3, 1, false));
+        allParts.Add(new Part("EF_R_Wing_03", ModelSegmentType.R_Wing, 0, 3, 3, 1, false));
         allParts.Add(new Part("EF_R_Wing_04", ModelSegmentType.R_Wing, 0, 3, 3, 1, false));
         allParts.Add(new Part("EF_R_Wing", ModelSegmentType.R_Wing, 0, 3, 0, 2, false));
         allParts.Add(new Part("SS_Core", ModelSegmentType.Core, 0, 0, 0, 6, false));

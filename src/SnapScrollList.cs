@@ -128,8 +128,8 @@ public class SnapScrollList : MonoBehaviour {
             Origin = list.NormalizedPosition.Value;
 
             // Dividing by the scroll range converts world-space velocity into normalized-position
-            // units. CurrentGlobalVelocity multiplies it back.
-            InitialVelocity = list.BaseVelocity.Value / _scrollRange;
+            // units. CurrentGlobalVelocity multiplies it back. A zero range gives 0.
+            InitialVelocity = _scrollRange > 0 ? list.BaseVelocity.Value / _scrollRange : 0;
             DecelerationRate = list.ScrollRect.decelerationRate;
 
             FlingTimeMultiplier = list.FlingTimeMultiplier.Value;
@@ -139,10 +139,10 @@ public class SnapScrollList : MonoBehaviour {
 
             Immediate = immediate;
 
-            // Without a target item the snap just follows the fling velocity, and an immediate
-            // snap gets zero duration.
+            // An immediate snap gets zero duration. Without a target item the snap just follows
+            // the fling velocity.
+            SnapDuration = immediate ? 0f : list.SnapDuration.Value;
             if (snapItem == null) {
-                SnapDuration = immediate ? 0f : list.SnapDuration.Value;
                 SnapVelocity = InitialVelocity;
             } else {
                 float targetDistance = list.CalculateNormalizedOffset(snapItem);

@@ -93,11 +93,11 @@ public class SnapWheel : MonoBehaviour
             var snapOffset = Mathf.RoundToInt(targetRotation / anglePerItem);
             // A non-null SnapPositions entry for this step replaces the rounded step. The index
             // wraps the step into 0..SnapSteps-1. With the defaults, step 3 is redirected to 0.
-            snapOffset = wheel.SnapPositions.Skip((snapOffset + wheel.SnapSteps.Value) % wheel.SnapSteps.Value).FirstOrDefault() ?? snapOffset;
+            snapOffset = wheel.SnapPositions.Skip((snapOffset % wheel.SnapSteps.Value + wheel.SnapSteps.Value) % wheel.SnapSteps.Value).FirstOrDefault() ?? snapOffset;
             targetRotation = anglePerItem * snapOffset;
             // Wraps again because the redirected step may differ from the rounded one. The
             // SnapSpans lookup uses the final step.
-            snapOffset = (snapOffset + wheel.SnapSteps.Value) % wheel.SnapSteps.Value;
+            snapOffset = (snapOffset % wheel.SnapSteps.Value + wheel.SnapSteps.Value) % wheel.SnapSteps.Value;
             var spanSize = wheel.SnapSpans.Skip(snapOffset).FirstOrDefault() ?? 0;
             // A span shifts the target by half a step per unit. With 4 steps, a span of -1 on step
             // 0 gives -45 degrees, which places the rest point between two items.

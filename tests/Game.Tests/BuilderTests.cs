@@ -15,6 +15,8 @@ public class BuilderTests : GameTest
         // as a mission reward would have: a core with wing connectors
         PartsManager.Instance.unlockPart(PartsManager.Instance.partForName("XW_Core_Connectors"), true);
         Act("click Hatch", "wait 4", "click AddButton", "wait 6");
+        // a blueprint item prefab holds no picker of its own: each item finds the one above it
+        Object.FindObjectOfType<BlueprintPicker>().m_itemPrefab.GetComponent<BlueprintItem>().m_picker = null;
     }
 
     [Fact]
@@ -34,7 +36,12 @@ public class BuilderTests : GameTest
         var picker = Object.FindObjectOfType<BlueprintPicker>();
         Assert.Contains("EscapePod_Engine_02", picker.Prefabs.Value);
         Assert.True(picker.IsLocked("XW_Engine"));
-        Act("hold Connector_Engine 3", "wait 1", "hold Connector_L_Wing 0.2", "wait 1", "hold Connector_L_Wing 3", "wait 1");
+        Assert.True(GameObject.Find("XW_Engine").GetComponent<BlueprintItem>().m_lockedIndicator.enabled);
+        Assert.False(GameObject.Find("EscapePod_Engine_02").GetComponent<BlueprintItem>().m_lockedIndicator.enabled);
+        // the phone buzzes (each 100 ms) all through the 2 s the force builds up
+        Act("hold Connector_Engine 3");
+        Assert.True(Output.Lines.Count(l => l.StartsWith("[log] Handheld.Vibrate")) >= ForceController.FORCE_IN_DURATION_ADD * 1000 / Vibration.BUZZ_MILLIS);
+        Act("wait 1", "hold Connector_L_Wing 0.2", "wait 1", "hold Connector_L_Wing 3", "wait 1");
         Assert.Equal(20, ForcePointsManager.Instance.totalForcePoints());
         Assert.Equal(5f / 20, Object.FindObjectOfType<ModelStatsController>().sizeBar.power, 3);
 
@@ -55,6 +62,23 @@ public class BuilderTests : GameTest
 
         Restart();
         Assert.Equal("XW_Core_Connectors,EscapePod_L_Wing_02", Parts(Ships.currentShip));
+    }
+
+    // The builder's backdrops per location (no scene here has them): the station (Wheel) has no theme of its own,
+    // so the default one shows, and the themes still switch afterwards.
+    [Fact]
+    public void ThemeOfLocationWithoutOneIsTheDefault()
+    {
+        Start();
+        GameObject hoth = new GameObject("HothBackdrop"), jakku = new GameObject("JakkuBackdrop");
+        var themes = new GameObject("Themes").AddComponent<BuilderThemeController>();
+        themes.defaultThemeType = Location.Jakku;
+        themes.themes.Add(new Theme { type = Location.Hoth, sceneObjects = new[] { hoth } });
+        themes.themes.Add(new Theme { type = Location.Jakku, sceneObjects = new[] { jakku } });
+        Act("wait 0.1");
+        Assert.Equal(new[] { false, true }, new[] { hoth.activeSelf, jakku.activeSelf });
+        themes.CurrentThemeType.Value = Location.Hoth;
+        Assert.Equal(new[] { true, false }, new[] { hoth.activeSelf, jakku.activeSelf });
     }
 
     // drags the scheme list so that scheme i comes to the centre
@@ -92,7 +116,12 @@ public class BuilderTests : GameTest
         Act("hold DeleteSchemeButton 3", "wait 3");
         Assert.Contains("[analytics] LogEvent builder-color-delete {current-section=builder}", Output.Lines);
         Assert.Equal(builtIn + 1, picker.Schemes.Value.Count);
-        Act(Centre(picker, 1), "wait 2");
+        // released, the list snaps to the scheme over its snap duration, from a position it can show
+        Act(Centre(picker, 1));
+        var snap = picker.m_schemeList.CurrentSnap.Value.Value;
+        Assert.Equal(picker.m_schemeList.SnapDuration.Value, snap.SnapDuration);
+        Assert.False(float.IsNaN(snap.CurrentNormalizedPosition));
+        Act("wait 2");
         Assert.Equal(1, picker.CurrentSchemeIndex.Value);
         Act("hold DeleteSchemeButton 3", "wait 3");
         Assert.Equal(builtIn + 1, picker.Schemes.Value.Count);

@@ -20,6 +20,9 @@ public abstract class GameTest : IDisposable
             .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
             .Where(f => f.FieldType == f.DeclaringType && !f.IsLiteral && !f.IsInitOnly))
             field.SetValue(null, null);
+        // the phone's buzz times, on the clock of the run before
+        typeof(Vibration).GetField("lastBuzz", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, float.NegativeInfinity);
+        Vibration.Cancel();
         Player.Program.Start(new Player.Options { Save = Save, Offline = offline, Server = server, Scene = scene }, Output);
         Player.Program.Run(seconds, Output);
     }
