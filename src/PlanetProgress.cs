@@ -31,8 +31,8 @@ public class PlanetProgress : MonoBehaviour {
         int completed;
         int total;
         bool dummy = MissionsManager.Instance.missionsCompletedAtLocation(location, out completed, out total);
-        // The denominator is completed + total, not total. For example, 2 completed with total 4
-        // gives 2 / 6 ≈ 0.33.
+        // total receives the missions not completed, so completed + total counts them all. For
+        // example, 2 completed and 4 open give 2 / 6 ≈ 0.33.
         float progress = (float)completed / (float)(completed + total);
 
         LeanTween.cancel(this.gameObject);

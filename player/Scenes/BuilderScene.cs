@@ -81,7 +81,8 @@ namespace Player
             backButton.coreSelection = transition;
             backButton.m_buttons = new[] { back, done, pickerBack };
 
-            // Blueprint picker: a vertical list at the right; an item template the picker copies.
+            // Blueprint picker: a vertical list at the right; an item template the picker copies (each item finds the
+            // picker above it, as a prefab holds no scene reference).
             var bpList = List("BlueprintList", canvas.transform, 780, 0, 320, 1000, true);
             var blueprints = bpList.gameObject.AddComponent<BlueprintPicker>();
             blueprints.m_rootSegment = root;
@@ -91,7 +92,6 @@ namespace Player
             {
                 var item = Kit.Button("BlueprintItem", null, null, 0, 0, 280, 200).gameObject;
                 var bi = item.AddComponent<BlueprintItem>();
-                bi.m_picker = blueprints;
                 bi.m_image = Kit.Image("BlueprintImage", item.transform, 0, 0, 200, 160);
                 bi.m_text = Kit.Text("BlueprintName", item.transform, "", 0, -80, 280, 40);
                 bi.m_newIndicator = Kit.Image("NewBadge", item.transform, 110, 70, 40, 40);
