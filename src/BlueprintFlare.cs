@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UniRx;
-using LinqTools;
+using System.Linq;
 using MoreLinq;
 
 public class BlueprintFlare : MonoBehaviour {

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UniRx;
 using UniRx.Triggers;
-using LinqTools;
+using System.Linq;
 using MoreLinq;
 public class BlueprintItem : MonoBehaviour {
     public readonly StringReactiveProperty Prefab = new StringReactiveProperty().AutoDispose();

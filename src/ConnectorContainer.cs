@@ -2,7 +2,7 @@ using System;
 using UniRx;
 using UniRx.Triggers;
 using UnityEngine;
-using LinqTools;
+using System.Linq;
 
 
 [DisallowMultipleComponent]

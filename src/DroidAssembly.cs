@@ -3,7 +3,7 @@ using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 using ArabicSupport;
-using LinqTools;
+using System.Linq;
 public class DroidAssembly : MonoBehaviour
 {
     const float FORCE_DURATION = 3.5f;
@@ -145,7 +145,7 @@ public class DroidAssembly : MonoBehaviour
 
         /// When the user starts touching, the fragments of the droid are frozen so they can be pulled together.
         LeakTrackingRx.Track(touch.MouseActive.Where(x => x))
-        .Subscribe(x => LinqTools.Enumerable.ToList(parts).ForEach(y => { 
+        .Subscribe(x => parts.ToList().ForEach(y => { 
             var rg = y.startPiece.GetComponent<Rigidbody>();
             rg.velocity = Vector3.zero;
             rg.isKinematic = true;
@@ -188,7 +188,7 @@ public class DroidAssembly : MonoBehaviour
         .Subscribe(x => {
             // On release, physics takes the parts back; they are only blown apart when the build
             // was past a quarter, so a short tap just lets them drop.
-            LinqTools.Enumerable.ToList(parts).ForEach(y => {
+            parts.ToList().ForEach(y => {
                 float magnitude = 1.15f;
                 float upwardsModifier = 1350;
                 var rg = y.startPiece.GetComponent<Rigidbody>();
@@ -309,7 +309,7 @@ public class DroidAssembly : MonoBehaviour
     /// <param name="power">A value between 0 and 1</param>
     void UpdateParts(float power)
     {
-        LinqTools.Enumerable.ToList(parts).ForEach(x =>
+        parts.ToList().ForEach(x =>
         {
             // Lerp by Time.deltaTime covers a fixed share of the remaining gap each frame, so
             // parts slow down as they approach their assembled pose.

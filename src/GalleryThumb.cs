@@ -10,7 +10,7 @@ using MyLego.Model;
 using ArabicSupport;
 using CaptureAndSave;
 using UniRx;
-using LinqTools;
+using System.Linq;
 using UnityEngine.Events;
 
 /// <summary>

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using UniRx;
 using UniRx.Triggers;
 using System;
-using LinqTools;
+using System.Linq;
 
 public class GarageForceDelete : MonoBehaviour
 {

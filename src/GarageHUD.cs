@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using LinqTools;
+using System.Linq;
 using MoreLinq;
 using System.Collections.Generic;
 using UniRx;

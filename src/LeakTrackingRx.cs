@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using LinqTools;
+using System.Linq;
 using UniRx;
 using UnityEngine;
 

@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using LinqTools;
+using System.Linq;
 
 /// <summary>
 /// Briefing for GameStateManager's current mission: shows character and difficulty, types the

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using System.IO;
-using LinqTools;
+using System.Linq;
 using UniRx;
 
 /// <summary>

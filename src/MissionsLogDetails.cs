@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using UniRx;
 using UnityEngine.UI;
-using LinqTools;
+using System.Linq;
 using System.IO;
 
 public class MissionsLogDetails : MonoBehaviour {

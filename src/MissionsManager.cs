@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UniRx;
 using UnityEngine;
-using LinqTools;
+using System.Linq;
 
 /// <summary>
 /// Singleton holding the three era mission lists. Definitions always come from MissionsFactory;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using LinqTools;
+using System.Linq;
 using MoreLinq;
 using UniRx;
 using UniRx.Triggers;
@@ -546,7 +546,7 @@ public class PaintingColorPicker : MonoBehaviour
 
 		// Index 0 is the empty add scheme, so when no scheme matches the target colors
 		// FirstOrDefault yields 0 and the list snaps to the add item.
-		var currentIndex = schemesIn.Index().Where(x => IsSameColors(targetColors, x.Value)).Select(x => x.Key).FirstOrDefault();
+		var currentIndex = MoreEnumerable.Index(schemesIn).Where(x => IsSameColors(targetColors, x.Value)).Select(x => x.Key).FirstOrDefault();
 		
 		// DefaultScheme is set before Schemes because assigning Schemes rebuilds the item list
 		// through InitSchemes straight away.
@@ -687,7 +687,7 @@ public class PaintingColorPicker : MonoBehaviour
 	public int GetColorIndex(Color color)
     {
 		// An exact Color match is required; when nothing matches, FirstOrDefault yields 0.
-		return COLORS.Select(x => x.ToColor()).Index().Where(x => x.Value == color).Select(x => x.Key).FirstOrDefault();
+		return MoreEnumerable.Index(COLORS.Select(x => x.ToColor())).Where(x => x.Value == color).Select(x => x.Key).FirstOrDefault();
     }
 
 	public BrickColor GetBrickColor(Color color)
@@ -963,7 +963,7 @@ public class PaintingColorPicker : MonoBehaviour
 			// index 1.
 			if (AddClonesCurrent.Value)
 			{
-				schemeIndex = Schemes.Value.Index().Where(x => IsSameColors(CurrentScheme.Value, x.Value)).Select(x => x.Key).FirstOrDefault();
+				schemeIndex = MoreEnumerable.Index(Schemes.Value).Where(x => IsSameColors(CurrentScheme.Value, x.Value)).Select(x => x.Key).FirstOrDefault();
 			}
 			else
             {
@@ -1141,7 +1141,7 @@ public class PaintingColorPicker : MonoBehaviour
 		
 		// Removes by position. The current index is read before the rebuild triggered by this
 		// assignment can change it.
-		Schemes.Value = Schemes.Value.Index().Where(x => x.Key != CurrentSchemeIndex.Value).Select(x => x.Value).ToArray();
+		Schemes.Value = MoreEnumerable.Index(Schemes.Value).Where(x => x.Key != CurrentSchemeIndex.Value).Select(x => x.Value).ToArray();
 
 		// Select next scheme
 		Observable.Return(Unit.Default).Delay(TimeSpan.FromSeconds(FORCE_DESTROY_DELAY_DURATION)).Track().Subscribe(x =>

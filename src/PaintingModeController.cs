@@ -3,7 +3,7 @@ using System;
 using UniRx;
 using UniRx.Triggers;
 using UnityEngine.UI;
-using LinqTools;
+using System.Linq;
 using UnityEngine.EventSystems;
 using UnityEngine.Extensions.ColorPicker;
 

@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using UniRx;
-using LinqTools;
+using System.Linq;
 using UnityEngine.UI;
 
 using UnityEngine.EventSystems;

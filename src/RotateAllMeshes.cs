@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UniRx;
-using LinqTools;
+using System.Linq;
 public class RotateAllMeshes : MonoBehaviour {
     List<Transform> toRotate = new List<Transform> { };
     public Vector3 rotationalVelocity = new Vector3(0, 4, 0);

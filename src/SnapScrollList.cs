@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using UniRx;
 using UniRx.Triggers;
 using ArabicSupport;
-using LinqTools;
+using System.Linq;
 using System;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;

@@ -1,7 +1,7 @@
 using UniRx;
 using UniRx.Triggers;
 using UnityEngine;
-using LinqTools;
+using System.Linq;
 using UnityEngine.UI;
 
 /// <summary>

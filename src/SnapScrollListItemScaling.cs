@@ -1,7 +1,7 @@
 using UniRx;
 using UniRx.Triggers;
 using UnityEngine;
-using LinqTools;
+using System.Linq;
 
 /// <summary>
 /// Scales and shifts an item by its distance from the snap list's centre.

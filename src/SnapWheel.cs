@@ -1,4 +1,4 @@
-using LinqTools;
+using System.Linq;
 using UniRx;
 using UniRx.Triggers;
 using UnityEngine;

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UniRx;
 using UniRx.Triggers;
-using LinqTools;
+using System.Linq;
 using MoreLinq;
 
 public class SoundManager : MonoBehaviour

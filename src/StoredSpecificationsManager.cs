@@ -1,5 +1,5 @@
 using UnityEngine;
-using LinqTools;
+using System.Linq;
 using System.Collections.Generic;
 
 public class StoredSpecificationsManager {
