@@ -134,12 +134,12 @@ public class CompletedPart3Controller : MonoBehaviour
 			{
 				// A tap counts only when the ray hits exactly the transform that holds the
 				// MeshRenderer, not its parent or siblings.
-				if ((Transform) hit.transform == _wheelHitarea.transform)
+				if (hit.transform == _wheelHitarea.transform)
 				{
 					clickedWheel = true;
 					Hide();
 				}
-				else if ((Transform) hit.transform == _planetHitarea.transform)
+				else if (hit.transform == _planetHitarea.transform)
 				{
 					clickedPlanet = true;
 					Hide();
