@@ -39,8 +39,8 @@ public class MissionsBriefingController : MonoBehaviour {
         MissionsManager.Instance.unlockMission(currentMission);
         CharactersManager.Instance.unlockCharacter(currentMission.legoCharacter);
 
-        MinifigScript legoCharacter = MinifigScript.spawnMinifigForMissionAtSpawnPoint(currentMission, spawnPoint);
-        legoCharacter.setUpForBriefingAnimations();
+        MinifigScript minifig = MinifigScript.spawnMinifigForMissionAtSpawnPoint(currentMission, spawnPoint);
+        minifig.setUpForBriefingAnimations();
 
         briefingText.text = string.Empty;
 

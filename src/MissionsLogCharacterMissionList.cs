@@ -16,8 +16,8 @@ public class MissionsLogCharacterMissionList : MonoBehaviour {
 
 		missionItems = new List<MissionsLogCharacterMissionItem>();
 		for (int i = 0; i < missions.Count; i++) {
-			MissionsLogCharacterMissionItem gameObject = CreateItem ();
-			gameObject.setUpForMission (_missionsLogDetails, missions[i]);
+			MissionsLogCharacterMissionItem item = CreateItem ();
+			item.setUpForMission (_missionsLogDetails, missions[i]);
 		}
 
 		// fill in empty slots
@@ -43,16 +43,16 @@ public class MissionsLogCharacterMissionList : MonoBehaviour {
 
 	MissionsLogCharacterMissionItem CreateItem() {
 
-		MissionsLogCharacterMissionItem gameObject = Instantiate (_characterMissionItem) as MissionsLogCharacterMissionItem;
+		MissionsLogCharacterMissionItem item = Instantiate (_characterMissionItem) as MissionsLogCharacterMissionItem;
 		// SetParent keeps the world transform, so z and scale are reset to sit flat at unit scale.
-		gameObject.transform.SetParent(this.transform);
+		item.transform.SetParent(this.transform);
 
-		RectTransform rect = gameObject.GetComponent<RectTransform>();
-		rect.localPosition = new Vector3(gameObject.transform.localPosition.x, gameObject.transform.localPosition.y, 0.0f);
+		RectTransform rect = item.GetComponent<RectTransform>();
+		rect.localPosition = new Vector3(item.transform.localPosition.x, item.transform.localPosition.y, 0.0f);
 		rect.localScale = new Vector3(1.0f, 1.0f, 1.0f);	
-		missionItems.Add (gameObject);	
+		missionItems.Add (item);	
 
-		return gameObject;
+		return item;
 	}
 
 }

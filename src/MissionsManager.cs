@@ -88,12 +88,12 @@ public class MissionsManager {
             era1Mission.setUnlocked();
         }
         if (mission.era == Mission.Eras.Era2) {
-            Mission era1Mission = era2Missions.Find(x => x.Equals(mission));
-            era1Mission.setUnlocked();
+            Mission era2Mission = era2Missions.Find(x => x.Equals(mission));
+            era2Mission.setUnlocked();
         }
         if (mission.era == Mission.Eras.Era3) {
-            Mission era1Mission = era3Missions.Find(x => x.Equals(mission));
-            era1Mission.setUnlocked();
+            Mission era3Mission = era3Missions.Find(x => x.Equals(mission));
+            era3Mission.setUnlocked();
         }
 
         saveAllMissions();
@@ -129,12 +129,12 @@ public class MissionsManager {
             era1Mission.setGiveReward();
         }
         if (mission.era == Mission.Eras.Era2) {
-            Mission era1Mission = era2Missions.Find(x => x.Equals(mission));
-            era1Mission.setGiveReward();
+            Mission era2Mission = era2Missions.Find(x => x.Equals(mission));
+            era2Mission.setGiveReward();
         }
         if (mission.era == Mission.Eras.Era3) {
-            Mission era1Mission = era3Missions.Find(x => x.Equals(mission));
-            era1Mission.setGiveReward();
+            Mission era3Mission = era3Missions.Find(x => x.Equals(mission));
+            era3Mission.setGiveReward();
         }
 
         // The argument is flagged too, since it may be a different instance from the saved

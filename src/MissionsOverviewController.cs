@@ -73,10 +73,10 @@ public class MissionsOverviewController : MonoBehaviour {
             // one from the replica branches.
             for (int i = 0; i < missions.Count; i++) {
                 // spawn all lego minifigs to play the missions
-                MinifigScript legoCharacter = MinifigScript.spawnMinifigForMissionAtSpawnPoint(missions[i], spawnPoints[i]);
-                legoCharacter.spawnPointIndex = i;
-                spawnedMinifigs.Add(legoCharacter);
-                legoCharacter.setUpForMissionsOverviewAnimations();
+                MinifigScript minifig = MinifigScript.spawnMinifigForMissionAtSpawnPoint(missions[i], spawnPoints[i]);
+                minifig.spawnPointIndex = i;
+                spawnedMinifigs.Add(minifig);
+                minifig.setUpForMissionsOverviewAnimations();
 
                 // spawn a mission ship for mission 1
                 if (missions[i].startSpecification != null && i == 0) {
@@ -141,9 +141,9 @@ public class MissionsOverviewController : MonoBehaviour {
         }
     }
 
-    void loadNewMissionScene(Mission shipMission) {
+    void loadNewMissionScene(Mission mission) {
         SoundManager.instance.playSound(SoundEvent.GENERIC_OK);
-        GameStateManager.instance.currentMission = shipMission;
+        GameStateManager.instance.currentMission = mission;
         GameStateManager.instance.loadScene(Scene.MISSIONSBRIEFING, GameStateManager.LoadingScreenMode.ExcludeFromTransition);
     }
 

@@ -29,11 +29,11 @@ public class PlanetProgress : MonoBehaviour {
 
         //Change progress UI
         int completed;
-        int total;
-        bool dummy = MissionsManager.Instance.missionsCompletedAtLocation(location, out completed, out total);
-        // total receives the missions not completed, so completed + total counts them all. For
-        // example, 2 completed and 4 open give 2 / 6 ≈ 0.33.
-        float progress = (float)completed / (float)(completed + total);
+        int notCompleted;
+        bool dummy = MissionsManager.Instance.missionsCompletedAtLocation(location, out completed, out notCompleted);
+        // completed + notCompleted counts all the missions at the location. For example, 2
+        // completed and 4 open give 2 / 6 ≈ 0.33.
+        float progress = (float)completed / (float)(completed + notCompleted);
 
         LeanTween.cancel(this.gameObject);
         // Starts from the last shown value so the bar moves smoothly between planets.
