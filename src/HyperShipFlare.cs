@@ -10,7 +10,7 @@ public class HyperShipFlare : MonoBehaviour {
 	void Start () {
 	    flare = GetComponent<ProFlare>();
 	    // A random starting phase keeps several flares from pulsing in step.
-	    update = Random.Range(0f, 3.1415927f);
+	    update = Random.Range(0f, Mathf.PI);
 	}
 
 	void Update ()
