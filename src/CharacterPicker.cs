@@ -69,7 +69,7 @@ public class CharacterPicker : MonoBehaviour {
 				yPos = -availableHeight / itemsPerColumn * itemCount - topMargin - (itemYSpacing  * itemCount) - (322f / 2);
 			}
 
-			CharacterPickerItem pickerItem = (CharacterPickerItem)Instantiate(_characterContainer);
+			CharacterPickerItem pickerItem = Instantiate(_characterContainer);
 			pickerItem.transform.SetParent(transform);
 			pickerItem.displayForLegoCharacter(legoCharacter);
 			pickerItem.GetComponent<RectTransform>().anchoredPosition3D = new Vector3(xPos, yPos, 0);

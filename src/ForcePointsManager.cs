@@ -150,7 +150,7 @@ public class ForcePointsManager
 		List<MissionsManager.ReplicaMissionNumbers> missionNumbers = new List<MissionsManager.ReplicaMissionNumbers> ();
 		foreach (ExtraReplicaMission replicaMission in extraReplicaMissions) {
 			if (replicaMission.requiredPoints <= this.totalForcePoints ()) {
-				missionNumbers.Add ((MissionsManager.ReplicaMissionNumbers)replicaMission.replicaMission);
+				missionNumbers.Add (replicaMission.replicaMission);
 			}
 		}
 		return missionNumbers;

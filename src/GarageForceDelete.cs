@@ -95,7 +95,7 @@ public class GarageForceDelete : MonoBehaviour
         Destroy(target.GetComponentInChildren<ModelSegmentGlowTracker>());
         
         // The copy explodes while the original is hidden below.
-        var clone = Instantiate(target, target.transform.position, target.transform.rotation) as GameObject;
+        var clone = Instantiate(target, target.transform.position, target.transform.rotation);
         
         // This sets global gravity for every later physics object, not only these pieces.
         Physics.gravity = Vector3.down * 2;

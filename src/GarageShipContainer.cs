@@ -23,7 +23,7 @@ public class GarageShipContainer : MonoBehaviour
         rectTransform.sizeDelta = new Vector2(width * count + 1, rectTransform.sizeDelta.y);
 
 		for (int i = 0; i < count; i++) {
-			GameObject shipContainer = GameObject.Instantiate (shipContainerPrefab) as GameObject;
+			GameObject shipContainer = GameObject.Instantiate (shipContainerPrefab);
 			RectTransform shipRect = shipContainer.GetComponent<RectTransform> ();
 			shipRect.SetParent (transform);
 			shipRect.sizeDelta = new Vector3 (600, 1440); 

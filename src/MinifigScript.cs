@@ -209,7 +209,7 @@ public class MinifigScript : MonoBehaviour {
 	{
 		string miniFigPath = "Characters/Minifigs/";
 
-		GameObject inst = GameObject.Instantiate(Resources.Load(miniFigPath + path) as GameObject, spawnPoint.transform.position, spawnPoint.transform.rotation) as GameObject;
+		GameObject inst = GameObject.Instantiate(Resources.Load(miniFigPath + path) as GameObject, spawnPoint.transform.position, spawnPoint.transform.rotation);
 
 		MinifigScript returnObject = inst.AddComponent(typeof(MinifigScript)) as MinifigScript;
 
@@ -229,7 +229,7 @@ public class MinifigScript : MonoBehaviour {
 			// check below guards it.
 			Physics.Raycast(ray, out hit);
 
-			if (hit.transform && (GameObject)hit.transform.gameObject == gameObject && clickable)
+			if (hit.transform && hit.transform.gameObject == gameObject && clickable)
 			{
 				callbackAction();
 			}
