@@ -134,10 +134,10 @@ public class DroidAssembly : MonoBehaviour
                 // The build window scales with the distance still to cover, so a full 0 to 1 build
                 // takes FORCE_DURATION seconds, while resuming from 0.6 needs only 0.4 * 3.5 = 1.4
                 // seconds to reach 1.
-                float difference = Mathf.InverseLerp(x.startTime, x.startTime + x.duration * Mathf.Abs(x.from - x.to), Time.time);
+                float progress = Mathf.InverseLerp(x.startTime, x.startTime + x.duration * Mathf.Abs(x.from - x.to), Time.time);
                 // SmoothStep eases from the power captured at the touch change toward 1 or 0, so a
                 // new touch or release resumes from the current value instead of jumping.
-                return Mathf.SmoothStep(x.from, x.to, difference);
+                return Mathf.SmoothStep(x.from, x.to, progress);
             })
         )
         .Subscribe(x => power.Value = x)
@@ -189,13 +189,13 @@ public class DroidAssembly : MonoBehaviour
             // On release, physics takes the parts back; they are only blown apart when the build
             // was past a quarter, so a short tap just lets them drop.
             parts.ToList().ForEach(y => {
-                float magnitude = 1.15f;
-                float upwardsModifier = 1350;
+                float explosionRadius = 1.15f;
+                float explosionForce = 1350;
                 var rg = y.startPiece.GetComponent<Rigidbody>();
                 rg.isKinematic = false;
                 rg.useGravity = true;
                 if (power.Value > 0.25f) {
-                    rg.AddExplosionForce(upwardsModifier, droidModel.position, magnitude, 0);
+                    rg.AddExplosionForce(explosionForce, droidModel.position, explosionRadius, 0);
                 }
             });
         })

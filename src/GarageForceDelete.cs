@@ -100,7 +100,7 @@ public class GarageForceDelete : MonoBehaviour
         // This sets global gravity for every later physics object, not only these pieces.
         Physics.gravity = Vector3.down * 2;
         
-        var rBodies = clone.GetComponentsInChildren<MeshRenderer>().Select(renderer =>
+        var constantForces = clone.GetComponentsInChildren<MeshRenderer>().Select(renderer =>
         {
             var col = renderer.gameObject.AddComponent<BoxCollider>();
             var rigidBody = col.gameObject.AddComponent<Rigidbody>();
@@ -110,9 +110,9 @@ public class GarageForceDelete : MonoBehaviour
 
         var startTime = Time.time;
         var planes = GeometryUtility.CalculateFrustumPlanes(Camera.main);
-        LeakTrackingRx.Track(rBodies.ToObservable().SelectMany(force =>
+        LeakTrackingRx.Track(constantForces.ToObservable().SelectMany(force =>
         {
-            var renderer = force.GetComponent<Collider>();
+            var collider = force.GetComponent<Collider>();
             // Each piece is pushed every frame until it leaves the camera frustum taken at the
             // start, then destroyed. The clone is destroyed after the last piece.
             return Observable.EveryUpdate().Do(x =>
@@ -125,7 +125,7 @@ public class GarageForceDelete : MonoBehaviour
                 pos.y = 0;
                 pos.z = Mathf.Min(pos.z, 0);
                 force.force = power * pos.normalized;
-            }).TakeWhile(x => GeometryUtility.TestPlanesAABB(planes, renderer.bounds)).LastOrDefault().Do(x => Destroy(force.gameObject));
+            }).TakeWhile(x => GeometryUtility.TestPlanesAABB(planes, collider.bounds)).LastOrDefault().Do(x => Destroy(force.gameObject));
         }).LastOrDefault()).Subscribe(x =>
         {
             Destroy(clone);
@@ -133,7 +133,7 @@ public class GarageForceDelete : MonoBehaviour
 
         var s_frameCollisions = 0;
         
-        LeakTrackingRx.Track(rBodies.ToObservable().SelectMany(x => x.OnCollisionEnterAsObservable()))
+        LeakTrackingRx.Track(constantForces.ToObservable().SelectMany(x => x.OnCollisionEnterAsObservable()))
             .Subscribe(collision =>
             {
                 s_frameCollisions++;
