@@ -62,7 +62,7 @@ public class CameraSwipeController : MonoBehaviour
 	
 	float modifiedVolume;
 	
-	LinkedList<Vector2> deltaTimes = new LinkedList<Vector2>();
+	LinkedList<Vector2> recentPositions = new LinkedList<Vector2>();
 	
 	
 	/// <summary>
@@ -156,7 +156,7 @@ public class CameraSwipeController : MonoBehaviour
 					
 					currentlyEasing = false;
 					
-					deltaTimes.Clear();
+					recentPositions.Clear();
 					
 				}
 				else {
@@ -175,11 +175,11 @@ public class CameraSwipeController : MonoBehaviour
 						
 						// Newest position first, so Last is the oldest of up to
 						// numberOfEasingFrames.
-						deltaTimes.AddFirst(InputHelper.inputPosition());
+						recentPositions.AddFirst(InputHelper.inputPosition());
 						
-						if (deltaTimes.Count > numberOfEasingFrames)
+						if (recentPositions.Count > numberOfEasingFrames)
 						{
-							deltaTimes.RemoveLast();
+							recentPositions.RemoveLast();
 						}
 						
 						delta =  (_lastPos - InputHelper.inputPosition()) * ViewportScale;
@@ -214,11 +214,11 @@ public class CameraSwipeController : MonoBehaviour
 				// still applies.
 				currentlyEasing = true;
 				
-				if (deltaTimes.Last != null)
+				if (recentPositions.Last != null)
 				{
 					// The release delta spans up to five frames, oldest minus newest, with the
 					// same sign as the drag delta.
-					delta = (deltaTimes.Last.Value - _lastPos) * ViewportScale;
+					delta = (recentPositions.Last.Value - _lastPos) * ViewportScale;
 				}
 				
 			}

@@ -37,8 +37,8 @@ public class DroidManager : MonoBehaviour
         // otherwise droidAssembly stays null.
         if (!GameStateManager.instance.isDroidAssembled())
         {
-            var prefab = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/droid_assembly")) as GameObject;
-            droidAssembly = prefab.GetComponent<DroidAssembly>();
+            var assemblyObject = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/droid_assembly")) as GameObject;
+            droidAssembly = assemblyObject.GetComponent<DroidAssembly>();
             cameraSwipeController.touchDisabled = true;
             cameraSwipeController.touchDisabledAfterAnimation = true;
             droidAssembly.gameObject.SetActive(true);
@@ -52,7 +52,7 @@ public class DroidManager : MonoBehaviour
             mainCameraTransform.position = mainCameraStartPosition.position;
             InfoText.showMessage("TUTORIALNEW/HELP").disabledDuringTutorial = new MonoBehaviour[]
             {
-                prefab.GetComponent<ReactiveTouch>()
+                assemblyObject.GetComponent<ReactiveTouch>()
             };
         }
     }
@@ -144,7 +144,7 @@ public class DroidManager : MonoBehaviour
     {
         foreach (GameObject go in disableGameObjectsDuringMenu)
         {
-            StartCoroutine(DelayedHide(go, status));
+            StartCoroutine(DelayedSetActive(go, status));
         }
     }
 
@@ -156,7 +156,7 @@ public class DroidManager : MonoBehaviour
         }
     }
 
-    private IEnumerator DelayedHide(GameObject obj, bool status)
+    private IEnumerator DelayedSetActive(GameObject obj, bool status)
     {
         // Waiting until the end of the frame delays the activation change by one frame for each
         // object.

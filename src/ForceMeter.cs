@@ -51,11 +51,11 @@ public class ForceMeter : MonoBehaviour {
 
         // The meter counts up from the points held before the newly acquired ones, to the current
         // total.
-        int forceDifference = ForcePointsManager.Instance.totalForcePoints() - ForcePointsManager.Instance.getAcquiredPoints();
+        int previousPoints = ForcePointsManager.Instance.totalForcePoints() - ForcePointsManager.Instance.getAcquiredPoints();
 
         // The starting level is stored first so updatePoints can spot a level change during the
         // count-up.
-        previousForceLevel = ForcePointsManager.Instance.forceLevelForPoints(forceDifference);
+        previousForceLevel = ForcePointsManager.Instance.forceLevelForPoints(previousPoints);
 
         badgeFrame.sprite = previousForceLevel.badgeFrameSprite;
         badgeIcon.sprite = previousForceLevel.badgeIconSprite;
@@ -63,7 +63,7 @@ public class ForceMeter : MonoBehaviour {
         forceTitle.text = previousForceLevel.displayName.ToUpper();
 
         // The increase sound plays only if there are newly acquired points.
-        if (forceDifference != ForcePointsManager.Instance.totalForcePoints())
+        if (previousPoints != ForcePointsManager.Instance.totalForcePoints())
             SoundManager.instance.playSound(SoundEvent.FORCE_METER_INCREASE);
 
         // The tween hands out float values; the cast truncates them, so the same value can come
@@ -71,7 +71,7 @@ public class ForceMeter : MonoBehaviour {
         LeanTween.value(this.gameObject, x =>
         {
             updatePoints((int)x);
-        }, forceDifference, ForcePointsManager.Instance.totalForcePoints(), 1.0f).setEase(LeanTweenType.easeOutQuad);
+        }, previousPoints, ForcePointsManager.Instance.totalForcePoints(), 1.0f).setEase(LeanTweenType.easeOutQuad);
     }
 
     private void updatePoints(int points)

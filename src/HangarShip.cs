@@ -39,8 +39,8 @@ public class HangarShip : MonoBehaviour
 		{
 			// The viewport point in the 0 to 1 range is used directly as the anchor, keeping the
 			// icon over the ship each frame.
-			Vector3 screenPos = Camera.main.WorldToViewportPoint(transform.position);
-			iconRT.anchorMin = iconRT.anchorMax = screenPos;
+			Vector3 viewportPos = Camera.main.WorldToViewportPoint(transform.position);
+			iconRT.anchorMin = iconRT.anchorMax = viewportPos;
 		}
 	}
 
