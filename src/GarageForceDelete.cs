@@ -137,7 +137,7 @@ public class GarageForceDelete : MonoBehaviour
             .Subscribe(collision =>
             {
                 s_frameCollisions++;
-                if(s_frameCollisions > 35 
+                if(s_frameCollisions > ModelPhysics.MAX_FRAME_COLLISIONS 
                    || collision.contacts.Length == 0
                    || (collision.collider.gameObject.GetComponent<Rigidbody>() != null
                    && collision.collider.transform.GetInstanceID() >= transform.GetInstanceID()
