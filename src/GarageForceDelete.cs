@@ -95,12 +95,12 @@ public class GarageForceDelete : MonoBehaviour
         Destroy(target.GetComponentInChildren<ModelSegmentGlowTracker>());
         
         // The copy explodes while the original is hidden below.
-        var clone = Instantiate(target, target.transform.position, target.transform.rotation) as GameObject;
+        var clone = Instantiate(target, target.transform.position, target.transform.rotation);
         
         // This sets global gravity for every later physics object, not only these pieces.
         Physics.gravity = Vector3.down * 2;
         
-        var rBodies = clone.GetComponentsInChildren<MeshRenderer>().Select(renderer =>
+        var constantForces = clone.GetComponentsInChildren<MeshRenderer>().Select(renderer =>
         {
             var col = renderer.gameObject.AddComponent<BoxCollider>();
             var rigidBody = col.gameObject.AddComponent<Rigidbody>();
@@ -110,9 +110,9 @@ public class GarageForceDelete : MonoBehaviour
 
         var startTime = Time.time;
         var planes = GeometryUtility.CalculateFrustumPlanes(Camera.main);
-        LeakTrackingRx.Track(rBodies.ToObservable().SelectMany(force =>
+        LeakTrackingRx.Track(constantForces.ToObservable().SelectMany(force =>
         {
-            var renderer = force.GetComponent<Collider>();
+            var collider = force.GetComponent<Collider>();
             // Each piece is pushed every frame until it leaves the camera frustum taken at the
             // start, then destroyed. The clone is destroyed after the last piece.
             return Observable.EveryUpdate().Do(x =>
@@ -125,7 +125,7 @@ public class GarageForceDelete : MonoBehaviour
                 pos.y = 0;
                 pos.z = Mathf.Min(pos.z, 0);
                 force.force = power * pos.normalized;
-            }).TakeWhile(x => GeometryUtility.TestPlanesAABB(planes, renderer.bounds)).LastOrDefault().Do(x => Destroy(force.gameObject));
+            }).TakeWhile(x => GeometryUtility.TestPlanesAABB(planes, collider.bounds)).LastOrDefault().Do(x => Destroy(force.gameObject));
         }).LastOrDefault()).Subscribe(x =>
         {
             Destroy(clone);
@@ -133,11 +133,11 @@ public class GarageForceDelete : MonoBehaviour
 
         var s_frameCollisions = 0;
         
-        LeakTrackingRx.Track(rBodies.ToObservable().SelectMany(x => x.OnCollisionEnterAsObservable()))
+        LeakTrackingRx.Track(constantForces.ToObservable().SelectMany(x => x.OnCollisionEnterAsObservable()))
             .Subscribe(collision =>
             {
                 s_frameCollisions++;
-                if(s_frameCollisions > 35 
+                if(s_frameCollisions > ModelPhysics.MAX_FRAME_COLLISIONS 
                    || collision.contacts.Length == 0
                    || (collision.collider.gameObject.GetComponent<Rigidbody>() != null
                    && collision.collider.transform.GetInstanceID() >= transform.GetInstanceID()
