@@ -307,7 +307,7 @@ public class BlueprintPicker : MonoBehaviour
         SelectedRelativeCenterPosition
             .Where(x => x != null)
             .Select(x => x.Value)
-            .CombineLatest(Observable.EveryUpdate(), (center, connector) => m_selection.modelRoot.transform.TransformPoint(center))
+            .CombineLatest(Observable.EveryUpdate(), (center, frame) => m_selection.modelRoot.transform.TransformPoint(center))
             .DistinctUntilChanged()
             .Select(x => Camera.WorldToViewportPoint(x))
             .Subscribe(x => pressHint.anchorMin = pressHint.anchorMax = x)
@@ -449,7 +449,7 @@ public class BlueprintPicker : MonoBehaviour
             m_rootSegment.OnConnectorDeselected.AsUnitObservable(),
             m_rootSegment.OnContainerAttached.AsUnitObservable()
         ).Subscribe(
-            clearOverride => {
+            x => {
                 // An empty array rather than null keeps Prefabs and Visible emitting a valid,
                 // empty state, which hides the picker.
                 m_prefabs.Value = Enumerable.Empty<string>().ToArray();

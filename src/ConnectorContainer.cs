@@ -173,17 +173,17 @@ public class ConnectorContainer : MonoBehaviour {
             DeselectedAlpha.Select(y => Mathf.Round(y * ALPHA_PRECISION) / ALPHA_PRECISION).DistinctUntilChanged()
           ),
           (texStates, alphaStates) => {
-            var texState = texStates[0];
+            var selected = texStates[0];
             var filled = texStates[1];
             Texture texture;
             if (filled) {
-              texture = texState ? settings.configureTextureActive : settings.configureTextureDefault;
+              texture = selected ? settings.configureTextureActive : settings.configureTextureDefault;
             } else {
-              texture = texState ? typeSprite.textureActive : typeSprite.textureDefault;
+              texture = selected ? typeSprite.textureActive : typeSprite.textureDefault;
             }
             return new {
               texture = texture,
-              alpha = texState ? alphaStates[0] : alphaStates[1],
+              alpha = selected ? alphaStates[0] : alphaStates[1],
             };
           }
         )

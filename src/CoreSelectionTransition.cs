@@ -175,13 +175,13 @@ public class CoreSelectionTransition : MonoBehaviour
 			                              (shipOffsetMid *     lateStepped) +
 					                      (curved * Vector3.back * viewportRelativePositioning.anchorDistance);
 
-			var to2 = currentCore.rotation;
+			var targetRotation = currentCore.rotation;
 			if (modelRoot.Model.Value != null) {
 				// The model's own local rotation is cancelled so the core ends up aligned with the
 				// picker slot and not doubly rotated.
-				to2 *= Quaternion.Inverse(modelRoot.Model.Value.transform.localRotation);
+				targetRotation *= Quaternion.Inverse(modelRoot.Model.Value.transform.localRotation);
 			}
-			shipTransform.rotation = Quaternion.Slerp(shipTransformTarget.rotation, to2, curved);
+			shipTransform.rotation = Quaternion.Slerp(shipTransformTarget.rotation, targetRotation, curved);
 
 			shadowCaster.localPosition = shadowCasterOffset * zoom;
 			return;

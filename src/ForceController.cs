@@ -207,13 +207,13 @@ public class ForceController : MonoBehaviour {
 				DeleteButtonPressed.Select (x => x ? connectorSelection.modelRoot.Root.ParentContainer.Value : null),
 				touchRotation.LastDown.CombineLatest (touchRotation.LastUp, (down, up) => {
 					if (down != null && (up == null || up.Item1 <= down.Item1)) { // started dragging
-						bool r;
+						bool hit;
 						ConnectorContainer target;
 						if (connectorSelection.blueprintPicker.m_list.transform != null && connectorSelection.blueprintPicker.m_list.transform.gameObject != null && RectTransformUtility.RectangleContainsScreenPoint (connectorSelection.blueprintPicker.m_list.transform as RectTransform, Input.mousePosition)) {
 							target = null;
 						} else {
-							var bestTarget = connectorSelection.GetConnectorAtPoint (down.Item2, out r, connectorSelection.modelRoot.SelectedConnector.Value != null ? false: (Boolean?)null); // try base first so hole connectors don't take precedence
-							var newSelectionTarget = connectorSelection.GetConnectorAtPoint (down.Item2, out r, true); // consider connectors not currently selected
+							var bestTarget = connectorSelection.GetConnectorAtPoint (down.Item2, out hit, connectorSelection.modelRoot.SelectedConnector.Value != null ? false: (Boolean?)null); // try base first so hole connectors don't take precedence
+							var newSelectionTarget = connectorSelection.GetConnectorAtPoint (down.Item2, out hit, true); // consider connectors not currently selected
 							if (bestTarget == null || newSelectionTarget == connectorSelection.modelRoot.SelectedConnector.Value) { // if nothing is attached to base take what is at point or selecting new core
 								bestTarget = newSelectionTarget;
 							}
@@ -251,7 +251,7 @@ public class ForceController : MonoBehaviour {
 		}
 		LeakTrackingRx.Track (Observable.Merge (
 			Observable.Return (Vector2.zero), // initial state
-			DisplayForceActive.CombineLatest (posObs, (target, down) => down.HasValue && target ? down : (Vector2?)null).Where (x => x.HasValue && x.HasValue && touchRotation != null && !touchRotation.MultiTouching.Value).Select (x => x.Value), // when forced, set to touch
+			DisplayForceActive.CombineLatest (posObs, (active, pos) => pos.HasValue && active ? pos : (Vector2?)null).Where (x => x.HasValue && x.HasValue && touchRotation != null && !touchRotation.MultiTouching.Value).Select (x => x.Value), // when forced, set to touch
 			DeleteButtonPressed.Where (x => x).Select (x => DeleteButtonPosition)
 		)
 		.CombineLatest (Observable.Merge (Observable.Return (false), Target.Where (x => x != null).Select (x => DeleteButtonPressed.Value)), (pos, del) => !del ? pos : DeleteButtonPosition) // hold position at the delete button when it establishes the target

@@ -787,10 +787,10 @@ public class PaintingColorPicker : MonoBehaviour
 		// Fade the wheel background
 		ColorWheelTween.Select(x => Mathf.InverseLerp(0.2f, TWEEN_CUTOFF, x)).Select(x => Mathf.Lerp(1.0f, 0.0f, x)).DistinctUntilChanged().CombineLatest(m_forceController.fakePower, (tween, force) =>
 		{
-			var extraStuff = 1.0f - Mathf.Sqrt(Mathf.InverseLerp(0.0f, 0.5f, force));
-			var tweeeen = tween * (1.0f - Mathf.InverseLerp(0.5f, 1.0f, force));
+			var brightness = 1.0f - Mathf.Sqrt(Mathf.InverseLerp(0.0f, 0.5f, force));
+			var alpha = tween * (1.0f - Mathf.InverseLerp(0.5f, 1.0f, force));
 			
-			return new Color(extraStuff, extraStuff, extraStuff, tweeeen);
+			return new Color(brightness, brightness, brightness, alpha);
 		}).DistinctUntilChanged().Track().Subscribe(x => m_pickerWheelBackground.color = x).AddTo(this);
 
 		// Tween the color wheel into place from the current scheme item
@@ -1150,7 +1150,7 @@ public class PaintingColorPicker : MonoBehaviour
 		{
 			// Waits two frame ends so the rebuilt items exist before snapping. The override is
 			// reset after two more frame ends.
-			Observable.Return(Unit.Default).DelayFrame(2, FrameCountType.EndOfFrame).Do(x => PickScheme.Value = true).Do(foo =>
+			Observable.Return(Unit.Default).DelayFrame(2, FrameCountType.EndOfFrame).Do(x => PickScheme.Value = true).Do(x =>
 			{
 				if (targetIndex < Schemes.Value.Count)
 				{

@@ -48,7 +48,7 @@ public class SnapScrollList : MonoBehaviour {
             return _flingVelocityMultiplierAdjusted ?? (_flingVelocityMultiplierAdjusted =
                     Observable.CombineLatest(
                         Observable.Return(Unit.Default).Concat(transform.OnTransformParentChangedAsObservable())
-                        .Select(foo => TransformAncestry.GetAncestors(transform).Select(x => x.GetComponent<Canvas>()).Where(x => x != null && x.renderMode != RenderMode.ScreenSpaceOverlay && x.worldCamera != null).Select(x => x.worldCamera.pixelHeight).FirstOrDefault())
+                        .Select(_ => TransformAncestry.GetAncestors(transform).Select(x => x.GetComponent<Canvas>()).Where(x => x != null && x.renderMode != RenderMode.ScreenSpaceOverlay && x.worldCamera != null).Select(x => x.worldCamera.pixelHeight).FirstOrDefault())
                         ,
                         Vertical
                         , (l, r) => new { canvasHeight = l, vertical = r }

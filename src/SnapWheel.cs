@@ -79,11 +79,11 @@ public class SnapWheel : MonoBehaviour
             DecelerationRate = wheel.DecelerationRate.Value;
             SnapDuration = wheel.SnapDuration.Value;
 
-            var velocityPlateau = Mathf.DeltaAngle(Origin, Target);
+            var angleToTarget = Mathf.DeltaAngle(Origin, Target);
             // Chosen so that -SnapVelocity * DecelerationRate equals the shortest signed angle
             // from Origin to Target. The settled position is therefore Target modulo 360, taken
             // the short way around.
-            SnapVelocity = -velocityPlateau / DecelerationRate;
+            SnapVelocity = -angleToTarget / DecelerationRate;
             Immediate = immedate;
         }
 
