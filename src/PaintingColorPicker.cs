@@ -226,7 +226,7 @@ public class PaintingColorPicker : MonoBehaviour
 				// because a rebuild replaces the items while the index may stay the same. Only
 				// active children are counted, so the inactive prefab is skipped.
 				_currentSchemeItem = m_schemeList.ItemContainer.OnTransformChildrenChangedAsObservable().Select(x => CurrentSchemeIndex.Value).Merge(CurrentSchemeIndex)
-					.Select(x => ((IEnumerable)m_schemeList.ItemContainer).Cast<Transform>().Select(y => y.GetComponent<PaintingSchemeItem>()).Where(y => y != null && y.gameObject != null && y.gameObject.activeSelf).Skip(x).FirstOrDefault())
+					.Select(x => m_schemeList.ItemContainer.Cast<Transform>().Select(y => y.GetComponent<PaintingSchemeItem>()).Where(y => y != null && y.gameObject != null && y.gameObject.activeSelf).Skip(x).FirstOrDefault())
 					.Track()
 					.ToReadOnlyReactiveProperty()
 					.AddTo(this);
@@ -304,7 +304,7 @@ public class PaintingColorPicker : MonoBehaviour
 			if (_currentColorListItem == null)
             {
 				_currentColorListItem = CurrentColor
-					.Select(x => ((IEnumerable)m_colorList.ItemContainer).Cast<Transform>().Select(y => y.GetComponent<PaintingColorPickerItem>()).FirstOrDefault(y => y != null && y.Color.Value == x))
+					.Select(x => m_colorList.ItemContainer.Cast<Transform>().Select(y => y.GetComponent<PaintingColorPickerItem>()).FirstOrDefault(y => y != null && y.Color.Value == x))
 					.Track()
 					.ToReadOnlyReactiveProperty()
 					.AddTo(this);
@@ -845,7 +845,7 @@ public class PaintingColorPicker : MonoBehaviour
 			.CombineLatest(CurrentSchemeItem.Where(x => x != null && x.gameObject.activeSelf), (active, item) => Tuple.Create(item != null ? item : null, !active))
 			.Where(x => x.Item1 != null)
 			.Track()
-			.Subscribe(x => ((IEnumerable)m_schemeList.ItemContainer).Cast<Transform>().Select(y => y.GetComponent<PaintingSchemeItem>()).ToList().ForEach(y =>
+			.Subscribe(x => m_schemeList.ItemContainer.Cast<Transform>().Select(y => y.GetComponent<PaintingSchemeItem>()).ToList().ForEach(y =>
 			{
 				// While the wheel is shown, the selected item hides its mini wheel because the big
 				// wheel stands in for it. The add item never shows one.

@@ -151,7 +151,7 @@ public static class ProgressShaderControllerExts
 	{
         // Writes to the per-instance material made in Init; binding before Init leaves material
         // null.
-        var d = src.Subscribe(v => dst.material.SetFloat(shaderPropertyId, v)) as IDisposable;
+        var d = src.Subscribe(v => dst.material.SetFloat(shaderPropertyId, v));
     	// By default the subscription ends when the controller's GameObject is destroyed.
     	if (addToController)
 	        return d.AddTo(dst.gameObject);
