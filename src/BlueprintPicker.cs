@@ -190,8 +190,7 @@ public class BlueprintPicker : MonoBehaviour
         // The type name is stripped before storing, so a choice can match its mirror part. For
         // example, "L_Wing_A" is stored as "_A", which also matches "R_Wing_A" after its own type
         // name is stripped.
-        var rendered = prefab.Replace(type.ToString(), string.Empty);
-        _prefabForType[identifier] = rendered;
+        _prefabForType[identifier] = prefab.Replace(type.ToString(), string.Empty);
     }
 
     /// <summary>

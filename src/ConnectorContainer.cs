@@ -89,8 +89,7 @@ public class ConnectorContainer : MonoBehaviour {
   public IReadOnlyReactiveProperty<bool> ParentSelected {
     get {
       if (_parentSelected != null) { return _parentSelected; }
-      var retVal = _parentSelectedSubject.DistinctUntilChanged().Track().ToReadOnlyReactiveProperty().AddTo(this);
-      _parentSelected = retVal;
+      _parentSelected = _parentSelectedSubject.DistinctUntilChanged().Track().ToReadOnlyReactiveProperty().AddTo(this);
       // When the parent changes, drop the old parent's subscription before following the new one,
       // otherwise the old ancestor would keep pushing values.
       this.Parent.Track().Subscribe(parent => {

@@ -586,8 +586,7 @@ public class PaintingColorPicker : MonoBehaviour
 	{
 		// Pads the palette to four entries with COLORS[0]; a two-entry palette gives {a, b, C0,
 		// C0}. A palette longer than four makes the Repeat count negative, which throws.
-		var toReturn = palette.Select(x => x.BrickColor).Concat(Enumerable.Repeat(COLORS[0], 4 - palette.Length)).ToList();
-		return toReturn.ToArray();
+		return palette.Select(x => x.BrickColor).Concat(Enumerable.Repeat(COLORS[0], 4 - palette.Length)).ToList().ToArray();
 	}
 
 	protected virtual void InitSchemes(IList<IList<BrickColor>> schemes)
@@ -920,9 +919,7 @@ public class PaintingColorPicker : MonoBehaviour
 		{
 			// Uses the world camera of the nearest non-overlay Canvas among this object and its
 			// ancestors, falling back to Camera.main.
-			var camera = new[] { transform }.Concat(transform.GetAncestors()).Select(x => x.GetComponent<Canvas>()).Where(x => x != null && x.renderMode != UnityEngine.RenderMode.ScreenSpaceOverlay).Select(x => x.worldCamera).FirstOrDefault() ?? UnityEngine.Camera.main;
-
-			return camera;
+			return new[] { transform }.Concat(transform.GetAncestors()).Select(x => x.GetComponent<Canvas>()).Where(x => x != null && x.renderMode != UnityEngine.RenderMode.ScreenSpaceOverlay).Select(x => x.worldCamera).FirstOrDefault() ?? UnityEngine.Camera.main;
 		}
 	}
 	

@@ -362,9 +362,7 @@ public class SnapScrollList : MonoBehaviour {
         var worldCenter = GetWorldCenter((RectTransform)ScrollRect.transform, Vertical.Value);
         // The offset shifts every item's centre before comparing, so a predicted travel distance
         // selects the item that will be centred after the move. An empty container yields null.
-        var snap = container.transform.Cast<RectTransform>().OrderBy(x => Mathf.Abs(GetWorldCenter(x, Vertical.Value) + offset - worldCenter)).FirstOrDefault();
-
-        return snap;
+        return container.transform.Cast<RectTransform>().OrderBy(x => Mathf.Abs(GetWorldCenter(x, Vertical.Value) + offset - worldCenter)).FirstOrDefault();
     }
 
     private float CalculateScrollRange() {
