@@ -312,7 +312,7 @@ public class ForceController : MonoBehaviour {
 			LeakTrackingRx.Track (power.Select (x => x >= 1 || x <= 0).CombineLatest (connectorSelection.modelRoot.SelectedContainer.Select (x => x == null), (done, deselected) => done || deselected).DistinctUntilChanged ()).Subscribe (x => touchRotation.fakeTouch.Value = false).AddTo (this);
 		}
 		// vibrate with strength following the power, averaged per vibration interval
-		LeakTrackingRx.Track (DisplayPower.Where (x => x > 0 && vibrate).Select (x => Mathf.SmoothStep (VIBRATION_POWER_OUT_MIN, 0.5f, Mathf.InverseLerp (0.5f, VIBRATION_POWER_IN_MAX, x))).Buffer (TimeSpan.FromMilliseconds (VIBRATION_RATE_MILLIS)).Select (x => x.Count > 0 ? x.AsSafeEnumerable().Take(VIBRATION_SAMPLE_MAX).Aggregate(0f, (acc, it) => acc += it) / Mathf.Min(x.Count, VIBRATION_SAMPLE_MAX) : 0).Buffer (2, 1).Where (x => VibrationEnabled)).Subscribe (x => {
+		LeakTrackingRx.Track (DisplayPower.Where (x => x > 0 && vibrate).Select (x => Mathf.SmoothStep (VIBRATION_POWER_OUT_MIN, VIBRATION_POWER_OUT_MAX, Mathf.InverseLerp (VIBRATION_POWER_IN_MIN, VIBRATION_POWER_IN_MAX, x))).Buffer (TimeSpan.FromMilliseconds (VIBRATION_RATE_MILLIS)).Select (x => x.Count > 0 ? x.AsSafeEnumerable().Take(VIBRATION_SAMPLE_MAX).Aggregate(0f, (acc, it) => acc += it) / Mathf.Min(x.Count, VIBRATION_SAMPLE_MAX) : 0).Buffer (2, 1).Where (x => VibrationEnabled)).Subscribe (x => {
 			float from = x.FirstOrDefault (), to = x.LastOrDefault ();
 			if (to > 0) {
 				Vibration.Cancel (); // forget last command before issuing the next one
