@@ -249,10 +249,10 @@ public class CoreSelectionTransition : MonoBehaviour
 				var angle = Quaternion.Angle(prevShipRotation, shipTransform.rotation);
 
 				// Pitch
-				var target = Mathf.Clamp(angle, DESTROY_ZOOM_DELAY, 1.25f);
+				var target = Mathf.Clamp(angle, 0.75f, 1.25f);
 				
 				// Volume
-				targetVolume = Mathf.Clamp(angle, 0f, DESTROY_ZOOM_DELAY);
+				targetVolume = Mathf.Clamp(angle, 0f, 0.75f);
 				
 				shipRotateSound.pitch = Mathf.Lerp(shipRotateSound.pitch, target, Time.deltaTime * 4);
 			}
