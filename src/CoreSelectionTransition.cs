@@ -175,13 +175,13 @@ public class CoreSelectionTransition : MonoBehaviour
 			                              (shipOffsetMid *     lateStepped) +
 					                      (curved * Vector3.back * viewportRelativePositioning.anchorDistance);
 
-			var to2 = currentCore.rotation;
+			var targetRotation = currentCore.rotation;
 			if (modelRoot.Model.Value != null) {
 				// The model's own local rotation is cancelled so the core ends up aligned with the
 				// picker slot and not doubly rotated.
-				to2 *= Quaternion.Inverse(modelRoot.Model.Value.transform.localRotation);
+				targetRotation *= Quaternion.Inverse(modelRoot.Model.Value.transform.localRotation);
 			}
-			shipTransform.rotation = Quaternion.Slerp(shipTransformTarget.rotation, to2, curved);
+			shipTransform.rotation = Quaternion.Slerp(shipTransformTarget.rotation, targetRotation, curved);
 
 			shadowCaster.localPosition = shadowCasterOffset * zoom;
 			return;
@@ -249,10 +249,10 @@ public class CoreSelectionTransition : MonoBehaviour
 				var angle = Quaternion.Angle(prevShipRotation, shipTransform.rotation);
 
 				// Pitch
-				var target = Mathf.Clamp(angle, DESTROY_ZOOM_DELAY, 1.25f);
+				var target = Mathf.Clamp(angle, 0.75f, 1.25f);
 				
 				// Volume
-				targetVolume = Mathf.Clamp(angle, 0f, DESTROY_ZOOM_DELAY);
+				targetVolume = Mathf.Clamp(angle, 0f, 0.75f);
 				
 				shipRotateSound.pitch = Mathf.Lerp(shipRotateSound.pitch, target, Time.deltaTime * 4);
 			}

@@ -207,13 +207,13 @@ public class ForceController : MonoBehaviour {
 				DeleteButtonPressed.Select (x => x ? connectorSelection.modelRoot.Root.ParentContainer.Value : null),
 				touchRotation.LastDown.CombineLatest (touchRotation.LastUp, (down, up) => {
 					if (down != null && (up == null || up.Item1 <= down.Item1)) { // started dragging
-						bool r;
+						bool hit;
 						ConnectorContainer target;
 						if (connectorSelection.blueprintPicker.m_list.transform != null && connectorSelection.blueprintPicker.m_list.transform.gameObject != null && RectTransformUtility.RectangleContainsScreenPoint (connectorSelection.blueprintPicker.m_list.transform as RectTransform, Input.mousePosition)) {
 							target = null;
 						} else {
-							var bestTarget = connectorSelection.GetConnectorAtPoint (down.Item2, out r, connectorSelection.modelRoot.SelectedConnector.Value != null ? false: (Boolean?)null); // try base first so hole connectors don't take precedence
-							var newSelectionTarget = connectorSelection.GetConnectorAtPoint (down.Item2, out r, true); // consider connectors not currently selected
+							var bestTarget = connectorSelection.GetConnectorAtPoint (down.Item2, out hit, connectorSelection.modelRoot.SelectedConnector.Value != null ? false: (Boolean?)null); // try base first so hole connectors don't take precedence
+							var newSelectionTarget = connectorSelection.GetConnectorAtPoint (down.Item2, out hit, true); // consider connectors not currently selected
 							if (bestTarget == null || newSelectionTarget == connectorSelection.modelRoot.SelectedConnector.Value) { // if nothing is attached to base take what is at point or selecting new core
 								bestTarget = newSelectionTarget;
 							}
@@ -251,7 +251,7 @@ public class ForceController : MonoBehaviour {
 		}
 		LeakTrackingRx.Track (Observable.Merge (
 			Observable.Return (Vector2.zero), // initial state
-			DisplayForceActive.CombineLatest (posObs, (target, down) => down.HasValue && target ? down : (Vector2?)null).Where (x => x.HasValue && x.HasValue && touchRotation != null && !touchRotation.MultiTouching.Value).Select (x => x.Value), // when forced, set to touch
+			DisplayForceActive.CombineLatest (posObs, (active, pos) => pos.HasValue && active ? pos : (Vector2?)null).Where (x => x.HasValue && x.HasValue && touchRotation != null && !touchRotation.MultiTouching.Value).Select (x => x.Value), // when forced, set to touch
 			DeleteButtonPressed.Where (x => x).Select (x => DeleteButtonPosition)
 		)
 		.CombineLatest (Observable.Merge (Observable.Return (false), Target.Where (x => x != null).Select (x => DeleteButtonPressed.Value)), (pos, del) => !del ? pos : DeleteButtonPosition) // hold position at the delete button when it establishes the target
@@ -312,7 +312,7 @@ public class ForceController : MonoBehaviour {
 			LeakTrackingRx.Track (power.Select (x => x >= 1 || x <= 0).CombineLatest (connectorSelection.modelRoot.SelectedContainer.Select (x => x == null), (done, deselected) => done || deselected).DistinctUntilChanged ()).Subscribe (x => touchRotation.fakeTouch.Value = false).AddTo (this);
 		}
 		// vibrate with strength following the power, averaged per vibration interval
-		LeakTrackingRx.Track (DisplayPower.Where (x => x > 0 && vibrate).Select (x => Mathf.SmoothStep (VIBRATION_POWER_OUT_MIN, 0.5f, Mathf.InverseLerp (0.5f, VIBRATION_POWER_IN_MAX, x))).Buffer (TimeSpan.FromMilliseconds (VIBRATION_RATE_MILLIS)).Select (x => x.Count > 0 ? x.AsSafeEnumerable().Take(VIBRATION_SAMPLE_MAX).Aggregate(0f, (acc, it) => acc += it) / Mathf.Min(x.Count, VIBRATION_SAMPLE_MAX) : 0).Buffer (2, 1).Where (x => VibrationEnabled)).Subscribe (x => {
+		LeakTrackingRx.Track (DisplayPower.Where (x => x > 0 && vibrate).Select (x => Mathf.SmoothStep (VIBRATION_POWER_OUT_MIN, VIBRATION_POWER_OUT_MAX, Mathf.InverseLerp (VIBRATION_POWER_IN_MIN, VIBRATION_POWER_IN_MAX, x))).Buffer (TimeSpan.FromMilliseconds (VIBRATION_RATE_MILLIS)).Select (x => x.Count > 0 ? x.AsSafeEnumerable().Take(VIBRATION_SAMPLE_MAX).Aggregate(0f, (acc, it) => acc += it) / Mathf.Min(x.Count, VIBRATION_SAMPLE_MAX) : 0).Buffer (2, 1).Where (x => VibrationEnabled)).Subscribe (x => {
 			float from = x.FirstOrDefault (), to = x.LastOrDefault ();
 			if (to > 0) {
 				Vibration.Cancel (); // forget last command before issuing the next one

@@ -226,7 +226,7 @@ public class PaintingColorPicker : MonoBehaviour
 				// because a rebuild replaces the items while the index may stay the same. Only
 				// active children are counted, so the inactive prefab is skipped.
 				_currentSchemeItem = m_schemeList.ItemContainer.OnTransformChildrenChangedAsObservable().Select(x => CurrentSchemeIndex.Value).Merge(CurrentSchemeIndex)
-					.Select(x => ((IEnumerable)m_schemeList.ItemContainer).Cast<Transform>().Select(y => y.GetComponent<PaintingSchemeItem>()).Where(y => y != null && y.gameObject != null && y.gameObject.activeSelf).Skip(x).FirstOrDefault())
+					.Select(x => m_schemeList.ItemContainer.Cast<Transform>().Select(y => y.GetComponent<PaintingSchemeItem>()).Where(y => y != null && y.gameObject != null && y.gameObject.activeSelf).Skip(x).FirstOrDefault())
 					.Track()
 					.ToReadOnlyReactiveProperty()
 					.AddTo(this);
@@ -304,7 +304,7 @@ public class PaintingColorPicker : MonoBehaviour
 			if (_currentColorListItem == null)
             {
 				_currentColorListItem = CurrentColor
-					.Select(x => ((IEnumerable)m_colorList.ItemContainer).Cast<Transform>().Select(y => y.GetComponent<PaintingColorPickerItem>()).FirstOrDefault(y => y != null && y.Color.Value == x))
+					.Select(x => m_colorList.ItemContainer.Cast<Transform>().Select(y => y.GetComponent<PaintingColorPickerItem>()).FirstOrDefault(y => y != null && y.Color.Value == x))
 					.Track()
 					.ToReadOnlyReactiveProperty()
 					.AddTo(this);
@@ -586,8 +586,7 @@ public class PaintingColorPicker : MonoBehaviour
 	{
 		// Pads the palette to four entries with COLORS[0]; a two-entry palette gives {a, b, C0,
 		// C0}. A palette longer than four makes the Repeat count negative, which throws.
-		var toReturn = palette.Select(x => x.BrickColor).Concat(Enumerable.Repeat(COLORS[0], 4 - palette.Length)).ToList();
-		return toReturn.ToArray();
+		return palette.Select(x => x.BrickColor).Concat(Enumerable.Repeat(COLORS[0], 4 - palette.Length)).ToList().ToArray();
 	}
 
 	protected virtual void InitSchemes(IList<IList<BrickColor>> schemes)
@@ -787,10 +786,10 @@ public class PaintingColorPicker : MonoBehaviour
 		// Fade the wheel background
 		ColorWheelTween.Select(x => Mathf.InverseLerp(0.2f, TWEEN_CUTOFF, x)).Select(x => Mathf.Lerp(1.0f, 0.0f, x)).DistinctUntilChanged().CombineLatest(m_forceController.fakePower, (tween, force) =>
 		{
-			var extraStuff = 1.0f - Mathf.Sqrt(Mathf.InverseLerp(0.0f, 0.5f, force));
-			var tweeeen = tween * (1.0f - Mathf.InverseLerp(0.5f, 1.0f, force));
+			var brightness = 1.0f - Mathf.Sqrt(Mathf.InverseLerp(0.0f, 0.5f, force));
+			var alpha = tween * (1.0f - Mathf.InverseLerp(0.5f, 1.0f, force));
 			
-			return new Color(extraStuff, extraStuff, extraStuff, tweeeen);
+			return new Color(brightness, brightness, brightness, alpha);
 		}).DistinctUntilChanged().Track().Subscribe(x => m_pickerWheelBackground.color = x).AddTo(this);
 
 		// Tween the color wheel into place from the current scheme item
@@ -845,7 +844,7 @@ public class PaintingColorPicker : MonoBehaviour
 			.CombineLatest(CurrentSchemeItem.Where(x => x != null && x.gameObject.activeSelf), (active, item) => Tuple.Create(item != null ? item : null, !active))
 			.Where(x => x.Item1 != null)
 			.Track()
-			.Subscribe(x => ((IEnumerable)m_schemeList.ItemContainer).Cast<Transform>().Select(y => y.GetComponent<PaintingSchemeItem>()).ToList().ForEach(y =>
+			.Subscribe(x => m_schemeList.ItemContainer.Cast<Transform>().Select(y => y.GetComponent<PaintingSchemeItem>()).ToList().ForEach(y =>
 			{
 				// While the wheel is shown, the selected item hides its mini wheel because the big
 				// wheel stands in for it. The add item never shows one.
@@ -920,9 +919,7 @@ public class PaintingColorPicker : MonoBehaviour
 		{
 			// Uses the world camera of the nearest non-overlay Canvas among this object and its
 			// ancestors, falling back to Camera.main.
-			var camera = new[] { transform }.Concat(transform.GetAncestors()).Select(x => x.GetComponent<Canvas>()).Where(x => x != null && x.renderMode != UnityEngine.RenderMode.ScreenSpaceOverlay).Select(x => x.worldCamera).FirstOrDefault() ?? UnityEngine.Camera.main;
-
-			return camera;
+			return new[] { transform }.Concat(transform.GetAncestors()).Select(x => x.GetComponent<Canvas>()).Where(x => x != null && x.renderMode != UnityEngine.RenderMode.ScreenSpaceOverlay).Select(x => x.worldCamera).FirstOrDefault() ?? UnityEngine.Camera.main;
 		}
 	}
 	
@@ -1150,7 +1147,7 @@ public class PaintingColorPicker : MonoBehaviour
 		{
 			// Waits two frame ends so the rebuilt items exist before snapping. The override is
 			// reset after two more frame ends.
-			Observable.Return(Unit.Default).DelayFrame(2, FrameCountType.EndOfFrame).Do(x => PickScheme.Value = true).Do(foo =>
+			Observable.Return(Unit.Default).DelayFrame(2, FrameCountType.EndOfFrame).Do(x => PickScheme.Value = true).Do(x =>
 			{
 				if (targetIndex < Schemes.Value.Count)
 				{
