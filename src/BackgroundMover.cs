@@ -25,7 +25,7 @@ public class BackgroundMover : MonoBehaviour
 		{
 			// The clone sits one width to the left, so it covers the gap as the layer slides
 			// right; as a child it moves with the original.
-			skyClone = Instantiate (gameObject, clonePostion, transform.rotation) as GameObject;
+			skyClone = Instantiate (gameObject, clonePostion, transform.rotation);
 			skyClone.transform.parent = gameObject.transform;
 			// The clone's z scale is multiplied by the parent's x lossy scale, not its z.
 			skyClone.transform.localScale = new Vector3 (skyClone.transform.localScale.x * gameObject.transform.parent.transform.lossyScale.x,

@@ -137,7 +137,7 @@ public class BillboardUI : MonoBehaviour
 			this.rightButton.image.enabled = currentIndex < billboardItems.Count - 1;
 			
 			
-			LeanTween.move(this.scrollRect.content.GetComponent<RectTransform>(), (Vector3) new Vector2(-index * 2560, 0), 0.5f).setEase(LeanTweenType.easeOutQuad);
+			LeanTween.move(this.scrollRect.content.GetComponent<RectTransform>(), new Vector2(-index * 2560, 0), 0.5f).setEase(LeanTweenType.easeOutQuad);
 
 			
 			for (int i = 0; i < billboardItems.Count; ++i ) 

@@ -100,7 +100,7 @@ public class GalleryThumb : MonoBehaviour {
         if(this.imgUrl.Equals(imgUrl) && thumbNail!=null){
             LegoApi.instance.OnLoadPrivateImage -= OnLoadPrivateImage;
             thumbNail.enabled = true;
-			thumbNail.texture = texture as Texture2D;
+			thumbNail.texture = texture;
             thumbNail.color = Color.white;
 			thumbLoaded = true;
 			gallery.imageLoaded(this);

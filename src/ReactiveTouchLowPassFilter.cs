@@ -35,7 +35,7 @@ public class ReactiveTouchLowPassFilter : MonoBehaviour
         get
         {
             if (_magnitude == null)
-                _magnitude = ((IObservable<Vector2>)Vector).DistinctUntilChanged().Select(x => x.magnitude).Track().ToReadOnlyReactiveProperty().AddTo(this);
+                _magnitude = Vector.DistinctUntilChanged().Select(x => x.magnitude).Track().ToReadOnlyReactiveProperty().AddTo(this);
             return _magnitude;
         }
     }
@@ -47,7 +47,7 @@ public class ReactiveTouchLowPassFilter : MonoBehaviour
         get
         {
             if (_magnitudeSqr == null)
-                _magnitudeSqr = ((IObservable<Vector2>)Vector).DistinctUntilChanged().Select(x => x.sqrMagnitude).Track()
+                _magnitudeSqr = Vector.DistinctUntilChanged().Select(x => x.sqrMagnitude).Track()
                     .ToReadOnlyReactiveProperty()
                     .AddTo(this);
             return _magnitudeSqr;
