@@ -107,10 +107,9 @@ public class ConfigManager : MonoBehaviour
         {
             foreach (UnityEngine.Object o in instances)
             {
-                ConfigManager temp = (ConfigManager)o;
                 if (o != instance)
                 {
-                    Destroy(temp.gameObject);
+                    Destroy(((ConfigManager)o).gameObject);
                 }
             }
         }

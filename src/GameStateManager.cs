@@ -375,8 +375,7 @@ public class GameStateManager : MonoBehaviour
                 {
                     x.Display();
                     finalizeCurrentScene(pauseTime);
-                    var x1 = x;
-                    StartCoroutine(LoadLevel(sceneName, loadingObject, true, x1));
+                    StartCoroutine(LoadLevel(sceneName, loadingObject, true, x));
                 })
                 .AddTo(this);
         }
