@@ -10,9 +10,9 @@ public class ArrowBillboard : MonoBehaviour {
     void Start() {
         // The marker is a sibling whose name starts with "Connector Sprite"; without one, the
         // arrow keeps its own alpha.
-        var q = transform.parent.Cast<Transform>().FirstOrDefault(x => x.name.StartsWith("Connector Sprite"));
-        if (q != null)
-            blueCircle = q.gameObject.GetComponent<Renderer>().material;
+        var connector = transform.parent.Cast<Transform>().FirstOrDefault(x => x.name.StartsWith("Connector Sprite"));
+        if (connector != null)
+            blueCircle = connector.gameObject.GetComponent<Renderer>().material;
 
         arrowMaterial = gameObject.GetComponent<Renderer>().material;
         // Only alpha is copied each frame; the arrow keeps its own RGB.

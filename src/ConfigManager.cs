@@ -226,9 +226,9 @@ public class ConfigManager : MonoBehaviour
                 {
                     var match = Regex.Match(header.Value, @"\d+").Value;
 
-                    int hours = int.Parse(match);
+                    int seconds = int.Parse(match);
 
-                    setCacheTime(hours);
+                    setCacheTime(seconds);
                 }
             }
         }
@@ -429,10 +429,10 @@ public class ConfigManager : MonoBehaviour
                         commonconfigurationsData_LikesData_EndpointsData.TryGetValue("postaction", out commonconfigurationsData_LikesData_EndpointsValue_PostActionValue);
                         if (commonconfigurationsData_LikesData_EndpointsValue_PostActionValue != null)
                         {
-                            string legoIDConfiguration = commonconfigurationsData_LikesData_EndpointsValue_PostActionValue.AsString;
-                            if (!string.IsNullOrEmpty(legoIDConfiguration))
+                            string likesEndpoint = commonconfigurationsData_LikesData_EndpointsValue_PostActionValue.AsString;
+                            if (!string.IsNullOrEmpty(likesEndpoint))
                             {
-                                PlayerPrefs.SetString(KEY_ENDPOINT_LIKES, legoIDConfiguration);
+                                PlayerPrefs.SetString(KEY_ENDPOINT_LIKES, likesEndpoint);
                             }
                         }
                     }

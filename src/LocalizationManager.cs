@@ -155,9 +155,9 @@ public class LocalizationManager {
 	/// An unknown code yields the enum's default (zero) value rather than an error.
 	/// </summary>
 	public LEGOSDKLegalLanguages getLanguageLegoCode(string languageCode) {
-		LEGOSDKLegalLanguages returnString;
-		languageLegoCodeMapping.TryGetValue(languageCode, out returnString);
-		return returnString;
+		LEGOSDKLegalLanguages legoCode;
+		languageLegoCodeMapping.TryGetValue(languageCode, out legoCode);
+		return legoCode;
 	}
 
 	public string Translate(string localizationKey) {

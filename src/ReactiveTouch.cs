@@ -304,19 +304,19 @@ public class ReactiveTouch : MonoBehaviour
 		{
 			var prevPosition = _currentPosition.Value;
 			Vector2 position = Vector2.zero;
-			int positionChanges = Input.touchCount;
+			int pointerCount = Input.touchCount;
 			foreach (var touch in Input.touches)
 			{
 				position += touch.position;
 			}
 			if (_mouseActive.Value)
 			{
-				++positionChanges;
+				++pointerCount;
 				position += (Vector2)Input.mousePosition;
 			}
-			if (positionChanges > 0)
+			if (pointerCount > 0)
 			{
-				var newPosition = position / positionChanges;
+				var newPosition = position / pointerCount;
 				if (prevPosition.HasValue)
 				{
 					// When a pointer is added or removed the averaged position jumps; the offset

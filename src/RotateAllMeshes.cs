@@ -21,7 +21,7 @@ public class RotateAllMeshes : MonoBehaviour {
         // For each mesh, walk it and its ancestors and keep the last one in that chain whose
         // subtree holds the most renderers, so a whole model turns as one piece rather than per
         // part.
-        var q = FindObjectsOfType<MeshRenderer>()
+        var roots = FindObjectsOfType<MeshRenderer>()
             .Select(x => x.transform)
             .Select(x => (new[] { x }).Concat(x.GetAncestors()).Select(y => UniRx.Tuple.Create(y, y.GetComponentsInChildren<MeshRenderer>())))
             .SelectMany(x =>
@@ -30,16 +30,16 @@ public class RotateAllMeshes : MonoBehaviour {
 
         // Results pile up across clicks; Distinct stops a root clicked twice from spinning at
         // double speed, and destroyed objects are dropped here.
-        toRotate = toRotate.Concat(q).Distinct().Where(x => x != null && x.gameObject != null).ToList();
+        toRotate = toRotate.Concat(roots).Distinct().Where(x => x != null && x.gameObject != null).ToList();
     }
     // Update is called once per frame
     void Update() {
-        foreach (var i in toRotate) {
-            if (i == null)
+        foreach (var root in toRotate) {
+            if (root == null)
                 continue;
             // Degrees per frame, not per second; timeScale 0 halts the spin, 2 doubles it (4
             // becomes 8 per frame about Y).
-            i.localRotation *= Quaternion.Euler(rotationalVelocity * Time.timeScale);
+            root.localRotation *= Quaternion.Euler(rotationalVelocity * Time.timeScale);
         }
     }
 }

@@ -13,12 +13,12 @@ public class StoredSpecificationsManager {
 			// Loads once; after a model is cached it is kept until the setter replaces it.
 			if(_currentShip == null && userModelSpecifications.Count != 0) {
 				// Note: Back in the day if no user models existed currentShip was set to null. Apparently it is now supposed to be possible to return saved models in order, so we wish to return the most recent model
-				int defaultValue = UnityEngine.PlayerPrefs.HasKey("current_ship") ? UnityEngine.PlayerPrefs.GetInt("current_ship") : userModelSpecifications.Count - 1;
+				int savedIndex = UnityEngine.PlayerPrefs.HasKey("current_ship") ? UnityEngine.PlayerPrefs.GetInt("current_ship") : userModelSpecifications.Count - 1;
 				// The last model is always chosen, e.g. with 3 models index 2.
 				int index = UnityEngine.Mathf.Max(0, userModelSpecifications.Count - 1);
 				_currentShip = userModelSpecifications.Skip(index).FirstOrDefault();
 				// Signals the hangar when the picked model is not the one last saved as selected.
-				if(_currentShip != null && index != defaultValue)
+				if(_currentShip != null && index != savedIndex)
 					Hangar.FromGaragePending = true;
 			}
 			return _currentShip;

@@ -21,12 +21,12 @@ public static class UnloadAssetRx
     {
         // Waits one frame before listening, so a scene load already in progress does not unload
         // the asset at once.
-        var observable =Observable.Defer(() => Observable.Return(Unit.Default).DelayFrame(1).Select(x => ObservableOnLevelWasLoaded.Instance.AsUnitObservable())).Switch();
-        var dispoable = gameObject.OnDestroyAsObservable();
+        var levelLoaded =Observable.Defer(() => Observable.Return(Unit.Default).DelayFrame(1).Select(x => ObservableOnLevelWasLoaded.Instance.AsUnitObservable())).Switch();
+        var destroyed = gameObject.OnDestroyAsObservable();
 
         // Whichever comes first, the next scene load or destruction of the object, unloads the
         // asset exactly once.
-        observable.Merge(dispoable).Take(1).FirstOrDefault().Track().Subscribe(x =>
+        levelLoaded.Merge(destroyed).Take(1).FirstOrDefault().Track().Subscribe(x =>
         {
             try{
 				// A weak reference lets the asset be collected early; a dead reference passes
