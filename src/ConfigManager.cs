@@ -49,7 +49,7 @@ public class ConfigManager : MonoBehaviour
     /// The version suffix gives each app version its own fetch stamp. After an update,
     /// getUpdateTimestamp returns 0, so the first load with a connection fetches again.
     /// </summary>
-    private const string KEY_UPDATE_TIMESTAMP = KEY_UPDATE_TIMESTAMP_PREFIX + "1.1.1.32";
+    private const string KEY_UPDATE_TIMESTAMP = KEY_UPDATE_TIMESTAMP_PREFIX + GameStateManager.CURRENT_VERSION;
     private const string KEY_CACHE_TIME = "KEY_CACHE_TIME";
     private const string KEY_SYSTEM = "KEY_SYSTEM";
     private const string KEY_CSV_UPDATE_TIME = "KEY_CSV_UPDATE_TIME";
@@ -58,7 +58,7 @@ public class ConfigManager : MonoBehaviour
     /// The version suffix means each app version starts with no CSV import stamp, so its first
     /// fetched config downloads the language CSV.
     /// </summary>
-    private const string KEY_LAST_CSV_UPDATE = KEY_LAST_CSV_UPDATE_PREFIX + "1.1.1.32";
+    private const string KEY_LAST_CSV_UPDATE = KEY_LAST_CSV_UPDATE_PREFIX + GameStateManager.CURRENT_VERSION;
 
     private const string KEY_SOUND = "key_sound";
     private const string KEY_VIBRATION = "key_vibration";
@@ -632,9 +632,9 @@ public class ConfigManager : MonoBehaviour
     private bool appHasMinimumVersion(string requiredVersion)
     {
         string[] requiredVersionComponents = requiredVersion.Split('.');
-        // The same literal is used as the suffix of KEY_UPDATE_TIMESTAMP and KEY_LAST_CSV_UPDATE,
+        // The same version is used as the suffix of KEY_UPDATE_TIMESTAMP and KEY_LAST_CSV_UPDATE,
         // and in the failure log in configLoadComplete.
-        string[] currentVersionComponents = "1.1.1.32".Split('.');
+        string[] currentVersionComponents = GameStateManager.CURRENT_VERSION.Split('.');
 
         for (int i = 0; i < Mathf.Min(currentVersionComponents.Length, requiredVersionComponents.Length); i++)
         {
@@ -711,7 +711,7 @@ public class ConfigManager : MonoBehaviour
                 var title = PlayerPrefs.GetString(KEY_MIN_VERSION_FAILED_TITLE);
                 var msg = PlayerPrefs.GetString(KEY_MIN_VERSION_FAILED_MSG);
                 showKillSwitch(string.IsNullOrEmpty(title) ? MIN_VERSION_TITLE_FALLBACK : title, string.IsNullOrEmpty(msg) ? MIN_VERSION_TEXT_FALLBACK : msg);
-                Debug.Log(string.Format("Failed minimum version check: {0}, must be {1}", "1.1.1.32", minimumVersion));
+                Debug.Log(string.Format("Failed minimum version check: {0}, must be {1}", GameStateManager.CURRENT_VERSION, minimumVersion));
             }
             else if (PlayerPrefs.GetInt(KEY_KILLSWITCH, 0) != 0)
             {

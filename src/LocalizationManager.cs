@@ -131,7 +131,7 @@ public class LocalizationManager {
 	/// One saved table per language, e.g. "de" reads "PREF_CURRENT_CSV_de".
 	/// </summary>
 	public static string CurrentLanguageCsvKey {
-		get { return string.Format("PREF_CURRENT_CSV_{0}", CurrentLanguage); }
+		get { return string.Format(ConfigManager.PREF_CURRENT_CSV_FORMAT, CurrentLanguage); }
 	}
 	
 

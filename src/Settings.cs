@@ -33,7 +33,7 @@ public class Settings : MonoBehaviour {
 	
 	
 	void Start() {
-		versionText.text = "1.1.1.32";
+		versionText.text = GameStateManager.CURRENT_VERSION;
 
 		setSoundStatus(ConfigManager.instance.isSoundOn());
 		soundSwitch.on = ConfigManager.instance.isSoundOn();
