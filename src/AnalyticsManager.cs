@@ -266,7 +266,7 @@ public class AnalyticsManager
     /// </summary>
     public static void Init()
     {
-        var uacontext = Instance;
+        var analyticsManager = Instance;
     }
 
     private void AddGlobalParameters(IDictionary<string, string> storage, bool includeCurrentScene = true, bool includeStateParams = true)
