@@ -131,7 +131,7 @@ public class LocalizationManager {
 	/// One saved table per language, e.g. "de" reads "PREF_CURRENT_CSV_de".
 	/// </summary>
 	public static string CurrentLanguageCsvKey {
-		get { return string.Format("PREF_CURRENT_CSV_{0}", CurrentLanguage); }
+		get { return string.Format(ConfigManager.PREF_CURRENT_CSV_FORMAT, CurrentLanguage); }
 	}
 	
 
@@ -155,9 +155,9 @@ public class LocalizationManager {
 	/// An unknown code yields the enum's default (zero) value rather than an error.
 	/// </summary>
 	public LEGOSDKLegalLanguages getLanguageLegoCode(string languageCode) {
-		LEGOSDKLegalLanguages returnString;
-		languageLegoCodeMapping.TryGetValue(languageCode, out returnString);
-		return returnString;
+		LEGOSDKLegalLanguages legoCode;
+		languageLegoCodeMapping.TryGetValue(languageCode, out legoCode);
+		return legoCode;
 	}
 
 	public string Translate(string localizationKey) {
