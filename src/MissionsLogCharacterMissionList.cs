@@ -43,7 +43,7 @@ public class MissionsLogCharacterMissionList : MonoBehaviour {
 
 	MissionsLogCharacterMissionItem CreateItem() {
 
-		MissionsLogCharacterMissionItem item = Instantiate (_characterMissionItem) as MissionsLogCharacterMissionItem;
+		MissionsLogCharacterMissionItem item = Instantiate (_characterMissionItem);
 		// SetParent keeps the world transform, so z and scale are reset to sit flat at unit scale.
 		item.transform.SetParent(this.transform);
 

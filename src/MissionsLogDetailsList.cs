@@ -19,9 +19,9 @@ public class MissionsLogDetailsList : MonoBehaviour {
 			MissionsLogDetailsListItem missionsLogRow;
 
 			if (mission.unlocked) {
-				missionsLogRow = Instantiate (enabledItem) as MissionsLogDetailsListItem;
+				missionsLogRow = Instantiate (enabledItem);
 			} else {
-				missionsLogRow = Instantiate (disabledItem) as MissionsLogDetailsListItem;
+				missionsLogRow = Instantiate (disabledItem);
 			}
 			missionsLogRow.transform.SetParent(this.transform);
 			missionsLogRow.setUpForMission (mission, index++);

@@ -27,7 +27,7 @@ public class PlanetScrollContent : MonoBehaviour {
         rt.sizeDelta = new Vector2(screenW, screenH);
 
         for (int i = 0; i < planetsObject.planetPrefabs.Length; i++) {
-            GameObject prefab = Instantiate(planetContainerPrefab) as GameObject;
+            GameObject prefab = Instantiate(planetContainerPrefab);
             RectTransform prefabRT = prefab.GetComponent<RectTransform>();
 
             prefabRT.SetParent(transform, false);

@@ -120,7 +120,7 @@ public class Planets : MonoBehaviour {
             // Each planet starts one distanceBetweenPlanets further along x from startingPos, so
             // index i sits at i times the spacing and centring on index n means moving the parent
             // to -n times the spacing.
-            planetInstances[i] = Instantiate(planetPrefabs[i], new Vector3(startingPos.x + distanceBetweenPlanets * i, startingPos.y, startingPos.z), Quaternion.identity) as Transform;
+            planetInstances[i] = Instantiate(planetPrefabs[i], new Vector3(startingPos.x + distanceBetweenPlanets * i, startingPos.y, startingPos.z), Quaternion.identity);
             planetInstances[i].SetParent(transform);
 			planetInstances [i].localRotation = Quaternion.identity;
 
